@@ -1,0 +1,18 @@
+using System.Runtime.InteropServices;
+using MarshalAs = System.Runtime.InteropServices.MarshalAsAttribute;
+using UnmanagedType = System.Runtime.InteropServices.UnmanagedType;
+
+namespace QuavaLor
+{
+    public struct GVDISP_CLOCK_INFO
+    {
+        public int nNumPerfLs;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 15)]
+        public GVDISP_PARAM_RANGE[] stRanges;
+
+        public void alloc()
+        {
+            stRanges = new GVDISP_PARAM_RANGE[15];
+        }
+    }
+}
