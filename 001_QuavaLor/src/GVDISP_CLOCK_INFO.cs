@@ -1,5 +1,4 @@
 using System.Runtime.InteropServices;
-using MarshalAs = System.Runtime.InteropServices.MarshalAsAttribute;
 using UnmanagedType = System.Runtime.InteropServices.UnmanagedType;
 
 namespace QuavaLor

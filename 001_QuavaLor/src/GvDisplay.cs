@@ -74,7 +74,7 @@ namespace QuavaLor
 
                 int support = 0;
                 bool stop = false;
-                if (cards[i].CardType == (int)CardType.AMD) {
+                if (cards[i].CardType == (int)VGA_TYPE.ATI) {
                     GVDISP_CLOCK_INFO gpuMin = new GVDISP_CLOCK_INFO();
                     gpuMin.alloc();
                     if (InvkGvDisplay.GvGetClockTuningInfo(i, GVDISP_CLOCK_DOMAIN_ID.GPU_MIN, ref gpuMin) == 0) {
@@ -97,7 +97,7 @@ namespace QuavaLor
                         cards[i].Feature |= (1 << (int)Feature.ZeroFan);
                     }
                 }
-                if (cards[i].CardType == (int)CardType.NVIDIA) {
+                if (cards[i].CardType == (int)VGA_TYPE.NVIDIA) {
                     cards[i].Feature |= (1 << (int)Feature.GpuClock);
                     if (!cards[i].Modelname.Contains(" WB-")) {
                         cards[i].Feature |= (1 << (int)Feature.FanSpeed);
@@ -354,8 +354,8 @@ namespace QuavaLor
             GetTempClockCurve(ref _TempDefaultCurve, true);
         }
 
-        public bool IsNvCard { get { return info.CardType == (int)CardType.NVIDIA;} }
-        public bool IsAmdCard { get { return info.CardType == (int)CardType.AMD; } }
+        public bool IsNvCard { get { return info.CardType == (int)VGA_TYPE.NVIDIA;} }
+        public bool IsAmdCard { get { return info.CardType == (int)VGA_TYPE.ATI; } }
         public int FanCount { get { return _FanCount;} }
         public FanCurve[] FanDefault { get { return _fancurve; } }
         public int GpuDefaultClk { get { return _GpuDefaultClk; } }
