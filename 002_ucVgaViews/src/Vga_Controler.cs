@@ -1,0 +1,39 @@
+using QuavaLor;
+
+namespace ucVga
+{
+    /// <summary>
+    /// The card the pages work on, filled by the start before the pages load.
+    /// </summary>
+    public static class Vga_Controler
+    {
+        public static GvDisplay Current;
+        /// <summary>
+        /// Card index of Current.
+        /// </summary>
+        public static int CurrentId;
+        /// <summary>
+        /// The profile store of Current; pages may open their own store with ProfileId beside it.
+        /// </summary>
+        public static Profile Profile;
+        /// <summary>
+        /// "en-US", "zh-CN" or "zh-TW".
+        /// </summary>
+        public static string sCurrent_lang = "en-US";
+        public static MainWindow Main;
+
+        /// <summary>
+        /// Profile id per card, so that each card keeps its own profiles.
+        /// </summary>
+        public static string ProfileId { get { return "VGA" + CurrentId; } }
+
+        /// <summary>
+        /// A card whose lighting follows another source is left alone by the monitoring colours;
+        /// this program puts no card's lighting under another's sync.
+        /// </summary>
+        public static bool IsSyncDevice(int cardIndex)
+        {
+            return false;
+        }
+    }
+}
