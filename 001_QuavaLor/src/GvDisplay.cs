@@ -910,6 +910,7 @@ namespace QuavaLor
             GpuMinClock,
             GpuMaxClock,
             Qty,
+            TEMP_CURVE = TempCurve, // the name the pages use
 
         }
        
@@ -990,7 +991,9 @@ namespace QuavaLor
             Power,
             Temperature,
             GpuUsage,
-            Qty
+            Qty,
+            // the names the pages use
+            GPU_CLK = GpuClock, MEM_CLK = MemClock, VOL = GpuVoltage, POWER = Power, TEMP = Temperature, GPU = GpuUsage
         }
 
         public class FanPoint
