@@ -20,6 +20,12 @@ namespace QuavaLor
 
         static string OS = OSVersion();
 
+        //Download server; the environment variable QUAVALOR_UPDATE_SERVER points a run at another one
+        static string Server
+        {
+            get { return Environment.GetEnvironmentVariable("QUAVALOR_UPDATE_SERVER") ?? @"https://download.vendor.example/"; }
+        }
+
         //Check file size
         static long GetFileSize(string sUrl)
         {
@@ -105,7 +111,7 @@ namespace QuavaLor
         {
             var update = new UpdateInfo();
 
-            var ini = GetIni(@"https://download.vendor.example/FileList/vga_files/vga_bios/VGA_FW/NewFlash.ini?rand=" + new Random().Next().ToString());
+            var ini = GetIni(Server + @"FileList/vga_files/vga_bios/VGA_FW/NewFlash.ini?rand=" + new Random().Next().ToString());
 
             if (ini == null)
                 return null;
@@ -142,7 +148,7 @@ namespace QuavaLor
                 sSubffix = ".zip";      //Default is zip file
             }
 
-            update.Url          = @"https://download.vendor.example/FileList/vga_files/vga_bios/VGA_FW/" + sProgram + sSubffix;
+            update.Url          = Server + @"FileList/vga_files/vga_bios/VGA_FW/" + sProgram + sSubffix;
             update.Version      = "F" + iVersion.ToString();
             update.Name         = update.Version + sSubffix;
             update.FileSize     = (ulong)GetFileSize(update.Url);
@@ -156,7 +162,7 @@ namespace QuavaLor
 
         static UpdateInfo CheckBios(string sModelname, string sVersion)
         {
-            var list     = ParseIni("https://download.vendor.example/FileList/vga_files/vga_bios/" + sModelname + "/" + sModelname + ".ini",
+            var list     = ParseIni(Server + "FileList/vga_files/vga_bios/" + sModelname + "/" + sModelname + ".ini",
                 Type.Bios, sModelname);
 
             if (list == null)
@@ -185,7 +191,7 @@ namespace QuavaLor
 
         static UpdateInfo CheckDriver(string sModelname, string sVersion)
         {
-            var list = ParseIni("https://download.vendor.example/FileList/vga_files/vga_driver/" + sModelname + "/" + sModelname + ".ini",
+            var list = ParseIni(Server + "FileList/vga_files/vga_driver/" + sModelname + "/" + sModelname + ".ini",
                 Type.Driver);
 
             if (list == null)
@@ -260,8 +266,8 @@ namespace QuavaLor
 
                 //Generate url
                 item.Url                      = (type == Type.Bios ?
-                     @"https://download.vendor.example/FileList/vga_files/vga_bios/" + sModelname + "/" :
-                     @"https://download.vendor.example/FileList/Driver/")
+                     Server + @"FileList/vga_files/vga_bios/" + sModelname + "/" :
+                     Server + @"FileList/Driver/")
                      + ini.Read(sSection, "FileToDn");
 
                 results.Add(item);
