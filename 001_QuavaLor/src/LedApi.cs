@@ -56,7 +56,7 @@ namespace QuavaLor
                 case 0x7A2E: // K7-106
                     return DEVICE_ID.K_K7_106;
                 case 0x7A2F: // K7-109
-                    return DEVICE_ID.K_K7_106;
+                    return DEVICE_ID.K_K7_109;
                 case 0x7A4A: // K1-104
                     return DEVICE_ID.K_K1_104;
                 case 0x7A4B:  // K1-105
@@ -140,6 +140,8 @@ namespace QuavaLor
                     return 0x7A2D;
                 case DEVICE_ID.K_K7_106: // K7
                     return 0x7A2E;
+                case DEVICE_ID.K_K7_109: // K7
+                    return 0x7A2F;
                 case DEVICE_ID.K_K1_104: // K1
                     return 0x7A4A;
                 case DEVICE_ID.K_K1_105:  // K1
