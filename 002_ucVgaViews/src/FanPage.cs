@@ -19,7 +19,7 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Threading;
 using System.Windows.Input;
-using QuavaLor.GvDisplay;
+using static QuavaLor.GvDisplay;
 using QuavaLor;
 using System.Text.RegularExpressions;
 using Microsoft.Win32;
@@ -163,7 +163,7 @@ namespace ucVga.Views
                 return;
 
             Monitor monitor = new Monitor(Vga_Controler.Current.FanCount);
-            Vga_Controler.Current.GetMonitorData(new int[] { (int)MonitorItem.FanRpm }, ref monitor);
+            Vga_Controler.Current.GetMonitorData(new int[] { (int)Perf.FanRpm }, ref monitor);
 
             // With the page visible, this holds when All_fan_text is also Visible, which
             // LoadDevice arranges for single-fan cards and the three single-readout SSIDs.
@@ -394,8 +394,8 @@ namespace ucVga.Views
             // selection is enabled only for exactly two fans: 2 gives true, and 1 or 3 give false.
             grid_Fan.IsEnabled = Vga_Controler.Current.FanCount > 2 ? false : true && Vga_Controler.Current.FanCount > 1;
             // Restores the custom sub-mode from the first stored setting: fixed if it was
-            // FixedPwm, the curve otherwise.
-            _Mode = settings[0].Mode == FanSetting.FanMode.FixedPwm ? 1 : 2;
+            // Manual, the curve otherwise.
+            _Mode = settings[0].Mode == FanSetting.FanMode.Manual ? 1 : 2;
 
             CanvasFan.IsEnabled = true;
             btnDynamic.IsEnabled = true;
@@ -945,7 +945,7 @@ namespace ucVga.Views
         {
             FanSetting setting = new FanSetting();
             //預設automode
-            setting.Mode = FanSetting.FanMode.AutoMode;
+            setting.Mode = FanSetting.FanMode.Auto;
             
             //預設沒有支援停轉則關閉
             if (!IsSupportFanStop())
@@ -1106,7 +1106,7 @@ namespace ucVga.Views
                 btn_both_fan.Style = this.FindResource("ToggleRightFanStyle") as Style;
             }
 
-            _range = Vga_Controler.Current.GetRange((uint)ControlType.FAN);
+            _range = Vga_Controler.Current.GetRange((int)Feature.FanSpeed);
             _allRange = Vga_Controler.Current.Range;
             // Fan selection is enabled only when the card has more than one fan.
             grid_Fan.IsEnabled = Vga_Controler.Current.FanCount > 1 ? true : false;
@@ -1248,7 +1248,7 @@ namespace ucVga.Views
 
             switch (index.Mode)
             {
-                case FanSetting.FanMode.AutoMode:
+                case FanSetting.FanMode.Auto:
                     imgAutoModeC.Opacity = 1;
                     imgToggleC.Opacity = 0;
 
@@ -1269,7 +1269,7 @@ namespace ucVga.Views
                     ViewCurve(_defaultCurve, _defaultCurve.curve.Length);
                     break;
 
-                case FanSetting.FanMode.CustomPwm:
+                case FanSetting.FanMode.Custom:
                     imgAutoModeC.Opacity = 0;
                     imgToggleC.Opacity = 1;
 
@@ -1287,7 +1287,7 @@ namespace ucVga.Views
                     ViewCurve(index.Curve, index.Curve.curve.Length);
                     break;
 
-                case FanSetting.FanMode.FixedPwm:
+                case FanSetting.FanMode.Manual:
                     imgAutoModeC.Opacity = 0;
                     imgToggleC.Opacity = 1;
 
@@ -1574,7 +1574,7 @@ namespace ucVga.Views
             FanSetting fanSetting = LoadSetting();
 
             // NV use default value for auto mode, fix bug 1489
-            if (Vga_Controler.Current.IsNvCard && fanSetting.Mode == FanSetting.FanMode.AutoMode)
+            if (Vga_Controler.Current.IsNvCard && fanSetting.Mode == FanSetting.FanMode.Auto)
             {
                 // IsNvCard in auto mode first restores the card's default fan speed; a nonzero
                 // result stops Apply before any setting is sent.

@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using ucVga.Views;
 
 namespace ucVga
 {
@@ -24,6 +25,9 @@ namespace ucVga
         /// </summary>
         private void AddPages()
         {
+            FanPage fanPage = new FanPage();
+            AddTab("Fans", fanPage);
+            fanPage.LoadDevice();
         }
 
         private TabItem AddTab(string header, UIElement page)
