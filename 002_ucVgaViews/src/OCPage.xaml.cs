@@ -22,7 +22,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Threading;
-using WpfAnimatedGif;
 using Application = System.Windows.Application;
 using Panel = System.Windows.Controls.Panel;
 using System.IO;
@@ -434,7 +433,7 @@ namespace ucVga.Views
 
             GvDisplay.Perf[] array = { GvDisplay.Perf.GPU_CLK, GvDisplay.Perf.MEM_CLK, GvDisplay.Perf.VOL, GvDisplay.Perf.GPU, GvDisplay.Perf.TEMP };
             GvDisplay.Monitor data = new GvDisplay.Monitor(Vga_Controler.Current.FanCount);
-            Vga_Controler.Current.GetMonitorData(array, ref data);
+            Vga_Controler.Current.GetMonitorData(Array.ConvertAll(array, p => (int)p), ref data);
 
             UpdateMonitor(data);
             tb_GpuClk.Text = data.GpuClk.ToString();
