@@ -28,6 +28,19 @@ namespace ucVga
             FanPage fanPage = new FanPage();
             AddTab("Fans", fanPage);
             fanPage.LoadDevice();
+            // the OC page of the card's maker
+            if (Vga_Controler.Current != null && Vga_Controler.Current.IsAmdCard)
+            {
+                OCPage4AMD ocPage4AMD = new OCPage4AMD();
+                AddTab("OC", ocPage4AMD);
+                ocPage4AMD.LoadDevice();
+            }
+            else
+            {
+                OCPage ocPage = new OCPage();
+                AddTab("OC", ocPage);
+                ocPage.LoadDevice();
+            }
         }
 
         private TabItem AddTab(string header, UIElement page)
