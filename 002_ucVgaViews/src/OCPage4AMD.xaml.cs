@@ -708,11 +708,11 @@ namespace ucVga.Views
             if (cmbProfile.SelectedIndex == cmbProfile.Items.Count - 1)
             {
                 int pos = cmbProfile.Items.Count - 1;
-                // Items.Count is still the pre-insert count on both lines, so both names match.
-                // The new last slot in lstProfileName lines up with position pos.
-                lstProfileName.Add("Profile "+ cmbProfile.Items.Count.ToString());
+                // The lowest unused "Profile N" (a count-based name could repeat one left after a
+                // delete). The new last slot in lstProfileName lines up with position pos.
+                lstProfileName.Add(Vga_Controler.Profile.NewProfileName("OC4AMD"));
                 ProfileNames newProfile = new ProfileNames();
-                newProfile.Name = "Profile " + cmbProfile.Items.Count.ToString();
+                newProfile.Name = lstProfileName[pos];
                 ProfileList.Insert(pos, newProfile);
                 UpdateCmbProfile(ProfileList);
                 cmbProfile.SelectedIndex = pos;
@@ -763,6 +763,7 @@ namespace ucVga.Views
             {
                 string sProfileName = ProfileList.Find(u => u.Index == (int)btn_Del.Tag).Name;
                 Vga_Controler.Profile.Remove(sProfileName, "OC4AMD");
+                lstProfileName.Remove(sProfileName); // keeps the names in step with the combo items, which OnApply and rename store back
                 ProfileList.RemoveAll(u => u.Index == (int)btn_Del.Tag);
                 UpdateCmbProfile(ProfileList);
                 // Selection moves to the first profile and its stored setting is loaded, so a
