@@ -375,7 +375,7 @@ namespace QuavaLor
                 case Perf.GpuClock:
                     return InvkGvDisplay.GvSetPerfClock(_GpuIndex, GVDISP_CLOCK_DOMAIN_ID.GPU, _GpuNumPerfL - 1, nValue1 - _GpuBoostClk) == 0;              
                 case Perf.MemClock:
-                    return InvkGvDisplay.GvSetPerfClock(_GpuIndex, GVDISP_CLOCK_DOMAIN_ID.MEMORY, _GpuNumPerfL - 1, (nValue1 - _MemBaseClk) / _MemDouble) == 0;
+                    return InvkGvDisplay.GvSetPerfClock(_GpuIndex, GVDISP_CLOCK_DOMAIN_ID.MEMORY, _MemNumPerfL - 1, (nValue1 - _MemBaseClk) / _MemDouble) == 0;
                 case Perf.GpuVoltage:
                     if (IsNvCard)
                     {
@@ -863,7 +863,7 @@ namespace QuavaLor
             }
             for (int i = 0; i < vfs.nNumVFPoints && bDefault;i++)
             {
-                gVF.vfs[i].value.nClock = gVF.vfs[i].value.nClock - vfs.offset[i].nOffset;
+                gVF.vfs[i].value.nClock = gVF.vfs[i].value.nClock - vfs.offset[i].nOffset / 1000;
             }
         }
 
