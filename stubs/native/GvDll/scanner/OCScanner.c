@@ -4,10 +4,10 @@
  * points towards their found values (Offsets, a list whose last value holds for the points after
  * it), then the result. Each write replaces oc.ini beside the program: section [Result] with
  * Type (0 while scanning, 1 done), Avg (mean offset of the scanned points), Status, Stable,
- * Percent and Offset0..Offset254. Without a section for the card it writes nothing and fails. */
+ * Percent and Offset0..Offset254. Without a section for the card it writes nothing and fails.
+ * The hardware file is the one in GvDll\ (one folder up) unless GVSIM_HARDWARE names another. */
 #define _GNU_SOURCE
 #include "sim.h"
-#include <libgen.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
@@ -41,6 +41,13 @@ int main(int argc, char **argv)
     const char *stable;
     ssize_t len;
 
+    len = readlink("/proc/self/exe", exe, sizeof exe - 1);
+    exe[len > 0 ? len : 0] = 0;
+    if (strrchr(exe, '/')) *strrchr(exe, '/') = 0; /* the program's folder */
+    snprintf(path, sizeof path, "%s/../hardware.txt", exe);
+    setenv("GVSIM_HARDWARE", path, 0);
+    snprintf(path, sizeof path, "%s/oc.ini", exe);
+
     snprintf(sec, sizeof sec, "ocscan%d", argc > 1 ? atoi(argv[1]) : 0);
     if (!sim_get(sec, "Points")) {
         fprintf(stderr, "Error: no card %s\n", argc > 1 ? argv[1] : "0");
@@ -55,10 +62,6 @@ int main(int argc, char **argv)
     stable = strdup(stable ? stable : "True");
     for (i = 0; i < points; i++)
         found[i] = last = sim_list(sec, "Offsets", i, last);
-
-    len = readlink("/proc/self/exe", exe, sizeof exe - 1);
-    exe[len > 0 ? len : 0] = 0;
-    snprintf(path, sizeof path, "%s/oc.ini", dirname(exe));
 
     sim_log("OCScanner index=%s steps=%d points=%d", argc > 1 ? argv[1] : "0", steps, points);
     for (step = 0; step < steps; step++) {
