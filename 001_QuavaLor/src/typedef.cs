@@ -226,6 +226,42 @@ namespace QuavaLor
         [DllImport(ModuleName, EntryPoint = "dllexp_GvVGAN30GetPanelMode", ExactSpelling = true, CallingConvention = CallingConvention.Cdecl)]
         public static extern uint GvVGAN30GetPanelMode(int nIndex, ref int iMode, ref int iDisplayItem);
 
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+        public delegate void GvPanelProgress(int iPercent);
+
+        [DllImport(ModuleName, EntryPoint = "dllexp_GvVGAN30SetPanelMode", ExactSpelling = true, CallingConvention = CallingConvention.Cdecl)]
+        public static extern uint GvVGAN30SetPanelMode(int nIndex, int iMode);
+
+        [DllImport(ModuleName, EntryPoint = "dllexp_GvVGAN30GetPanelSwitch", ExactSpelling = true, CallingConvention = CallingConvention.Cdecl)]
+        public static extern uint GvVGAN30GetPanelSwitch(int nIndex, ref int iOn);
+
+        [DllImport(ModuleName, EntryPoint = "dllexp_GvVGAN30SetPanelSwitch", ExactSpelling = true, CallingConvention = CallingConvention.Cdecl)]
+        public static extern uint GvVGAN30SetPanelSwitch(int nIndex, int iOn);
+
+        [DllImport(ModuleName, EntryPoint = "dllexp_GvVGAN30GetPanelDisplay", ExactSpelling = true, CallingConvention = CallingConvention.Cdecl)]
+        public static extern uint GvVGAN30GetPanelDisplay(int nIndex, ref uint uDisplay, ref int iInterval);
+
+        [DllImport(ModuleName, EntryPoint = "dllexp_GvVGAN30SetPanelDisplay", ExactSpelling = true, CallingConvention = CallingConvention.Cdecl)]
+        public static extern uint GvVGAN30SetPanelDisplay(int nIndex, uint uDisplay, int iInterval);
+
+        [DllImport(ModuleName, EntryPoint = "dllexp_GvVGAN30GetPanelLoop", ExactSpelling = true, CallingConvention = CallingConvention.Cdecl)]
+        public static extern uint GvVGAN30GetPanelLoop(int nIndex, [Out] int[] iModes, ref int iCount, ref int iInterval);
+
+        [DllImport(ModuleName, EntryPoint = "dllexp_GvVGAN30SetPanelLoop", ExactSpelling = true, CallingConvention = CallingConvention.Cdecl)]
+        public static extern uint GvVGAN30SetPanelLoop(int nIndex, int[] iModes, int iCount, int iInterval);
+
+        [DllImport(ModuleName, EntryPoint = "dllexp_GvVGAN30GetPanelTpl", ExactSpelling = true, CallingConvention = CallingConvention.Cdecl)]
+        public static extern uint GvVGAN30GetPanelTpl(int nIndex, ref VgaPanel.TPL_CFG cfg);
+
+        [DllImport(ModuleName, EntryPoint = "dllexp_GvVGAN30SetPanelTpl", ExactSpelling = true, CallingConvention = CallingConvention.Cdecl)]
+        public static extern uint GvVGAN30SetPanelTpl(int nIndex, VgaPanel.TPL_CFG cfg);
+
+        [DllImport(ModuleName, EntryPoint = "dllexp_GvVGAN30PanelSendImage", ExactSpelling = true, CallingConvention = CallingConvention.Cdecl)]
+        public static extern uint GvVGAN30PanelSendImage(int nIndex, byte[] pData, ulong uSize, int nType, int nCount, int nDelay, [MarshalAs(UnmanagedType.FunctionPtr)] GvPanelProgress Progress, ref int iFinish);
+
+        [DllImport(ModuleName, EntryPoint = "dllexp_GvVGAN30PanelSave", ExactSpelling = true, CallingConvention = CallingConvention.Cdecl)]
+        public static extern uint GvVGAN30PanelSave(int nIndex);
+
         [DllImport(ModuleName, EntryPoint = "dllexp_GvVGAN30LedSet", ExactSpelling = true, CallingConvention = CallingConvention.Cdecl)]
         public static extern uint GvVGAN30LedSet(int nIndex, VCFG_N30_LED_CFG cfg);
 
