@@ -28,7 +28,8 @@ namespace QuavaLor.Tests
 
         public void Dispose()
         {
-            Environment.SetEnvironmentVariable("GVSIM_HARDWARE", null);
+            foreach (var v in new[] { "GVSIM_HARDWARE", "GVSIM_STATE", "GVSIM_LOG" })
+                Environment.SetEnvironmentVariable(v, null);
             File.Delete(state);
             File.Delete(log);
             File.Delete(hardware);
@@ -58,7 +59,7 @@ namespace QuavaLor.Tests
             Assert.Equal(((int)VGA_TYPE.NVIDIA, (ushort)0x10DE, (ushort)0x2783, (ushort)0x4170, 12288), (nv.CardType, nv.VID, nv.DID, nv.SSID, nv.MemorySize));
             Assert.Equal(("NVIDIA GeForce RTX 4070 SUPER", "10-15-2026", "32.0.15.6590", (byte)1), (nv.DevDesc, nv.DrvDate, nv.DrvVersion, nv.Loc.Bus));
             Assert.Equal(("SIM-N407SOC-12GD", "F2", "2783"), (nv.Modelname, nv.BiosVersion, nv.PID));
-            Assert.Equal(("SIM-R78XTOC-16GD", "F1", "747E", (int)VGA_TYPE.ATI, (byte)3), (amd.Modelname, amd.BiosVersion, amd.PID, amd.CardType, amd.Loc.Bus));
+            Assert.Equal(("GV-SIM-R78XTOC-16GD", "F1", "747E", (int)VGA_TYPE.ATI, (byte)3), (amd.Modelname, amd.BiosVersion, amd.PID, amd.CardType, amd.Loc.Bus));
             var all = Enumerable.Range((int)Feature.GpuClock, Feature.Qty - Feature.GpuClock).Select(f => (Feature)f);
             Assert.Equal(all.Except(new[] { Feature.GpuMinClock, Feature.GpuMaxClock }), all.Where(nv.IsSupport));
             Assert.Equal(all.Except(new[] { Feature.GpuClock, Feature.Temperature, Feature.OcScan, Feature.TempCurve }), all.Where(amd.IsSupport));
