@@ -28,7 +28,7 @@ namespace QuavaLor.Tests
             string s = null; bool b = false; short i16 = 0; int i32 = 0; long i64 = 0;
             ushort u16 = 0; uint u32 = 0; ulong u64 = 0; float f = 0; double d = 0; DateTime t = default;
 
-            Assert.Equal("some text", ini.Read("s", "S"));
+            Assert.Equal("some text", ini.Read("S", "s"));
             Assert.True(ini.Read("S", "s", ref s));
             Assert.True(ini.Read("S", "b", ref b));
             Assert.True(ini.Read("S", "n", ref i16));
@@ -47,12 +47,11 @@ namespace QuavaLor.Tests
         }
 
         [Theory]
-        [InlineData("", "")]
-        [InlineData("k=\"quoted\"", "quoted")]
-        [InlineData("k=", "")]
-        public void ReadOfAStringGivesTheValueOrEmpty(string line, string expected)
+        [InlineData("S", "none")]
+        [InlineData("none", "k")]
+        public void ReadOfAMissingKeyOrSectionGivesEmpty(string section, string key)
         {
-            Assert.Equal(expected, FileWith("[S]\n" + line + "\n").Read("S", "k"));
+            Assert.Equal("", FileWith("[S]\nk=1\n").Read(section, key));
         }
 
         [Fact]
