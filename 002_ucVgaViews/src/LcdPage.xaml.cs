@@ -12,7 +12,6 @@
 using QuavaLor;
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using Pattern_But_Usercontrol;
 using System;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;
@@ -827,7 +826,7 @@ namespace ucVga.Views
             }
         }
         /// <summary>
-        /// Maps modes 3, 4 and 5 to static.bmp, text.bmp and animation.bmp in an Assets folder
+        /// Maps modes 3, 4 and 5 to static.bmp, text.bmp and animation.gif in an Assets folder
         /// under AssemblyDirectory, creating the folder when it is missing. Any other mode indexes
         /// outside the arrays and throws. With bCopy set, the file is copied over any earlier copy
         /// with the same name in the temp folder and that copy's path is returned; the copy throws
@@ -836,7 +835,7 @@ namespace ucVga.Views
         public static string GetSavePath(int nMode, bool bCopy = false)
         {
             string[] str = { "static", "text", "animation" };
-            string[] str1 = { ".bmp", ".bmp", ".bmp" };
+            string[] str1 = { ".bmp", ".bmp", ".gif" };
             string folder = Path.Combine(AssemblyDirectory, "Assets\\");
             if (!Directory.Exists(folder))
             {

@@ -41,6 +41,9 @@ namespace ucVga
                 AddTab("OC", ocPage);
                 ocPage.LoadDevice();
             }
+            // the LCD page only for a card with a panel; it loads the panel itself when it is shown
+            if (DeviceControl.HasLcd(Vga_Controler.CurrentId))
+                AddTab("LCD", new LcdPage());
         }
 
         private TabItem AddTab(string header, UIElement page)
