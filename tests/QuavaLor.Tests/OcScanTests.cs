@@ -29,7 +29,7 @@ namespace QuavaLor.Tests
             Assert.Equal(0, calls[0].type);
             Assert.InRange(calls[0].percent, 1, 99);
             Assert.Equal((1, 100, true, 0, 113), (final.nType, final.nPercent, final.bStable, final.nStatus, final.nAvg));
-            Assert.Equal(new[] { 0, 15, 120, 120, 0, 0 },
+            Assert.Equal(new[] { 0, 15000, 120000, 120000, 0, 0 },
                          new[] { final.nOffset[0], final.nOffset[1], final.nOffset[8], final.nOffset[79], final.nOffset[80], final.nOffset[254] });
         }
 

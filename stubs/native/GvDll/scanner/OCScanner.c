@@ -3,8 +3,8 @@
  * Steps progress writes, Interval seconds apart, each raising the offsets of the first Points VF
  * points towards their found values (Offsets, a list whose last value holds for the points after
  * it), then the result. Each write replaces oc.ini beside the program: section [Result] with
- * Type (0 while scanning, 1 done), Avg (mean offset of the scanned points), Status, Stable,
- * Percent and Offset0..Offset254. Without a section for the card it writes nothing and fails.
+ * Type (0 while scanning, 1 done), Avg (mean offset of the scanned points, MHz), Status, Stable,
+ * Percent and Offset0..Offset254 (kHz, as the library reads them). Without a section for the card it writes nothing and fails.
  * The hardware file is the one in GvDll\ (one folder up) unless GVSIM_HARDWARE names another. */
 #define _GNU_SOURCE
 #include "sim.h"
@@ -26,7 +26,7 @@ static int write_result(const char *path, int type, int percent, long status, co
     if (!(f = fopen(tmp, "w"))) return 0;
     for (i = 0; i < points; i++) sum += offset[i];
     fprintf(f, "[Result]\r\nType=%d\r\nAvg=%ld\r\nStatus=%ld\r\nStable=%s\r\nPercent=%d\r\n",
-            type, points ? sum / points : 0, status, stable, percent);
+            type, points ? sum / points / 1000 : 0, status, stable, percent);
     for (i = 0; i < NUM_OFFSETS; i++)
         fprintf(f, "Offset%d=%ld\r\n", i, i < points ? offset[i] : 0);
     fclose(f);
