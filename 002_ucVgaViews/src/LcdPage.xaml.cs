@@ -247,13 +247,14 @@ namespace ucVga.Views
             {
                 this.chk_CarouselInfo.IsChecked = new bool?(m_tplImg.bEnable);
             }
+            // The list first: setting the interval text sends the loop from the list.
+            UpdateCarouselList(Carousel);
             this.tb_CarouselInserval.Text = nTime.ToString();
             // ViewMediaTpl loads the saved media into the preview. DisplayModeUpdate then shows
             // that mode's panels, and because tbLastSelect is not yet set to this item, CloseAll
             // clears that preview again on a first load.
             ViewMediaTpl(nMode);
             DisplayModeUpdate();
-            UpdateCarouselList(Carousel);
             ViewTextSetting();
             this.m_nCurrentMode = nMode;
             if (this.btn_Apply != null)
@@ -352,14 +353,13 @@ namespace ucVga.Views
             }
         }
         /// <summary>
-        /// Takes the animated source off ig_LCD, then ends initialisation of the previous bitmap
-        /// and freezes it; it does nothing to the bitmap when no animation was set.
+        /// Takes the animated source off ig_LCD, then freezes the previous bitmap (already
+        /// initialised by its constructor); it does nothing to the bitmap when no animation was set.
         /// </summary>
         private void FreezeGif()
         {
             BitmapImage bitmap = (BitmapImage)ImageBehavior.GetAnimatedSource(ig_LCD);
             ImageBehavior.SetAnimatedSource(ig_LCD, null);
-            bitmap?.EndInit();
             bitmap?.Freeze();
         }
         /// <summary>
