@@ -563,7 +563,7 @@ namespace ucVga.Views
                 list[i].Index = CarouselintList[i];
             }
             Carousel cl = new Carousel();
-            if (list.Count < 10)
+            if (list.Count < 9)
             {
                 cl.No = "0" + (list.Count + 1) + ".";
             }
