@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Xunit;
 
 namespace QuavaLor.Tests
@@ -120,15 +121,26 @@ namespace QuavaLor.Tests
         public void SendImageHandsEveryByteToThePanelAndEndsAtFullProgress()
         {
             var panel = new VgaPanel(Card, PanelId);
-            byte[] bin = Enumerable.Range(0, 10000).Select(i => (byte)i).ToArray();
+            byte[] bin = Enumerable.Range(0, 100000).Select(i => (byte)i).ToArray();
             var data = new VgaPanel.IMG_DATA { pData = bin, uSize = (ulong)bin.Length, nType = 0, nCount = 2, nDelay = 100 };
             bool finished = false;
+            // as the pages' second thread: polls Progress until it reaches 100
+            var seen = new List<int>();
+            var poller = new Thread(() =>
+            {
+                for (int p; (p = panel.Progress) < 100;)
+                    if (seen.Count == 0 || seen[seen.Count - 1] != p)
+                        seen.Add(p);
+            });
+            poller.Start();
 
             Assert.True(panel.SendImage(data, ref finished));
 
+            Assert.True(poller.Join(5000));
+            Assert.Equal(seen.OrderBy(p => p), seen);
             Assert.True(finished);
             Assert.Equal(100, panel.Progress);
-            Assert.Equal($"GvVGAN30PanelSendImage id=0x100C uSize=10000 nType=0 nCount=2 nDelay=100 sum={bin.Sum(b => (long)b)}", Calls().Single());
+            Assert.Equal($"GvVGAN30PanelSendImage id=0x100C uSize=100000 nType=0 nCount=2 nDelay=100 sum={bin.Sum(b => (long)b)}", Calls().Single());
         }
 
         [Fact]
