@@ -19,10 +19,8 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using System.Windows.Threading;
-using GBT_Comm_Fun;
 using QuavaLor;
 using Newtonsoft.Json.Linq;
-using WpfAnimatedGif;
 
 namespace ucVga.Views
 {
@@ -421,8 +419,8 @@ namespace ucVga.Views
                     Color_Area_Control.IsEnabled = false;
                     Color_Area_Control.Opacity = 0.5;
                     grid_intelligent.Height = new GridLength(200);
-                    // On "WB-" models the third entry of the monitoring item list is removed.
-                    if (txt_ModelName.Text.Contains("WB-"))
+                    // On "WB-" models the third entry of the monitoring item list is removed (once).
+                    if (txt_ModelName.Text.Contains("WB-") && cb_monitoring_item.Items.Count > 2)
                         cb_monitoring_item.Items.RemoveAt(2);
 
                     if (color_Area == null) return;

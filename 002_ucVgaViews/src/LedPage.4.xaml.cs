@@ -22,8 +22,6 @@ using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using ucVga.Components;
-using WpfAnimatedGif;
 
 namespace ucVga.Views
 {
@@ -510,11 +508,11 @@ namespace ucVga.Views
                 RefreshView(DeviceControl.LedId(Vga_Controler.CurrentId));
             }
             Vga_Controler.Profile.Get(ref settings, profile);
-            // A null settings[0] means nothing usable was stored, so entries 0 to 5 are filled
+            // A null settings[0] means nothing usable was stored, so every entry is filled
             // with defaults.
             if (settings[0] == null)
             {
-                for (int i = 0; i < 6; i++)
+                for (int i = 0; i < settings.Length; i++)
                 {
                     settings[i] = DefaultProfile(i);
                 }

@@ -17,7 +17,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
-using GBT_Comm_Fun;
 using Microsoft.Win32;
 using QuavaLor;
 using Newtonsoft.Json;

@@ -9,11 +9,8 @@
  * GetColorArea's order must match those offsets.
  */
 using QuavaLor;
-using LED_Color_Settings.usercontrols;
-using ColorPicker.Models;
 using System;
 using System.Collections.Generic;
-using System.Runtime.Remoting.Channels;
 using System.Security.Cryptography;
 using System.Windows;
 using System.Windows.Controls;

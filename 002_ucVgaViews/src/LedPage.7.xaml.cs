@@ -8,19 +8,13 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using GBT_Comm_Fun;
-using Video;
 using System.Net.NetworkInformation;
 using QuavaLor;
 using System.Timers;
 using System.Management;
-using RLE.Base;
-using RLE.Gif;
 using System.ServiceProcess;
-using ucVga.Utility;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WpfAnimatedGif;
 
 namespace ucVga.Views
 {

@@ -41,6 +41,13 @@ namespace ucVga
                 AddTab("OC", ocPage);
                 ocPage.LoadDevice();
             }
+            // the lighting page for a card with a lighting device
+            if (DeviceControl.LedId(Vga_Controler.CurrentId) != 0)
+            {
+                LedPage ledPage = new LedPage();
+                tabLighting = AddTab("Lighting", ledPage);
+                ledPage.LoadDevice();
+            }
             // the LCD page only for a card with a panel; it loads the panel itself when it is shown
             if (DeviceControl.HasLcd(Vga_Controler.CurrentId))
                 AddTab("LCD", new LcdPage());
