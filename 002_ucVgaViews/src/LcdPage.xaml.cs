@@ -861,7 +861,9 @@ namespace ucVga.Views
             ImageBehavior.SetAnimatedSource(this.ig_LCD, null);
             if (Path.GetExtension(sImagePath) == ".gif" || Path.GetExtension(sImagePath) == ".GIF")
             {
-                ImageBehavior.SetAnimatedSource(this.ig_LCD, new BitmapImage(new Uri(sImagePath, UriKind.Absolute)));
+                // from memory like a still picture: a BitmapImage on the path would hold the temp copy open
+                // (and be served from WPF's cache), so the next GetSavePath(5, true) could not copy over it
+                ImageBehavior.SetAnimatedSource(this.ig_LCD, Common.GetImage(sImagePath));
                 return;
             }
             this.ig_LCD.Source = Common.GetImage(sImagePath);
