@@ -21,26 +21,18 @@ namespace ucVga
         }
 
         /// <summary>
-        /// Adds the pages as tabs and loads each with the current card.
+        /// Adds the pages as tabs and loads those that do not load themselves when shown.
         /// </summary>
         private void AddPages()
         {
             FanPage fanPage = new FanPage();
             AddTab("Fans", fanPage);
             fanPage.LoadDevice();
-            // the OC page of the card's maker
+            // the OC page of the card's maker; it loads the card itself when it is shown
             if (Vga_Controler.Current != null && Vga_Controler.Current.IsAmdCard)
-            {
-                OCPage4AMD ocPage4AMD = new OCPage4AMD();
-                AddTab("OC", ocPage4AMD);
-                ocPage4AMD.LoadDevice();
-            }
+                AddTab("OC", new OCPage4AMD());
             else
-            {
-                OCPage ocPage = new OCPage();
-                AddTab("OC", ocPage);
-                ocPage.LoadDevice();
-            }
+                AddTab("OC", new OCPage());
             // the lighting page for a card with a lighting device
             if (DeviceControl.LedId(Vga_Controler.CurrentId) != 0)
             {
