@@ -1,5 +1,6 @@
 // Stand-in for the outside brightness/speed slider control (not vendor code): a whole-step
-// Slider that also holds the culture name the page gives it.
+// Slider that also holds the culture name the page gives it. The value its markup starts it at
+// is no change: ValueChanged is raised once the control is initialised.
 using System.Windows.Controls;
 
 namespace Pattern_Args_Usercontrol
@@ -12,6 +13,12 @@ namespace Pattern_Args_Usercontrol
         {
             IsSnapToTickEnabled = true;
             TickFrequency = 1;
+        }
+
+        protected override void OnValueChanged(double oldValue, double newValue)
+        {
+            if (IsInitialized)
+                base.OnValueChanged(oldValue, newValue);
         }
     }
 }
