@@ -507,10 +507,9 @@ namespace ucVga.Views
                 profile = items[cmbProfile.SelectedIndex].Name;
                 RefreshView(DeviceControl.LedId(Vga_Controler.CurrentId));
             }
-            Vga_Controler.Profile.Get(ref settings, profile);
-            // A null settings[0] means nothing usable was stored, so every entry is filled
-            // with defaults.
-            if (settings[0] == null)
+            // A failed read or a null settings[0] means nothing usable was stored, so every
+            // entry is filled with defaults.
+            if (!Vga_Controler.Profile.Get(ref settings, profile) || settings[0] == null)
             {
                 for (int i = 0; i < settings.Length; i++)
                 {
