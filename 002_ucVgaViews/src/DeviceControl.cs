@@ -14,10 +14,11 @@ namespace ucVga
         public static string AssemblyDirectory { get { return Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location); } }
 
         /// <summary>
-        /// LCD sensor mask and mode last read from or sent to the panel.
+        /// LCD sensor mask and mode last read from or sent to the panel; the mode is -1 until then,
+        /// so the first page to show the panel (LedPage.UpdateLcdView) reads both from the card.
         /// </summary>
         public static uint uDisplay;
-        public static int nLcdMode;
+        public static int nLcdMode = -1;
 
         private static Dictionary<int, LedApi> leds = new Dictionary<int, LedApi>();
 
