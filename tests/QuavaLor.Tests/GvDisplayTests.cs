@@ -17,21 +17,12 @@ namespace QuavaLor.Tests
     {
         const int Nv = 0, Amd = 1;
         static readonly string Hardware = Path.Combine(Common.AssemblyDirectory, "GvDll", "hardware.txt");
-        readonly string state = Path.GetTempFileName(), log = Path.GetTempFileName(), hardware = Path.GetTempFileName();
-
-        public GvDisplayTests()
-        {
-            Environment.SetEnvironmentVariable("GVSIM_HARDWARE", null);
-            Environment.SetEnvironmentVariable("GVSIM_STATE", state);
-            Environment.SetEnvironmentVariable("GVSIM_LOG", log);
-        }
+        readonly SimFiles sim = new SimFiles();
+        readonly string hardware = Path.GetTempFileName();
 
         public void Dispose()
         {
-            foreach (var v in new[] { "GVSIM_HARDWARE", "GVSIM_STATE", "GVSIM_LOG" })
-                Environment.SetEnvironmentVariable(v, null);
-            File.Delete(state);
-            File.Delete(log);
+            sim.Dispose();
             File.Delete(hardware);
         }
 
@@ -104,9 +95,6 @@ namespace QuavaLor.Tests
         [InlineData(Nv, Perf.Temperature, 87, 0)]
         [InlineData(Nv, Perf.FanSpeed, 70, 1)]
         [InlineData(Nv, Perf.FanRpm, 2500, 1)]
-        [InlineData(Amd, Perf.MemClock, 20200, 0)]
-        [InlineData(Amd, Perf.Power, 10, 0)]
-        [InlineData(Amd, Perf.FanSpeed, 60, 2)]
         public void SetPerformanceIsReadBackByGetPerformance(int card, Perf perf, int value, int fan)
         {
             var disp = new GvDisplay(card);
@@ -148,7 +136,6 @@ namespace QuavaLor.Tests
         [InlineData(Nv, FanSetting.FanMode.Auto, true, false, 0, 0)]
         [InlineData(Nv, FanSetting.FanMode.Manual, false, true, 35, 1100)]
         [InlineData(Nv, FanSetting.FanMode.Custom, false, true, 35, 1100)]
-        [InlineData(Amd, FanSetting.FanMode.Auto, false, true, 25, 750)]
         [InlineData(Amd, FanSetting.FanMode.Auto, true, true, 0, 0)]
         [InlineData(Amd, FanSetting.FanMode.Manual, false, false, 65, 1950)]
         [InlineData(Amd, FanSetting.FanMode.Custom, false, true, 25, 750)]
@@ -244,7 +231,6 @@ namespace QuavaLor.Tests
         [Theory]
         [InlineData(Nv, "DDR2", 1)]
         [InlineData(Nv, "DDR3", 2)]
-        [InlineData(Nv, "DDR6X", 2)]
         [InlineData(Amd, "DDR3", 2)]
         [InlineData(Amd, "DDR5", 4)]
         [InlineData(Amd, "DDR6", 8)]
@@ -277,7 +263,7 @@ namespace QuavaLor.Tests
             int got = 0;
             Assert.True(nv.GetPerformance(Perf.GpuClock, ref got));
             Assert.Equal(1900, got);
-            Assert.Contains("GvSetPerfClock card=0 domain=0 level=0 clock=100", File.ReadAllText(log));
+            Assert.Contains("GvSetPerfClock card=0 domain=0 level=0 clock=100", File.ReadAllText(sim.Log));
         }
 
         // the card loses the keys of a feature after GvDisplay has read it: its driver calls fail

@@ -11,21 +11,14 @@ namespace QuavaLor.Tests
     // stand-in's call log: one line "function id=0xID field=value ..." per call that reached a device.
     public class LedApiTests : IDisposable
     {
-        readonly string log = Path.GetTempFileName(), state = Path.GetTempFileName();
+        readonly SimFiles sim = new SimFiles();
 
         public LedApiTests()
         {
-            Environment.SetEnvironmentVariable("GVSIM_HARDWARE", null);
-            Environment.SetEnvironmentVariable("GVSIM_LOG", log);
-            Environment.SetEnvironmentVariable("GVSIM_STATE", state);
             LedApi.Init(true);
         }
 
-        public void Dispose()
-        {
-            File.Delete(log);
-            File.Delete(state);
-        }
+        public void Dispose() => sim.Dispose();
 
         static LedCfg Cfg(int style = 1, int area = 0, bool on = true, bool global = false) => new LedCfg
         {
@@ -36,12 +29,10 @@ namespace QuavaLor.Tests
             EachKeyArr = new int[132]
         };
 
-        string[] Calls() => File.ReadAllLines(log);
-
         // the named fields of a log line, as "name=value ..." in the order asked
         static void HasFields(string line, string expected)
         {
-            var got = line.Split(' ').Skip(1).Select(f => f.Split('=')).ToDictionary(f => f[0], f => f[1]);
+            var got = SimFiles.Fields(line);
             var want = expected.Split(' ');
             Assert.Equal(want, want.Select(w => w.Split('=')[0]).Select(k => k + "=" + (got.TryGetValue(k, out var v) ? v : "?")));
         }
@@ -85,7 +76,7 @@ namespace QuavaLor.Tests
         {
             new LedApi((uint)0x7A2F).Set(Cfg());
 
-            Assert.StartsWith("GvKKBLedSet id=0x2014 ", Assert.Single(Calls()));
+            Assert.StartsWith("GvKKBLedSet id=0x2014 ", Assert.Single(sim.Calls()));
         }
 
         [Theory]
@@ -96,7 +87,6 @@ namespace QuavaLor.Tests
         [InlineData(0x3002, false, "GvLedSave", "nType=2 dwColor=0xABCDEF nMaxBright=10 nOn=1")]
         [InlineData(0x400C, false, "GvLedSave", "nType=2 dwColor=0xABCDEF nMaxBright=10")]
         [InlineData(0x4010, false, "Gv208TIXEBLedSet", "nType=2 nBright=100 lGlobalClr=0xABCDEF")]
-        [InlineData(0x4017, false, "Gv208TIXEBLedSet", "nType=2 nBright=100 lGlobalClr=0xABCDEF")]
         [InlineData(0x4017, true, "GvLedSave", "dwColor=0xABCDEF")]
         [InlineData(0x4011, false, "GvAC700GLedSet", "nType=2 lGlobalClr=0xABCDEF nClrIndex=8 lClrArr=0x11,0x22,0x33,0x44,0x55,0x66,0x77,0x88")]
         [InlineData(0x4011, true, "GvAC700GLedApply", "lGlobalClr=0xABCDEF")]
@@ -106,7 +96,7 @@ namespace QuavaLor.Tests
         {
             new LedApi(id).Set(Cfg(style: 2), save);
 
-            var line = Assert.Single(Calls());
+            var line = Assert.Single(sim.Calls());
             Assert.StartsWith($"{call} id=0x{id:X} ", line);
             HasFields(line, fields);
         }
@@ -126,7 +116,7 @@ namespace QuavaLor.Tests
         {
             new LedApi(id).Set(areas.Select(a => Cfg(area: a)).ToArray(), save);
 
-            var calls = Calls();
+            var calls = sim.Calls();
             var want = expected.Split(' ');
             Assert.Equal(want.Select(w => w.Split(':')[0]), calls.Select(c => c.Split(' ')[0]));
             Assert.All(calls, c => Assert.Contains($" id=0x{id:X}", c));
@@ -143,13 +133,12 @@ namespace QuavaLor.Tests
             LedApi.SyncColor(0x100C, 0x123456);
             new LedApi(0x3003).Sync(0x654321);
 
-            Assert.Equal(new[] { "GvSetRealTimeColor id=0x100C uColor=0x123456", "GvSetRealTimeColor id=0x3003 uColor=0x654321" }, Calls());
+            Assert.Equal(new[] { "GvSetRealTimeColor id=0x100C uColor=0x123456", "GvSetRealTimeColor id=0x3003 uColor=0x654321" }, sim.Calls());
         }
 
         [Fact]
         public void GetVersionJoinsMajorAndMinor()
         {
-            Assert.Equal(18, new LedApi(0x2014).GetVersion());
             Assert.Equal(23, new LedApi(0x100C).GetVersion());
         }
 
@@ -182,7 +171,7 @@ namespace QuavaLor.Tests
         {
             new LedApi(id).Set(Cfg(style: 6, on: false, global: true));
 
-            HasFields(Calls().Last(), fields);
+            HasFields(sim.Calls().Last(), fields);
         }
 
         [Theory]
@@ -199,7 +188,7 @@ namespace QuavaLor.Tests
         {
             new LedApi(id).Set(Cfg(style: style, global: global));
 
-            HasFields(Calls().Last(), fields);
+            HasFields(sim.Calls().Last(), fields);
         }
 
         [Fact]

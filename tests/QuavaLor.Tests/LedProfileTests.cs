@@ -12,24 +12,18 @@ namespace QuavaLor.Tests
     // on the lighting stand-in (card 0's lighting is 0x100C, the type with panel areas 6-8).
     public class LedProfileTests : IDisposable
     {
-        readonly string folder = Path.Combine(Path.GetTempPath(), "ledprofiles-" + Guid.NewGuid().ToString("N"));
-        readonly string log = Path.GetTempFileName(), state = Path.GetTempFileName();
+        readonly ProfileFolder folder = new ProfileFolder();
+        readonly SimFiles sim = new SimFiles();
 
         public LedProfileTests()
         {
-            Profile.Folder = folder;
-            Environment.SetEnvironmentVariable("GVSIM_HARDWARE", null);
-            Environment.SetEnvironmentVariable("GVSIM_LOG", log);
-            Environment.SetEnvironmentVariable("GVSIM_STATE", state);
             LedApi.Init(true);
         }
 
         public void Dispose()
         {
-            if (Directory.Exists(folder))
-                Directory.Delete(folder, true);
-            File.Delete(log);
-            File.Delete(state);
+            folder.Dispose();
+            sim.Dispose();
         }
 
         // an entry as the page's DefaultProfile and Apply build it
@@ -39,11 +33,6 @@ namespace QuavaLor.Tests
             clrArray = new uint[] { color, 0xFF7200, 0xFFFF00, 0x00FF00, 0x00FFFF, 0x0000FF, 0xFF00FF, 0xFF8080, 0, 0 },
             fanClrArray = Enumerable.Repeat(color, 30).ToArray(), Area = area, ClrCount = 1, ColorIndex = 8, Mode = mode
         };
-
-        string[] Calls() => File.ReadAllLines(log);
-
-        static Dictionary<string, string> Fields(string line) =>
-            line.Split(' ').Skip(1).Select(f => f.Split('=')).ToDictionary(f => f[0], f => f[1]);
 
         [Fact]
         public void AppliedLightingComesBackWhenThePageLoadsAgain()
@@ -79,10 +68,10 @@ namespace QuavaLor.Tests
             DeviceControl.Led(0).Set(new[] { Area(2, 1, 0x00FF00) }, false);
             DeviceControl.Led(0).Set(new[] { Area(1, 1, 0xFF0000) }, false);
 
-            var calls = Calls();
+            var calls = sim.Calls();
             Assert.Equal(2, calls.Length);
             Assert.StartsWith("GvVGAN30LedSet id=0x100C ", calls[1]);
-            var last = Fields(calls[1]);
+            var last = SimFiles.Fields(calls[1]);
             Assert.StartsWith("0xFF0000,", last["Front1.lClrArr"]);
             Assert.StartsWith("0xFF00,", last["Front2.lClrArr"]);
         }
@@ -98,10 +87,10 @@ namespace QuavaLor.Tests
 
             DeviceControl.Led(0).Set(settings, false);
 
-            var calls = Calls();
+            var calls = sim.Calls();
             Assert.Equal(expected.Split(' '), calls.Select(c => c.Split(' ')[0]));
-            Assert.Equal("1", Fields(calls[0])["nAllControl"]);
-            Assert.Equal(new[] { "0x21", "0x22", "0x23" }.Take(calls.Length - 1), calls.Skip(1).Select(c => Fields(c)["nArea"]));
+            Assert.Equal("1", SimFiles.Fields(calls[0])["nAllControl"]);
+            Assert.Equal(new[] { "0x21", "0x22", "0x23" }.Take(calls.Length - 1), calls.Skip(1).Select(c => SimFiles.Fields(c)["nArea"]));
         }
     }
 }

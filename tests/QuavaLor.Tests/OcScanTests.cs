@@ -9,8 +9,12 @@ namespace QuavaLor.Tests
 {
     // The scanner (GvDll\scanner\OCScanner.exe) scans card 0 as [ocscan0] of hardware.txt says:
     // 80 VF points towards offsets 0,15,...,120 (120 from the ninth point on), 7 progress writes 2 s apart.
-    public class OcScanTests
+    public class OcScanTests : IDisposable
     {
+        readonly SimFiles sim = new SimFiles();
+
+        public void Dispose() => sim.Dispose();
+
         static readonly string OcIni = Path.Combine(Common.AssemblyDirectory, "GvDll", "scanner", "oc.ini");
 
         [Fact]

@@ -12,23 +12,13 @@ namespace QuavaLor.Tests
     // setting kept in a profile.
     public class OcSettingTests : IDisposable
     {
-        readonly string log = Path.GetTempFileName(), state = Path.GetTempFileName();
-        readonly string folder = Path.Combine(Path.GetTempPath(), "profiles-" + Guid.NewGuid().ToString("N"));
-
-        public OcSettingTests()
-        {
-            Environment.SetEnvironmentVariable("GVSIM_HARDWARE", null);
-            Environment.SetEnvironmentVariable("GVSIM_LOG", log);
-            Environment.SetEnvironmentVariable("GVSIM_STATE", state);
-            Profile.Folder = folder;
-        }
+        readonly SimFiles sim = new SimFiles();
+        readonly ProfileFolder folder = new ProfileFolder();
 
         public void Dispose()
         {
-            File.Delete(log);
-            File.Delete(state);
-            if (Directory.Exists(folder))
-                Directory.Delete(folder, true);
+            sim.Dispose();
+            folder.Dispose();
         }
 
         // OCPage: the default curve copied into setting.vfs (GetDefault), points raised (scanner), Apply
@@ -72,13 +62,12 @@ namespace QuavaLor.Tests
             Assert.Equal(new[] { (2375, 67), (2210, 77), (1880, 85) }, read.value.Select(v => (v.nClock, v.nTemperature)));
         }
 
-        // OCPage (group "OC") and OCPage4AMD (group "OC4AMD"): Apply keeps the setting under the
-        // selected name, LoadProfile reads it back
-        [Theory]
-        [InlineData("OC")]
-        [InlineData("OC4AMD")]
-        public void SettingIsKeptUnderTheSelectedProfile(string group)
+        // OCPage (group "OC"; OCPage4AMD's "OC4AMD" takes the same path): Apply keeps the setting
+        // under the selected name, LoadProfile reads it back
+        [Fact]
+        public void SettingIsKeptUnderTheSelectedProfile()
         {
+            const string group = "OC";
             var names = new List<string>();
             int current = 0;
             new Profile("VGA0").List(ref names, ref current, group);

@@ -10,20 +10,10 @@ namespace QuavaLor.Tests
     // with the per-user folder pointed at a temp folder.
     public class ProfileTests : IDisposable
     {
-        readonly string folder = Path.Combine(Path.GetTempPath(), "profiles-" + Guid.NewGuid().ToString("N"));
-        readonly Profile profile;
+        readonly ProfileFolder folder = new ProfileFolder();
+        readonly Profile profile = new Profile("VGA0");
 
-        public ProfileTests()
-        {
-            Profile.Folder = folder;
-            profile = new Profile("VGA0");
-        }
-
-        public void Dispose()
-        {
-            if (Directory.Exists(folder))
-                Directory.Delete(folder, true);
-        }
+        public void Dispose() => folder.Dispose();
 
         static FanSetting[] Fans(int speed) => new[]
         {

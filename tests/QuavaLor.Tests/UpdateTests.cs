@@ -6,9 +6,12 @@ namespace QuavaLor.Tests
 {
     // Update.Check against the update server's stand-in (stubs/update-server) for the stand-in cards:
     // card 0 SIM-N407SOC-12GD (SSID 4170, BIOS F2), card 1 GV-SIM-R78XTOC-16GD (SSID 2407, PID 747E, BIOS F1).
-    public class UpdateTests : IClassFixture<UpdateServer>
+    public class UpdateTests : IClassFixture<UpdateServer>, IDisposable
     {
         readonly UpdateServer _server;
+        readonly SimFiles sim = new SimFiles();
+
+        public void Dispose() => sim.Dispose();
 
         public UpdateTests(UpdateServer server)
         {

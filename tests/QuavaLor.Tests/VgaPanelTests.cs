@@ -13,25 +13,19 @@ namespace QuavaLor.Tests
     public class VgaPanelTests : IDisposable
     {
         const int Card = 0, PanelId = 0x100C, NoPanelId = 0x110D;
-        readonly string log = Path.GetTempFileName(), state = Path.GetTempFileName();
+        readonly SimFiles sim = new SimFiles();
         readonly string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 
         public VgaPanelTests()
         {
-            Environment.SetEnvironmentVariable("GVSIM_HARDWARE", null);
-            Environment.SetEnvironmentVariable("GVSIM_LOG", log);
-            Environment.SetEnvironmentVariable("GVSIM_STATE", state);
             Directory.CreateDirectory(dir);
         }
 
         public void Dispose()
         {
-            File.Delete(log);
-            File.Delete(state);
+            sim.Dispose();
             Directory.Delete(dir, true);
         }
-
-        string[] Calls() => File.ReadAllLines(log);
 
         [Fact]
         public void ModeAndLedSwitchAreKeptByThePanel()
@@ -46,7 +40,7 @@ namespace QuavaLor.Tests
 
             Assert.Equal(5, new VgaPanel(Card, PanelId).GetMode(ref on));
             Assert.False(on);
-            Assert.Equal(new[] { "GvVGAN30SetPanelMode id=0x100C iMode=5", "GvVGAN30SetPanelSwitch id=0x100C iOn=0" }, Calls());
+            Assert.Equal(new[] { "GvVGAN30SetPanelMode id=0x100C iMode=5", "GvVGAN30SetPanelSwitch id=0x100C iOn=0" }, sim.Calls());
         }
 
         [Fact]
@@ -66,7 +60,7 @@ namespace QuavaLor.Tests
             Assert.Equal(new uint[] { 1, 2, 4, 8, 16, 32, 64, 128 },
                 new[] { VgaPanel.Display.GPU_TEMP, VgaPanel.Display.GPU_CLOCK, VgaPanel.Display.GPU_USAGE, VgaPanel.Display.FAN_SPEED,
                         VgaPanel.Display.MEM_CLOCK, VgaPanel.Display.MEM_USAGE, VgaPanel.Display.FPS, VgaPanel.Display.TGP }.Select(d => (uint)d));
-            Assert.Equal("GvVGAN30SetPanelDisplay id=0x100C uDisplay=0x41 iInterval=5", Calls().Single());
+            Assert.Equal("GvVGAN30SetPanelDisplay id=0x100C uDisplay=0x41 iInterval=5", sim.Calls().Single());
         }
 
         [Fact]
@@ -82,7 +76,7 @@ namespace QuavaLor.Tests
 
             Assert.Equal(new[] { 4, 0, 5 }, modes);
             Assert.Equal(12, interval);
-            Assert.Equal("GvVGAN30SetPanelLoop id=0x100C iModes=4,0,5,7 iCount=4 iInterval=12", Calls().Single());
+            Assert.Equal("GvVGAN30SetPanelLoop id=0x100C iModes=4,0,5,7 iCount=4 iInterval=12", sim.Calls().Single());
         }
 
         [Fact]
@@ -104,7 +98,7 @@ namespace QuavaLor.Tests
 
             Assert.Equal((false, 33, 7, 0x123456u), (readImg.bEnable, readImg.dataPos.X, readImg.dataPos.Y, readImg.clr));
             Assert.Equal((true, 5, 0, 0xFF0000u), (readGif.bEnable, readGif.dataPos.X, readGif.dataPos.Y, readGif.clr));
-            Assert.Equal("GvVGAN30SetPanelTpl id=0x100C nType=0 bEnable=0 x=33 y=7 clr=0x123456", Calls()[0]);
+            Assert.Equal("GvVGAN30SetPanelTpl id=0x100C nType=0 bEnable=0 x=33 y=7 clr=0x123456", sim.Calls()[0]);
         }
 
         [Fact]
@@ -114,7 +108,7 @@ namespace QuavaLor.Tests
             panel.SetMode(3);
             panel.Save();
 
-            Assert.Equal("GvVGAN30PanelSave id=0x100C mode=3 on=1 display=0xF interval=3 loop=0,3,6 loopinterval=5", Calls().Last());
+            Assert.Equal("GvVGAN30PanelSave id=0x100C mode=3 on=1 display=0xF interval=3 loop=0,3,6 loopinterval=5", sim.Calls().Last());
         }
 
         [Fact]
@@ -140,7 +134,7 @@ namespace QuavaLor.Tests
             Assert.Equal(seen.OrderBy(p => p), seen);
             Assert.True(finished);
             Assert.Equal(100, panel.Progress);
-            Assert.Equal($"GvVGAN30PanelSendImage id=0x100C uSize=100000 nType=0 nCount=2 nDelay=100 sum={bin.Sum(b => (long)b)}", Calls().Single());
+            Assert.Equal($"GvVGAN30PanelSendImage id=0x100C uSize=100000 nType=0 nCount=2 nDelay=100 sum={bin.Sum(b => (long)b)}", sim.Calls().Single());
         }
 
         [Fact]
@@ -154,7 +148,7 @@ namespace QuavaLor.Tests
 
             Assert.False(finished);
             Assert.Equal(100, panel.Progress);
-            Assert.Empty(Calls());
+            Assert.Empty(sim.Calls());
         }
 
         [Fact]
