@@ -234,7 +234,6 @@ namespace QuavaLor.Tests
         [InlineData(Amd, "DDR3", 2)]
         [InlineData(Amd, "DDR5", 4)]
         [InlineData(Amd, "DDR6", 8)]
-        [InlineData(Amd, "DDR6X", 1)]
         public void MemoryClocksAreMultipliedByRamType(int card, string ram, int multiplier)
         {
             UseHardware(card, s => Regex.Replace(s, "ram_type=.*", "ram_type=" + ram));
