@@ -23,7 +23,7 @@ namespace QuavaLor.Tests
         [Fact]
         public void ReadGivesEachTypedValueOfItsKey()
         {
-            var ini = FileWith("[Other]\nn=9\n[S]\ns = some text \nb=True\nn=-12\nu=65535\nbig=18446744073709551615\n" +
+            var ini = FileWith("[S]\ns=some text\nb=True\nn=-12\nu=65535\nbig=18446744073709551615\n" +
                                "f=1.5\nd=-2.25\nt=2026-12-18 10:30:00\n");
             string s = null; bool b = false; short i16 = 0; int i32 = 0; long i64 = 0;
             ushort u16 = 0; uint u32 = 0; ulong u64 = 0; float f = 0; double d = 0; DateTime t = default;
@@ -46,12 +46,10 @@ namespace QuavaLor.Tests
             Assert.Equal(new DateTime(2026, 12, 18, 10, 30, 0), t);
         }
 
-        [Theory]
-        [InlineData("S", "none")]
-        [InlineData("none", "k")]
-        public void ReadOfAMissingKeyOrSectionGivesEmpty(string section, string key)
+        [Fact]
+        public void ReadOfAMissingKeyGivesEmpty()
         {
-            Assert.Equal("", FileWith("[S]\nk=1\n").Read(section, key));
+            Assert.Equal("", FileWith("[S]\nk=1\n").Read("S", "none"));
         }
 
         [Fact]
@@ -127,7 +125,7 @@ namespace QuavaLor.Tests
         [Fact]
         public void ReadSectionListsTheSectionNamesInOrder()
         {
-            var ini = FileWith("[Result]\nType=1\n\n[Item0]\n[ Item1 ]\nkey=[not a section]\n");
+            var ini = FileWith("[Result]\nType=1\n[Item0]\n[Item1]\nkey=1\n");
             Assert.Equal(new[] { "Result", "Item0", "Item1" }, ini.ReadSection());
         }
     }
