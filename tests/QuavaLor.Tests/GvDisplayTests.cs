@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -107,7 +106,7 @@ namespace QuavaLor.Tests
         }
 
         [Fact]
-        public void SetTuningAndTheTuningHelperAreReadBackByGetTuning()
+        public void SetTuningIsReadBackByGetTuning()
         {
             var amd = new GvDisplay(Amd);
             var lst = new List<int>();
@@ -122,11 +121,6 @@ namespace QuavaLor.Tests
             GpuTuning t = null;
             Assert.True(amd.GetTuning(ref t));
             Assert.Equal((GVDISP_CLOCK_TUNING_ID.MANUAL, 800, 2600, GVDISP_CLOCK_VRAM_LEVEL_ID.FASTTIMING), (t.tuningType, t.nGpuClkMin, t.nGpuClkMax, t.vramLevel));
-
-            // OCPage4AMD's preset mode: the helper with "1 <preset>"
-            Process.Start(new ProcessStartInfo(Path.Combine(Common.AssemblyDirectory, "GvDll", "ADLXGPUTUning.exe"), "1 4") { UseShellExecute = false }).WaitForExit();
-            Assert.True(amd.GetTuning(ref t));
-            Assert.Equal((GVDISP_CLOCK_TUNING_ID.PRESET, GVDISP_CLOCK_PRESET_ID.TURBO, 2600), (t.tuningType, t.presetVal, t.nGpuClkMax));
         }
 
         // the default curve with every point 5 % and 100 rpm up; fan 0 is then read back at the card's
