@@ -1765,7 +1765,9 @@ namespace ucVga.Views
             {
                 string newProfileName = ProfileList[cmbProfile.SelectedIndex].Name;
 
-                Vga_Controler.Profile.Get(ref settings, newProfileName);
+                if (!Vga_Controler.Profile.Get(ref settings, newProfileName))
+                    for (int i = 0; i < settings.Length; i++)
+                        settings[i] = DefaultProfile(i);
                 ViewProfile(settings);
                 ApplyFan();
                 _CurrentProfile = cmbProfile.SelectedIndex;
@@ -1798,9 +1800,12 @@ namespace ucVga.Views
                 cmbProfile.SelectedIndex = nIndex;
                 string newProfileName = ProfileList[cmbProfile.SelectedIndex].Name;
 
-                Vga_Controler.Profile.Get(ref this.settings, newProfileName);
+                if (!Vga_Controler.Profile.Get(ref this.settings, newProfileName))
+                    for (int i = 0; i < settings.Length; i++)
+                        settings[i] = DefaultProfile(i);
                 ViewProfile(this.settings);
                 ApplyFan();
+                _CurrentProfile = cmbProfile.SelectedIndex;
             }
         }
 

@@ -78,8 +78,10 @@ namespace ucVga.Views
             else if (cmbProfile.SelectedIndex >= 0 && cmbProfile.SelectedIndex != _CurrentProfile)
             {   // Exists Name
                 string profilename = items[cmbProfile.SelectedIndex].Name;
-                // Get fills settings by ref from the stored profile with that name.
-                Vga_Controler.Profile.Get(ref settings, profilename);
+                // Get fills settings by ref from the stored profile with that name; nothing stored gives the defaults.
+                if (!Vga_Controler.Profile.Get(ref settings, profilename) || settings[0] == null)
+                    for (int i = 0; i < settings.Length; i++)
+                        settings[i] = DefaultProfile(i);
                 this.setting = settings[0].Clone();
                 ViewProfile(setting);
                 ViewAreaColor(settings);
@@ -132,7 +134,9 @@ namespace ucVga.Views
 
                 cmbProfile.SelectedIndex = currentItem;
                 string profilename = items[cmbProfile.SelectedIndex].Name;
-                Vga_Controler.Profile.Get(ref settings, profilename);
+                if (!Vga_Controler.Profile.Get(ref settings, profilename) || settings[0] == null)
+                    for (int i = 0; i < settings.Length; i++)
+                        settings[i] = DefaultProfile(i);
                 this.setting = settings[0].Clone();
                 ViewProfile(setting);
                 ViewAreaColor(settings);
@@ -145,6 +149,7 @@ namespace ucVga.Views
                 {
                     ApplyArea(settings);
                 }
+                _CurrentProfile = cmbProfile.SelectedIndex;
             }
         }
 

@@ -966,8 +966,10 @@ namespace ucVga.Views
                 UpdateCmbProfile(source_ProfileNames);
                 this.cmbProfile.SelectedIndex = targetIndex;
                 string profile_name = source_ProfileNames[this.cmbProfile.SelectedIndex].Name;
-                Vga_Controler.Profile.Get(ref setting, profile_name);
+                if (!Vga_Controler.Profile.Get(ref setting, profile_name))
+                    setting = GetDefault();
                 ViewProfile(setting);
+                _CurrentProfile = cmbProfile.SelectedIndex;
             }
         }
 
@@ -1393,7 +1395,8 @@ namespace ucVga.Views
             else if (cmbProfile.SelectedIndex >= 0 && cmbProfile.SelectedIndex != _CurrentProfile)
             {
                 string profile_name = source_ProfileNames[this.cmbProfile.SelectedIndex].Name;             
-                Vga_Controler.Profile.Get(ref setting, profile_name);//get profile data at show
+                if (!Vga_Controler.Profile.Get(ref setting, profile_name))//get profile data at show
+                    setting = GetDefault();
 
                 ViewProfile(setting);
                 _CurrentProfile = cmbProfile.SelectedIndex;

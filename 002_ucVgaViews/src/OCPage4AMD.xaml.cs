@@ -734,7 +734,8 @@ namespace ucVga.Views
                 {
                     string sProfileName = ProfileList[cmbProfile.SelectedIndex].Name;
 
-                    Vga_Controler.Profile.Get(ref setting, sProfileName);
+                    if (!Vga_Controler.Profile.Get(ref setting, sProfileName))
+                        setting = GetDefault();
                     ViewProfile(setting);
 
                     _CurrentProfile = cmbProfile.SelectedIndex;
@@ -771,8 +772,10 @@ namespace ucVga.Views
                 cmbProfile.SelectedIndex = 0;
                 string sNewProfileName = ProfileList[cmbProfile.SelectedIndex].Name;
 
-                Vga_Controler.Profile.Get(ref setting, sNewProfileName);
+                if (!Vga_Controler.Profile.Get(ref setting, sNewProfileName))
+                    setting = GetDefault();
                 ViewProfile(setting);
+                _CurrentProfile = cmbProfile.SelectedIndex;
             }
         }
 
