@@ -401,10 +401,10 @@ namespace QuavaLor
                 return false;
             }
 
-            //for BIOS like F4, no need to check sub-ver, return true directly
+            //for BIOS like F4, there is no sub-ver: newer only when the main version is higher
             if (sVer1.Length <= 2)
             {
-                return true;    
+                return iMainVer1 > iMainVer2;
             }
 
             var sTemp        = sVer2.Substring(2, 1).ToUpper();

@@ -60,14 +60,16 @@ namespace QuavaLor.Tests
                          (update.Url, update.Version, update.Name, update.FileSize, update.ReleasedDate, update.Descriptions));
         }
 
+        // the list: F10 (another length), F1 (the card's own), F3
         [Fact]
-        public void BiosOfAGvModelIsTheFirstOfTheSameLength()
+        public void BiosOfAGvModelIsTheFirstNewerOfTheSameLength()
         {
             var disp = new GvDisplay(1);
             var update = Update.Check(Update.Type.Bios, disp, disp.info.BiosVersion);
 
             Assert.Equal((_server.Url + "FileList/vga_files/vga_bios/GV-SIM-R78XTOC-16GD/GV-SIM-R78XTOC-16GD_F3.zip", "F3", 230UL),
                          (update.Url, update.Version, update.FileSize));
+            Assert.Null(Update.Check(Update.Type.Bios, disp, "F3"));
         }
 
         [Fact]
