@@ -1001,9 +1001,9 @@ namespace ucVga.Views
             btn_center_fan.Style = this.FindResource("ToggleRightFanStyle") as Style;
 
             _FanIndex.Clear();
-            // m_nFanRealIndex has two entries, so this loop expects FanCount to be at most 2.
+            // m_nFanRealIndex maps the first two fans (the toggles); a third fan keeps its own index.
             for(int i=0;i < Vga_Controler.Current.FanCount;i++)
-                _FanIndex.Add(m_nFanRealIndex[i]);
+                _FanIndex.Add(i < m_nFanRealIndex.Length ? m_nFanRealIndex[i] : i);
 
             try
             {
@@ -1304,8 +1304,9 @@ namespace ucVga.Views
                     btnFixed.IsEnabled = true;
 
                     btn_both_fan.IsChecked = btn_center_fan.IsChecked = true;
-                    // Fixed mode draws one point at the stored curve's first speed.
-                    ViewSpeed(_curve.curve[0].Speed);
+                    // Fixed mode draws one point at the stored curve's first speed, which Apply and Save send.
+                    _Percent = _curve.curve[0].Speed;
+                    ViewSpeed(_Percent);
                     _Mode = 1;
                     break;
             }
