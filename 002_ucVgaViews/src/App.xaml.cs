@@ -18,11 +18,9 @@ namespace ucVga
             LedApi.Init();
             GvDisplay.VgaInfo[] cards = GvDisplay.Enum();
             if (cards.Length > 0)
-            {
-                Vga_Controler.CurrentId = cards[0].CardIndex;
-                Vga_Controler.Current = new GvDisplay(cards[0].CardIndex);
-            }
-            Vga_Controler.Profile = new Profile(Vga_Controler.ProfileId);
+                Vga_Controler.Select(cards[0].CardIndex);
+            else
+                Vga_Controler.Profile = new Profile(Vga_Controler.ProfileId);
 
             string lang = CultureInfo.CurrentUICulture.Name;
             Vga_Controler.sCurrent_lang = lang == "zh-CN" || lang == "zh-TW" ? lang : "en-US";

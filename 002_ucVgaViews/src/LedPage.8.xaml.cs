@@ -38,7 +38,7 @@ namespace ucVga.Views
         /// cmbProfile index of the profile loaded last.
         /// </summary>
         int _CurrentProfile = 0;
-        DispatcherTimer timer;
+        public DispatcherTimer timer;
         ObservableCollection<Pattern_But_Usercontrol.Pattern_Info> Sync_But;
 
         // Preview shapes of each layout, in area order (see the constructor).

@@ -1,3 +1,4 @@
+using QuavaLor;
 using System.Windows;
 using System.Windows.Controls;
 using ucVga.Views;
@@ -5,7 +6,7 @@ using ucVga.Views;
 namespace ucVga
 {
     /// <summary>
-    /// One tab per page of the current card (Vga_Controler), created in AddPages.
+    /// The cards to pick from, and one tab per page of the current card (Vga_Controler), created in AddPages.
     /// </summary>
     public partial class MainWindow : Window
     {
@@ -17,6 +18,30 @@ namespace ucVga
         public MainWindow()
         {
             InitializeComponent();
+            cmbCards.ItemsSource = GvDisplay.Enum();
+            cmbCards.SelectedIndex = Vga_Controler.CurrentId;
+            AddPages();
+        }
+
+        /// <summary>
+        /// Makes the picked card current and shows its pages in place of the previous card's,
+        /// whose monitor timers are stopped first.
+        /// </summary>
+        private void cmbCards_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            GvDisplay.VgaInfo card = cmbCards.SelectedItem as GvDisplay.VgaInfo;
+            if (card == null || card.CardIndex == Vga_Controler.CurrentId)
+                return;
+            foreach (TabItem tab in tabPages.Items)
+            {
+                (tab.Content as FanPage)?.timer?.Stop();
+                (tab.Content as OCPage)?.timer?.Stop();
+                (tab.Content as OCPage4AMD)?.timer?.Stop();
+                (tab.Content as LedPage)?.timer?.Stop();
+            }
+            Vga_Controler.Select(card.CardIndex);
+            tabPages.Items.Clear();
+            tabLighting = null;
             AddPages();
         }
 

@@ -28,6 +28,16 @@ namespace ucVga
         public static string ProfileId { get { return "VGA" + CurrentId; } }
 
         /// <summary>
+        /// Makes the card current with its profile store (the start, and a pick in the main window).
+        /// </summary>
+        public static void Select(int cardIndex)
+        {
+            CurrentId = cardIndex;
+            Current = new GvDisplay(cardIndex);
+            Profile = new Profile(ProfileId);
+        }
+
+        /// <summary>
         /// A card whose lighting follows another source is left alone by the monitoring colours;
         /// this program puts no card's lighting under another's sync.
         /// </summary>
