@@ -1017,12 +1017,12 @@ namespace ucVga.Views
                     Save_to_Log("ucVga:FanDefautlCurve Fail", "_defaultCurves[0] is null");
                     return -1;
                 }
-                if (Vga_Controler.Current.FanCount > 1)
+                for (int i = 1; i < Vga_Controler.Current.FanCount; i++)
                 {
-                    Vga_Controler.Current.GetFanCurve(ref _defaultCurves[1], 1, true);
-                    if (_defaultCurves[1] == null)
+                    Vga_Controler.Current.GetFanCurve(ref _defaultCurves[i], i, true);
+                    if (_defaultCurves[i] == null)
                     {
-                        Save_to_Log("ucVga:FanDefautlCurve Fail", "_defaultCurves[1] is null");
+                        Save_to_Log("ucVga:FanDefautlCurve Fail", "_defaultCurves[" + i + "] is null");
                         return -1;
                     }
                 }
