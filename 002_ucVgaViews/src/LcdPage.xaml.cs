@@ -245,16 +245,16 @@ namespace ucVga.Views
             // flag, not whether the sensor mask is non-zero.
             if (nMode == 3 || nMode == 5)
             {
-                this.chk_CarouselInfo.IsChecked = new bool?(m_tplImg.bEnable);
+                this.chk_CarouselInfo.IsChecked = new bool?(nMode == 3 ? m_tplImg.bEnable : m_tplGif.bEnable);
             }
             // The list first: setting the interval text sends the loop from the list.
             UpdateCarouselList(Carousel);
             this.tb_CarouselInserval.Text = nTime.ToString();
-            // ViewMediaTpl loads the saved media into the preview. DisplayModeUpdate then shows
-            // that mode's panels, and because tbLastSelect is not yet set to this item, CloseAll
-            // clears that preview again on a first load.
-            ViewMediaTpl(nMode);
+            // DisplayModeUpdate shows that mode's panels first, as the mode drop-down does: its
+            // CloseAll clears the preview (tbLastSelect is not yet set), so ViewMediaTpl then loads
+            // the saved media into it.
             DisplayModeUpdate();
+            ViewMediaTpl(nMode);
             ViewTextSetting();
             this.m_nCurrentMode = nMode;
             if (this.btn_Apply != null)
@@ -413,6 +413,7 @@ namespace ucVga.Views
                 this.ig_LCD.HorizontalAlignment = HorizontalAlignment.Center;
                 this.tbUploadFile.Text = "";
                 this.ig_LCD.Source = null;
+                ImageBehavior.SetAnimatedSource(this.ig_LCD, null);
             }
             this.image_Tips.Visibility = Visibility.Visible;
             this.st_zoom.Visibility = Visibility.Hidden;
@@ -1315,10 +1316,9 @@ namespace ucVga.Views
         }
 
         /// <summary>
-        /// In mode 5 it only toggles the GIF template's enable flag. In mode 3 it toggles the image
-        /// template and then also runs the mask branch, because the second chain excludes only mode
-        /// 5. That branch saves the mask on untick and sends 0, and sends the saved mask again on
-        /// tick. For example, mask 5 goes to 0 on untick and back to 5 on tick.
+        /// In mode 3 or 5 it only toggles that mode's template enable flag. In the other modes it
+        /// saves the mask on untick and sends 0, and sends the saved mask again on tick. For
+        /// example, mask 5 goes to 0 on untick and back to 5 on tick.
         /// </summary>
         private void chk_CarouselInfo_Click(object sender, RoutedEventArgs e)
         {
@@ -1328,7 +1328,7 @@ namespace ucVga.Views
                 this.m_tplImg.bEnable = (this.chk_CarouselInfo.IsChecked == true);
                 this.Device.SetImageTpl(this.m_tplImg);
             }
-            if (nMode == 5)
+            else if (nMode == 5)
             {
                 this.m_tplGif.bEnable = (this.chk_CarouselInfo.IsChecked == true);
                 this.Device.SetImageTpl(this.m_tplGif);
@@ -1337,12 +1337,12 @@ namespace ucVga.Views
             {
                 this.m_uLastDisplay = this.m_uDisplay;
                 this.Device.SetDisplay(0, this.cb_InfoInterval.SelectedIndex + 1);
-                this.m_uDisplay = 0;
+                DeviceControl.uDisplay = this.m_uDisplay = 0;
             }
             else
             {
                 this.Device.SetDisplay(this.m_uLastDisplay, this.cb_InfoInterval.SelectedIndex + 1);
-                this.m_uDisplay = this.m_uLastDisplay;
+                DeviceControl.uDisplay = this.m_uDisplay = this.m_uLastDisplay;
             }
             this.btn_Apply.Visibility = Visibility.Visible;
         }
