@@ -47,11 +47,13 @@ namespace ucVga
         }
 
         /// <summary>
-        /// Cards whose lighting type (bits 0-7 of the id) has panel areas in VgaLedApi carry an LCD.
+        /// Cards whose lighting type (bits 0-7 of a card lighting id, 0x1000-0x1FFF; not of a light
+        /// box such as 0x4010) has panel areas in VgaLedApi carry an LCD.
         /// </summary>
         public static bool HasLcd(int cardIndex)
         {
-            return new[] { 0x0C, 0x10, 0x13, 0x14 }.Contains(LedId(cardIndex) & 0xFF);
+            int id = LedId(cardIndex);
+            return id >= 0x1000 && id <= 0x1FFF && new[] { 0x0C, 0x10, 0x13, 0x14 }.Contains(id & 0xFF);
         }
     }
 }

@@ -76,6 +76,20 @@ namespace QuavaLor.Tests
             Assert.StartsWith("0xFF00,", last["Front2.lClrArr"]);
         }
 
+        [Fact]
+        public void ALightBoxIsNoPanelCard()
+        {
+            // the light box 0x4010, which GetVgaDevices lists for card 0, is no card lighting id
+            string hardware = Path.GetTempFileName();
+            File.WriteAllText(hardware, "[leds]\nids=0x4010\n");
+            Environment.SetEnvironmentVariable("GVSIM_HARDWARE", hardware);
+            LedApi.Init(true);
+
+            bool hasLcd = DeviceControl.HasLcd(0);
+            File.Delete(hardware);
+            Assert.False(hasLcd);
+        }
+
         // Apply's whole-card send: nine entries with the panel's mode (DeviceControl.nLcdMode); the
         // panel areas take the lighting only while the panel shows modes 0-2 or 4
         [Theory]
