@@ -792,8 +792,13 @@ namespace ucVga.Views
             return settings;
         }
 
+        /// <summary>
+        /// Runs each time the lighting tab is shown, so the preview follows the mode and sensors
+        /// the LCD page last set.
+        /// </summary>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            UpdateLcdView(DeviceControl.nLcdMode, DeviceControl.uDisplay);
         }
 
         /// <summary>
