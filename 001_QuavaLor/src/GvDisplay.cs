@@ -707,6 +707,7 @@ namespace QuavaLor
                         }
                         gpuVol.stRange.nMax /= 1000;
                         gpuVol.stRange.nMin /= 1000;
+                        gpuVol.stRange.nStep /= 1000;
                         return new ParamRange(gpuVol.stRange);
                     }
                 case Feature.Power:

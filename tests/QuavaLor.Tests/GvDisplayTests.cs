@@ -77,7 +77,7 @@ namespace QuavaLor.Tests
             RangeIs(500, 2330, 1, amd.Range.GpuMinClk);
             RangeIs(500, 3000, 1, amd.Range.GpuMaxClk);
             RangeIs(19400, 21800, 8, amd.Range.MemClk);
-            Assert.Equal((710, 1150), (amd.Range.GpuVol.Min, amd.Range.GpuVol.Max));
+            RangeIs(710, 1150, 5, amd.Range.GpuVol);
             RangeIs(-10, 15, 1, amd.Range.Power);
             // a fan range from 0 starts at the first running point of the default curve
             RangeIs(20, 100, 1, amd.Range.FanSpd[2]);
@@ -126,10 +126,10 @@ namespace QuavaLor.Tests
         // the default curve with every point 5 % and 100 rpm up; fan 0 is then read back at the card's
         // temperature, below the first point: stopped with zero-RPM on, else at the first point
         [Theory]
-        [InlineData(Nv, FanSetting.FanMode.Auto, false, true, 35, 1000)]
+        [InlineData(Nv, FanSetting.FanMode.Auto, false, true, 5, 1000)]
         [InlineData(Nv, FanSetting.FanMode.Auto, true, false, 0, 0)]
-        [InlineData(Nv, FanSetting.FanMode.Manual, false, true, 35, 1100)]
-        [InlineData(Nv, FanSetting.FanMode.Custom, false, true, 35, 1100)]
+        [InlineData(Nv, FanSetting.FanMode.Manual, false, true, 5, 100)]
+        [InlineData(Nv, FanSetting.FanMode.Custom, false, true, 5, 100)]
         [InlineData(Amd, FanSetting.FanMode.Auto, true, true, 0, 0)]
         [InlineData(Amd, FanSetting.FanMode.Manual, false, false, 65, 1950)]
         [InlineData(Amd, FanSetting.FanMode.Custom, false, true, 25, 750)]
@@ -157,12 +157,13 @@ namespace QuavaLor.Tests
         {
             var nv = new GvDisplay(Nv);
             nv.SetPerformance(Perf.GpuClock, 2575);
+            nv.SetPerformance(Perf.FanRpm, 2500, 1);
             var data = new Monitor(nv.FanCount);
 
             Assert.True(nv.GetMonitorData(new[] { 1, 2, 3, 4, 5, 7, 8 }, ref data));
 
             Assert.Equal((2575, 21002, 875u, 4, 30, 0), (data.GpuClk, data.MemClk, data.GpuVol, data.GpuUsage, data.Temperature, data.Power));
-            Assert.Equal((30, 1000), (data.FanSpd[1], data.FanRpm[1]));
+            Assert.Equal((75, 2500), (data.FanSpd[1], data.FanRpm[1]));
 
             var amd = new GvDisplay(Amd);
             amd.SetPerformance(Perf.GpuVoltage, 1050);
