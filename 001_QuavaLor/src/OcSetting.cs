@@ -53,6 +53,7 @@ namespace QuavaLor
                 gTF.value[i].nClock = tfs[i].Clock;
                 gTF.value[i].nTemperature = tfs[i].Temp;
             }
+            gTF.nTemperatureCap = Temp;
             return gTF;
         }
     }

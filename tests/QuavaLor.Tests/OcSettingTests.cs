@@ -52,6 +52,7 @@ namespace QuavaLor.Tests
             var card = new GvDisplay(0);
             var setting = new OcSetting
             {
+                Temp = 88,
                 tfs = card.TempDefaultCurve.value.Select(v => new TempClockPoint { Clock = v.nClock - 100, Temp = v.nTemperature + 2 }).ToArray()
             };
 
@@ -60,6 +61,7 @@ namespace QuavaLor.Tests
             var read = new GVDISP_THERMAL_TFPTS();
             card.GetTempClockCurve(ref read);
             Assert.Equal(new[] { (2375, 67), (2210, 77), (1880, 85) }, read.value.Select(v => (v.nClock, v.nTemperature)));
+            Assert.Equal(88, read.nTemperatureCap);
         }
 
         // OCPage (group "OC"; OCPage4AMD's "OC4AMD" takes the same path): Apply keeps the setting
