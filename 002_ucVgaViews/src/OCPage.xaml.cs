@@ -455,11 +455,11 @@ namespace ucVga.Views
             tb_GpuUsageMax.Text = nMaxGpuUsage.ToString();
             tb_GpuTempMax.Text = nMaxGpuTemp.ToString();
 
-            // Averages are truncated for display. The voltage average is divided by 1000 and
-            // truncated as well, so 1050 shows as 1 while the other voltage columns keep decimals.
+            // Averages are truncated for display. The voltage average is truncated to thousandths
+            // and shown in volts like the other voltage columns, so 1050 shows as 1.05.
             tb_GpuClkAvg.Text = ((int)nAvgGpuClk).ToString();
             tb_MemClkAvg.Text = ((int)nAvgMemClk).ToString();
-            tb_GpuVolAvg.Text = ((int)(nAvgGpuVol/1000)).ToString();
+            tb_GpuVolAvg.Text = ((int)nAvgGpuVol/1000.0).ToString();
             tb_GpuUsageAvg.Text = ((int)nAvgGpuUsage).ToString();
             tb_GpuTempAvg.Text = ((int)nAvgGpuTemp).ToString();
         }

@@ -364,7 +364,7 @@ namespace ucVga.Views
             // Averages are truncated toward zero for display; for example, 849.9 shows as 849.
             tb_GpuClkAvg.Text = ((int)nAvgGpuClk).ToString() ?? "";
             tb_MemClkAvg.Text = ((int)nAvgMemClk).ToString() ?? "";
-            tb_GpuVolAvg.Text = ((int)(nAvgGpuVol / 1000)).ToString() ?? "";
+            tb_GpuVolAvg.Text = ((int)nAvgGpuVol / 1000d).ToString() ?? "";
             tb_GpuUsageAvg.Text = ((int)nAvgGpuUsage).ToString() ?? "";
             tb_GpuTempAvg.Text = ((int)nAvgGpuTemp).ToString() ?? "";
         }
