@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using Xunit;
@@ -46,13 +45,29 @@ namespace QuavaLor.Tests
             Thread.Sleep(1000);
             disp.OcScanStop();
 
-            // no window closes the scanner here: it scans on to its result, past the code's first reads
+            // past the code's first reads and the scan's end (14 s): the closed scanner wrote no result
+            Thread.Sleep(16000);
             var result = new GvDisplay.OcResult();
-            var clock = Stopwatch.StartNew();
-            do { Thread.Sleep(500); result.ReadFromIni(); } while (result.nType != 1 && clock.Elapsed.TotalSeconds < 40);
-            Thread.Sleep(2500);
-            Assert.Equal(1, result.nType);
+            result.ReadFromIni();
+            Assert.NotEqual(1, result.nType);
             Assert.Equal(0, calls);
+        }
+
+        [Fact]
+        public void OcScanStopAfterTheFirstProgressEndsTheScannerBeforeItsResult()
+        {
+            var types = new List<int>();
+            var progress = new ManualResetEventSlim();
+            var disp = new GvDisplay(0);
+            disp.OcScanBegin(r => { lock (types) types.Add(r.nType); progress.Set(); });
+            Assert.True(progress.Wait(20000));
+            disp.OcScanStop();
+
+            Thread.Sleep(6000); // past the scan's end
+            var result = new GvDisplay.OcResult();
+            result.ReadFromIni();
+            Assert.Equal(0, result.nType);
+            lock (types) Assert.DoesNotContain(1, types);
         }
 
         [Fact]

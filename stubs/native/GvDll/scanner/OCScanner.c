@@ -5,6 +5,7 @@
  * it), then the result. Each write replaces oc.ini beside the program: section [Result] with
  * Type (0 while scanning, 1 done), Avg (mean offset of the scanned points, MHz), Status, Stable,
  * Percent and Offset0..Offset254 (kHz, as the library reads them). Without a section for the card it writes nothing and fails.
+ * While it runs, its process id is kept in the simulated state: the user32 stand-in's scanner window.
  * The hardware file is the one in GvDll\ (one folder up) unless GVSIM_HARDWARE names another. */
 #define _GNU_SOURCE
 #include "sim.h"
@@ -64,6 +65,7 @@ int main(int argc, char **argv)
         found[i] = last = sim_list(sec, "Offsets", i, last);
 
     sim_log("OCScanner index=%s steps=%d points=%d", argc > 1 ? argv[1] : "0", steps, points);
+    sim_set("scanner", "pid", "%d", (int)getpid()); /* its window, for user32's FindWindow */
     for (step = 0; step < steps; step++) {
         for (i = 0; i < points; i++) now[i] = found[i] * step / steps;
         write_result(path, 0, step * 100 / steps, status, stable, now, points);
