@@ -143,6 +143,7 @@ namespace ucVga.Views
             st_customized_gradient.Visibility = Visibility.Collapsed;
             st_customized.Visibility = Visibility.Collapsed;
             cb_direction.Visibility = Visibility.Collapsed;
+            grid_TriColor_direction.Visibility = Visibility.Collapsed;
             btn_Clock.Visibility = Visibility.Collapsed;
             btn_AntiClock.Visibility = Visibility.Collapsed;
             grid_customized.Height = new GridLength(0);
