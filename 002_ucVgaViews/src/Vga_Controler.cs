@@ -28,13 +28,14 @@ namespace ucVga
         public static string ProfileId { get { return "VGA" + CurrentId; } }
 
         /// <summary>
-        /// Makes the card current with its profile store (the start, and a pick in the main window).
+        /// Makes the card current with its profile store, its panel mode not read yet (the start, and a pick in the main window).
         /// </summary>
         public static void Select(int cardIndex)
         {
             CurrentId = cardIndex;
             Current = new GvDisplay(cardIndex);
             Profile = new Profile(ProfileId);
+            DeviceControl.nLcdMode = -1;
         }
 
         /// <summary>
