@@ -1211,12 +1211,13 @@ namespace ucVga.Views
 
         /// <summary>
         /// Same selection as GetMinDefaultFanSetting, applied to stored settings: it returns the
-        /// setting whose curve contains a point at _nMaxRpm, or a clone of the first one.
+        /// setting whose curve contains a point at _nMaxRpm, or a clone of the first one. Other
+        /// cards than NVIDIA keep the page's setting in the first entry only (Apply), so they show it.
         /// </summary>
         private FanSetting GetMinFanSetting(FanSetting[] settings)
         {
             FanSetting setting = settings[0].DeepClone();
-            if (Vga_Controler.Current.FanCount > 1)
+            if (Vga_Controler.Current.FanCount > 1 && Vga_Controler.Current.IsNvCard)
             {
                 int nMaxFan = _nMaxRpm;
                 for (int i = 0; i < settings.Length; i++)
@@ -1304,8 +1305,8 @@ namespace ucVga.Views
                     btnFixed.IsEnabled = true;
 
                     btn_both_fan.IsChecked = btn_center_fan.IsChecked = true;
-                    // Fixed mode draws one point at the stored curve's first speed, which Apply and Save send.
-                    _Percent = _curve.curve[0].Speed;
+                    // Fixed mode draws one point at the stored speed, which Apply and Save send.
+                    _Percent = index.Speed;
                     ViewSpeed(_Percent);
                     _Mode = 1;
                     break;
