@@ -710,7 +710,7 @@ namespace ucVga.Views
 
 
         /// <summary>
-        /// Builds a default LedCfg for one area. It uses the first VGA device's defaults when that
+        /// Builds a default LedCfg for one area. It uses the current card's lighting device's defaults when that
         /// query returns 0, and the page's own default style and colours when the query returns
         /// non-zero. With no devices both stay at mode 0 and zero colours.
         /// </summary>
@@ -720,7 +720,7 @@ namespace ucVga.Views
             uint[] color = new uint[8], color2 = new uint[8];
 
             int[] arr = LedApi.GetVgaDevices();
-            if (arr.Length != 0 && GetVGADefaultStyle(arr[0], ref iMode, color, ref iMode2, color2) != 0)
+            if (arr.Length != 0 && GetVGADefaultStyle(DeviceControl.LedId(Vga_Controler.CurrentId), ref iMode, color, ref iMode2, color2) != 0)
             {
                 color = GetDefaultColorList();
                 iMode = GetDefaultStyle();
