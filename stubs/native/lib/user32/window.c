@@ -2,14 +2,14 @@
  * window here is the OC scanner's (GvDll\scanner\OCScanner.exe), which is there while that program
  * runs: it keeps its process id in the simulated state (see sim.h), and its title ends in
  * "OC Scanner" (after the maker's name). FindWindow finds it by that title; SendMessage with
- * WM_CLOSE ends the program. Both calls are written to the call log. */
+ * WM_CLOSE ends the program (it exits just after the call, as a closed window's program does). Both
+ * calls are written to the call log. */
 #include "sim.h"
 #include <signal.h>
 #include <stddef.h>
 #include <stdint.h>
 #include <stdio.h>
 #include <string.h>
-#include <unistd.h>
 
 #define SCANNER_TITLE "OC Scanner"
 #define WM_CLOSE 0x0010
@@ -40,7 +40,7 @@ int SendMessage(void *hwnd, int msg, void *wparam, void *lparam)
 {
     long pid = (long)(intptr_t)hwnd;
     sim_log("SendMessage hwnd=%p msg=0x%x wparam=%p lparam=%p", hwnd, msg, wparam, lparam);
-    if (msg == WM_CLOSE && scanner_runs(pid) && kill(pid, SIGTERM) == 0)
-        while (scanner_runs(pid)) usleep(10000); /* closed when the call returns */
+    if (msg == WM_CLOSE && scanner_runs(pid))
+        kill(pid, SIGTERM);
     return 0;
 }
