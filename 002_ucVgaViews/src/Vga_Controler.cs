@@ -1,4 +1,5 @@
 using QuavaLor;
+using System.Collections.Generic;
 
 namespace ucVga
 {
@@ -28,12 +29,19 @@ namespace ucVga
         public static string ProfileId { get { return "VGA" + CurrentId; } }
 
         /// <summary>
+        /// One GvDisplay per card, made when the card is first picked (making one resets an AMD card's tuning).
+        /// </summary>
+        private static Dictionary<int, GvDisplay> displays = new Dictionary<int, GvDisplay>();
+
+        /// <summary>
         /// Makes the card current with its profile store, its panel mode not read yet (the start, and a pick in the main window).
         /// </summary>
         public static void Select(int cardIndex)
         {
             CurrentId = cardIndex;
-            Current = new GvDisplay(cardIndex);
+            if (!displays.ContainsKey(cardIndex))
+                displays[cardIndex] = new GvDisplay(cardIndex);
+            Current = displays[cardIndex];
             Profile = new Profile(ProfileId);
             DeviceControl.nLcdMode = -1;
         }
