@@ -223,7 +223,9 @@ namespace ucVga.Views
                 return;
             }
             // A DispatcherTimer raises Tick on the UI thread, so MonitorTimer can write to the
-            // text blocks directly.
+            // text blocks directly. The page loads again each time its tab is shown, so the
+            // earlier timer is stopped first.
+            timer?.Stop();
             timer = new DispatcherTimer();
             timer.Tick += new EventHandler(MonitorTimer);
             timer.Interval = TimeSpan.FromSeconds(2);
