@@ -168,6 +168,7 @@ namespace QuavaLor
 
             string ret = str.ReadToEnd();
             err.ReadToEnd();
+            proc.Dispose();
 
             if (string.IsNullOrEmpty(ret) || ret.IndexOf("Error") >= 0)
             {
@@ -499,7 +500,7 @@ namespace QuavaLor
                             {
                                 for (int i = 0; i < curve.nStepCount; i++)
                                 {
-                                    curve.steps[i].nRpm = i == 0 ? (int)this.Range.FanRpm[nFanIndex].Min : setting.Curve.curve[i].Rpm;
+                                    curve.steps[i].nRpm = i == 0 ? (int)this.Range.FanRpm[Math.Max(nFanIndex, 0)].Min : setting.Curve.curve[i].Rpm;
                                 }
 
                                 if (InvkGvDisplay.GvSetFanCurve(_GpuIndex, curve, nFanIndex) != 0)
@@ -763,9 +764,9 @@ namespace QuavaLor
 
         public void OcScanBegin(OcScanProcessDelegate fnOcScan)
         {
+            _bScaning = true;
             Thread th = new Thread(new ThreadStart(() =>
                    {
-                       _bScaning = true;
                        OcResult result = new OcResult();
                        result.Clear();
                        if (!_bScaning)

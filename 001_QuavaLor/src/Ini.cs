@@ -39,7 +39,7 @@ namespace QuavaLor
             {
                 byte[] SectionNameBytes = new byte[1024 * 20];
                 GetPrivateProfileSectionNames(SectionNameBytes, 1024 * 20, _sIniPath);
-                string[] SectionName = System.Text.ASCIIEncoding.ASCII.GetString(SectionNameBytes).Trim('\0').Split('\0');
+                string[] SectionName = System.Text.Encoding.Default.GetString(SectionNameBytes).Trim('\0').Split(new[] { '\0' }, StringSplitOptions.RemoveEmptyEntries);
 
                 List<string> ls = new List<string>();
                 foreach (string var in SectionName)

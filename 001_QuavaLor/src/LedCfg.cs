@@ -42,6 +42,11 @@ namespace QuavaLor
                 led.clrArray     =  new System.ArraySegment<uint>( this.clrArray, 0, this.clrArray.Length).ToArray();
             }
 
+            if (this.fanClrArray != null)
+            {
+                led.fanClrArray  =  new System.ArraySegment<uint>(this.fanClrArray, 0, this.fanClrArray.Length).ToArray();
+            }
+
             if (this.EachKeyArr != null)
             {
                 led.EachKeyArr   =  new System.ArraySegment<int>(this.EachKeyArr, 0, this.EachKeyArr.Length).ToArray();

@@ -58,29 +58,29 @@ namespace QuavaLor
                 if (myWebResponse == null)
                     return false;
 
-                Stream responseStream = myWebResponse.GetResponseStream();
-
-                Stream fileStream = new FileStream(sSavePath, FileMode.Create);
-
-
-                byte[] buff = new byte[1024];
-                long lTotal = 0;
-                int  count = responseStream.Read(buff, 0, buff.Length);
-
-
-                while (count > 0)
+                using (myWebResponse)
+                using (Stream responseStream = myWebResponse.GetResponseStream())
+                using (Stream fileStream = new FileStream(sSavePath, FileMode.Create))
                 {
-                    // Direct content to file stream
-                    fileStream.Write(buff, 0, count);
+                    byte[] buff = new byte[1024];
+                    long lTotal = 0;
+                    int  count = responseStream.Read(buff, 0, buff.Length);
 
-                    lTotal += count;
 
-                    // Read from response and write to file again
-                    count = responseStream.Read(buff, 0, buff.Length);
+                    while (count > 0)
+                    {
+                        // Direct content to file stream
+                        fileStream.Write(buff, 0, count);
+
+                        lTotal += count;
+
+                        // Read from response and write to file again
+                        count = responseStream.Read(buff, 0, buff.Length);
+                    }
+
+                    responseStream.Close();
+                    fileStream.Close();
                 }
-
-                responseStream.Close();
-                fileStream.Close();
 
                 return true;
             }
@@ -202,7 +202,7 @@ namespace QuavaLor
                 if (!MatchOS(item.OS))
                     continue;
 
-                if (String.Compare(item.Version, sVersion) > 0)
+                if (new Version(item.Version) > new Version(sVersion))
                 {
                     return item;
                 }
@@ -427,7 +427,7 @@ namespace QuavaLor
             else
             {
                 if (iMainVer1 != iMainVer2)
-                    return false;
+                    return iMainVer1 > iMainVer2;
                 if (iSubVer1 > iSubVer2)
                     return true;
                 return false;

@@ -58,6 +58,7 @@ namespace QuavaLor
 
             ClrCount = 1;//默认一个颜色有效
             clrArray = new uint[8] { 0x00ff0000, 0, 0, 0, 0, 0, 0, 0 };
+            fanClrArray = new uint[24];
 
             GlobalClr = false;
 
@@ -168,7 +169,7 @@ namespace QuavaLor
             GVLED_N30_CFG config = new GVLED_N30_CFG(Type, Speed, Bright * 10, nDirection, ClrIndex, ClrCount);
 
             config.nClrIndex = 0;
-            config.lClrArr = clrArray;
+            config.lClrArr = (uint[])clrArray.Clone();
 
             if (!On)
             {

@@ -54,6 +54,7 @@ namespace QuavaLor
             Speed = _speed;
             GlobalClr = _global_flag;
             On = true;
+            clrArray = new uint[8];
         }
         public GVLED_CFG_V1 ToCfg()
         {

@@ -153,6 +153,21 @@ namespace QuavaLor.Tests
         }
 
         [Fact]
+        public void AutoFanOnAnNvCardWithNoFanIndexSetsEveryFansCurve()
+        {
+            var disp = new GvDisplay(Nv);
+            FanCurve def = null, cur = null;
+            Assert.True(disp.GetFanCurve(ref def, 1, true));
+            var curve = def.DeepClone();
+            foreach (var p in curve.curve) p.Rpm += 100;
+
+            Assert.True(disp.SetFanSetting(new FanSetting { Mode = FanSetting.FanMode.Auto, Curve = curve }));
+
+            Assert.True(disp.GetFanCurve(ref cur, 1));
+            Assert.Equal(def.curve[1].Rpm + 100, cur.curve[1].Rpm);
+        }
+
+        [Fact]
         public void GetMonitorDataReadsTheAskedReadings()
         {
             var nv = new GvDisplay(Nv);

@@ -125,8 +125,8 @@ namespace QuavaLor.Tests
         [Fact]
         public void ReadSectionListsTheSectionNamesInOrder()
         {
-            var ini = FileWith("[Result]\nType=1\n[Item0]\n[Item1]\nkey=1\n");
-            Assert.Equal(new[] { "Result", "Item0", "Item1" }, ini.ReadSection());
+            var ini = FileWith("[Result]\nType=1\n[Item0]\n[設定]\nkey=1\n");
+            Assert.Equal(new[] { "Result", "Item0", "設定" }, ini.ReadSection());
         }
     }
 }

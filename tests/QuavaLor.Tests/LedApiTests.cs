@@ -197,12 +197,25 @@ namespace QuavaLor.Tests
             var a = Cfg();
             var b = a.Clone();
             b.clrArray[0] = 1;
+            b.fanClrArray[0] = 1;
             b.EachKeyArr[0] = 1;
 
             Assert.Equal(0x11u, a.clrArray[0]);
+            Assert.Equal(0x100u, a.fanClrArray[0]);
             Assert.Equal(0, a.EachKeyArr[0]);
             Assert.Equal(a.Color, b.Color);
             Assert.Null(new LedCfg().Clone().clrArray);
+        }
+
+        [Fact]
+        public void ConvertingAConfigKeepsItsColoursAndFindsItsOwnLists()
+        {
+            var off = new Vga_Cfg(Cfg(on: false));
+            off.ToN30Cfg();
+            Assert.Equal(0x11u, off.clrArray[0]);
+
+            Assert.Equal(0u, new Vga_Cfg { Type = 1 }.ToComm().lFan1Clr[0]);
+            Assert.Equal(8, new XLed_Cfg(7, 0xABCDEF, 10, 5, false).ToIXEBCfg().nClrIndex);
         }
     }
 }

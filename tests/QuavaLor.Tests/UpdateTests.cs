@@ -60,7 +60,7 @@ namespace QuavaLor.Tests
                          (update.Url, update.Version, update.Name, update.FileSize, update.ReleasedDate, update.Descriptions));
         }
 
-        // the list: F10 (another length), F1 (the card's own), F3
+        // the list: F10 (another length), F1 (the card's own), F3, F4a
         [Fact]
         public void BiosOfAGvModelIsTheFirstNewerOfTheSameLength()
         {
@@ -70,6 +70,7 @@ namespace QuavaLor.Tests
             Assert.Equal((_server.Url + "FileList/vga_files/vga_bios/GV-SIM-R78XTOC-16GD/GV-SIM-R78XTOC-16GD_F3.zip", "F3", 230UL),
                          (update.Url, update.Version, update.FileSize));
             Assert.Null(Update.Check(Update.Type.Bios, disp, "F3"));
+            Assert.Equal("F4a", Update.Check(Update.Type.Bios, disp, "F3a")?.Version);
         }
 
         [Fact]
