@@ -107,20 +107,27 @@ namespace ucVga.Views
             {
                 VgaPanel.IMG_DATA img = new VgaPanel.IMG_DATA();
                 byte[] buff = null;
-                using (StreamReader sr = new StreamReader(GetSavePath(m_nMode, true)))
+                // A missing or locked bin file leaves buff null, so nothing is sent.
+                try
                 {
-                    using (MemoryStream ms = new MemoryStream())
+                    using (StreamReader sr = new StreamReader(GetSavePath(m_nMode, true)))
                     {
-                        byte[] buffer = new byte[512];
-                        int bytesRead;
-                        // Reads the raw bytes from the underlying stream in 512-byte chunks.
-                        while ((bytesRead = sr.BaseStream.Read(buffer, 0, buffer.Length)) > 0)
+                        using (MemoryStream ms = new MemoryStream())
                         {
-                            ms.Write(buffer, 0, bytesRead);
-                        }
+                            byte[] buffer = new byte[512];
+                            int bytesRead;
+                            // Reads the raw bytes from the underlying stream in 512-byte chunks.
+                            while ((bytesRead = sr.BaseStream.Read(buffer, 0, buffer.Length)) > 0)
+                            {
+                                ms.Write(buffer, 0, bytesRead);
+                            }
 
-                        buff = ms.ToArray();
+                            buff = ms.ToArray();
+                        }
                     }
+                }
+                catch (Exception)
+                {
                 }
 
                 if (buff == null)
@@ -153,7 +160,8 @@ namespace ucVga.Views
                 new Thread(() =>
                 {
                     // The thread waits one second so the transfer has begun. It then polls until
-                    // Progress reaches 100 and shows 100 at the end.
+                    // Progress reaches 100 and shows 100 at the end; as a background thread it
+                    // does not keep the program running should the transfer never end.
                     Thread.Sleep(1000);
                     while ((int)device.Progress < 100)
                     {
@@ -161,9 +169,18 @@ namespace ucVga.Views
                         //读取进度
                     }
                     SetProgress(100, true);
-                }).Start();
-                // SendImage blocks this worker thread until the transfer finishes.
-                if (device.SendImage(img, ref bMd5))
+                }) { IsBackground = true }.Start();
+                // SendImage blocks this worker thread until the transfer finishes; a send that
+                // throws counts as failed, so the service is restarted as well.
+                bool bSent = false;
+                try
+                {
+                    bSent = device.SendImage(img, ref bMd5);
+                }
+                catch (Exception)
+                {
+                }
+                if (bSent)
                 {
                     QuavaLor.GvDisplay.execnowait(System.IO.Path.Combine(DeviceControl.AssemblyDirectory, @"Service//MonitorService.exe"), "run");
                     Dispatcher.Invoke(() =>

@@ -1962,19 +1962,20 @@ namespace ucVga.Views
         }
 
         /// <summary>
-        /// Rejects typed text containing any of / : * ? " &lt; &gt; |.
+        /// Rejects typed text containing any of \ / : * ? " &lt; &gt; |.
         /// </summary>
         private void tb_PreviewProfileInput(object sender, TextCompositionEventArgs e)
         {
-            Regex reg = new Regex(@"[\/:*?""<>|]+");
+            Regex reg = new Regex(@"[\\/:*?""<>|]+");
             e.Handled = reg.IsMatch(e.Text);
         }
 
         /// <summary>
         /// Fan-stop toggle. With no fans selected it does nothing. In auto mode it redraws the
-        /// default curve; otherwise it fills zero entries in _curve with _nMinRpm and redraws so
-        /// ViewCurve reapplies or drops the speed floor. In both cases fixed mode shows one point,
-        /// and the result is then stored into settings for the selected fans.
+        /// default curve; otherwise it fills zero entries in _curve with _nMinRpm (zero speeds on
+        /// cards other than NVIDIA with the minimum percent) and redraws so ViewCurve reapplies or
+        /// drops the speed floor. In both cases fixed mode shows one point, and the result is then
+        /// stored into settings for the selected fans.
         /// </summary>
         private void fd_trigger_Click(object sender, RoutedEventArgs e)
         {
@@ -1997,7 +1998,7 @@ namespace ucVga.Views
                     else
                     {
                         if (_curve.curve[i].Speed == 0)
-                            _curve.curve[i].Speed = _nMinRpm;
+                            _curve.curve[i].Speed = (int)GetMinPercent();
                     }
                 }
 

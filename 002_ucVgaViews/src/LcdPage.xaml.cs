@@ -986,7 +986,7 @@ namespace ucVga.Views
                 new Thread(new ThreadStart(delegate ()
                 {
                     bool bFinish = false;
-                    new Thread(new ThreadStart(ShowSendProgress)).Start();
+                    new Thread(new ThreadStart(ShowSendProgress)) { IsBackground = true }.Start();
                     // 停止正在运行的服务                    
                     GvDisplay.execnowait(System.IO.Path.Combine(DeviceControl.AssemblyDirectory, "Service//MonitorService.exe"), "stop");
                     Device.SendImage(data, ref bFinish);

@@ -131,15 +131,16 @@ namespace ucVga.Views
                 // so those cards keep their lights and preview as they are.
                 if (dev.Value >= 0 && dev.Value <= 3 && !Vga_Controler.IsSyncDevice(dev.Key))//dev.Value: UI上設定項目 dev.Key:顯示卡Index
                 {
-                    // A fresh Monitor, sized by the current card's fan count, receives the
-                    // readings for this pass.
-                    GvDisplay.Monitor Monitor = new GvDisplay.Monitor(Vga_Controler.Current.FanCount);
+                    // A fresh Monitor, sized by this card's fan count, receives the readings for
+                    // this pass.
+                    GvDisplay Card = Vga_Controler.Card(dev.Key);
+                    GvDisplay.Monitor Monitor = new GvDisplay.Monitor(Card.FanCount);
                     // The first colour is the default if no case below sets another.
                     uint Color = MonitorCollors[0];
                     switch (dev.Value)
                     {
                         case 0:
-                            Vga_Controler.Current.GetMonitorData(new[] { 7 }, ref Monitor);
+                            Card.GetMonitorData(new[] { 7 }, ref Monitor);
                             // Two limits split three bands: 40 or less, above 40 up to 70, and
                             // above 70; a temperature of 55 gives the second colour.
                             if (Monitor.Temperature <= 40)
@@ -150,7 +151,7 @@ namespace ucVga.Views
                                 Color = MonitorCollors[2];
                             break;
                         case 1:
-                            Vga_Controler.Current.GetMonitorData(new[] { 8 }, ref Monitor);
+                            Card.GetMonitorData(new[] { 8 }, ref Monitor);
                             // Uses the same 40 and 70 limits as temperature; a usage of 85 gives
                             // the third colour.
                             if (Monitor.GpuUsage <= 40)
@@ -161,7 +162,7 @@ namespace ucVga.Views
                                 Color = MonitorCollors[2];
                             break;
                         case 2:
-                            Vga_Controler.Current.GetMonitorData(new[] { 5 }, ref Monitor);
+                            Card.GetMonitorData(new[] { 5 }, ref Monitor);
                             // Only the first fan's speed is judged, with limits of 1500 and 2200
                             // rpm, so 1800 rpm gives the second colour.
                             if (Monitor.FanRpm[0] <= 1500)
@@ -174,8 +175,11 @@ namespace ucVga.Views
                     }
                     // The card's lights get the colour before the preview is repainted.
                     DeviceControl.Led(dev.Key).Sync(Color);
-                    // Gets the shapes of the layout grid shown at this moment.
+                    // Gets the shapes of the layout grid shown at this moment; they preview the
+                    // current card only, and with no mapped grid shown there is nothing to paint.
                     var areas = GetColorArea();
+                    if (areas == null || dev.Key != Vga_Controler.CurrentId)
+                        continue;
                     // Formats the number as hex, so 0xfff700 becomes "#FFF700", which
                     // ColorConverter reads as an opaque RGB colour.
                     string ColorToString = "#" + Color.ToString("X");

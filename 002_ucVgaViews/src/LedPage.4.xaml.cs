@@ -291,15 +291,18 @@ namespace ucVga.Views
             {
                 N407TAEControl.IsEnabled = _Style != 13 && _Style != -1 && _Style != 0 && _Style != 6 && _Style != 10 && _Style != 9;
 
-                if (cfgs[1].Style == 5)
+                // Like the blocks above, style 5's white is put in front on a clone, so the
+                // stored colours stay as they are.
+                LedCfg cfg1 = cfgs[1].Clone();
+                if (cfg1.Style == 5)
                 {
-                    cfgs[1].clrArray[1] = cfgs[1].clrArray[0];
-                    cfgs[1].clrArray[0] = 0xffffff;
+                    cfg1.clrArray[1] = cfg1.clrArray[0];
+                    cfg1.clrArray[0] = 0xffffff;
                 }
                 // Ids 27, 28 and 29 take the first area's colour list with its ColorIndex; unlike
                 // the blocks above, no per-area shapes are painted here.
                 int[] hs = new int[] { 27, 28, 29 };
-                SetAreaColorList(hs, cfgs[1].clrArray, cfgs[1].ColorIndex);
+                SetAreaColorList(hs, cfg1.clrArray, cfg1.ColorIndex);
             }
 
             // Once painting is done, all areas are selected again and the fan colours are
@@ -536,7 +539,7 @@ namespace ucVga.Views
             {
                 settings[i] = DefaultProfile(i);
             }
-            this.setting = settings[0];
+            this.setting = settings[0].Clone();
 
             this.cb_ColorShift.SelectedIndex = 0;
             ViewProfile(setting);
@@ -634,9 +637,10 @@ namespace ucVga.Views
         }
 
         /// <summary>
-        /// Reads the toggle buttons back into the angle code for the style. A null or unchecked
-        /// button gives the other code; for example, style 5 with btn_Clock unchecked gives 4.
-        /// Styles not listed give 0.
+        /// Reads the toggle buttons back into the angle code for the style, the codes ViewDirction
+        /// shows, so style 6 with btn_Clock checked gives 4. A null or unchecked button gives the
+        /// other code; for example, style 5 with btn_Clock unchecked gives 4. Styles not listed
+        /// give 0.
         /// </summary>
         private int GetDirction(int nStyle)
         {
@@ -653,12 +657,12 @@ namespace ucVga.Views
             else if (nStyle == 6)
             {
                 bool? isChecked = this.btn_Clock.IsChecked;
-                return (isChecked.GetValueOrDefault() == true & isChecked.HasValue) ? 3 : 4;
+                return (isChecked.GetValueOrDefault() == true & isChecked.HasValue) ? 4 : 3;
             }
             else if (nStyle == 11)
             {
                 bool? isChecked = this.btn_AntiClock_TriColor.IsChecked;
-                return (isChecked.GetValueOrDefault() == true & isChecked.HasValue) ? 4 : 3;
+                return (isChecked.GetValueOrDefault() == true & isChecked.HasValue) ? 3 : 4;
             }
             return 0;
         }

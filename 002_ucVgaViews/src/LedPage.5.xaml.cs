@@ -731,12 +731,12 @@ namespace ucVga.Views
         }
 
         /// <summary>
-        /// Rejects typed text containing / : * ? " &lt; &gt; |, characters not allowed in Windows
+        /// Rejects typed text containing \ / : * ? " &lt; &gt; |, characters not allowed in Windows
         /// file names.
         /// </summary>
         private void tb_PreviewProfileInput(object sender, TextCompositionEventArgs e)
         {
-            Regex regex = new Regex(@"[\/:*?""<>|]+");
+            Regex regex = new Regex(@"[\\/:*?""<>|]+");
             e.Handled = regex.IsMatch(e.Text);
         }       
 

@@ -262,7 +262,9 @@ namespace ucVga.Views
             catch
             {
                 // The placeholder profile exists only in the combo box: its name is the localised
-                // PROFILES text plus " 1", and nothing is written to storage here.
+                // PROFILES text plus " 1", and nothing is written to storage here. Entries the
+                // try block had added are dropped first.
+                source_ProfileNames.Clear();
                 setting = GetDefault();
                 ProfileNames profile_info = new ProfileNames();
                 profile_info.Name = (string)FindResource("PROFILES") + " 1";
@@ -661,10 +663,11 @@ namespace ucVga.Views
             }).Start();
 
             // The ERP sleep time is sent straight away on the calling thread, not on the worker.
-            // Disable selected sends 0, otherwise the number in the box is sent.
+            // Disable selected sends 0, otherwise the number in the box is sent (10, as the step
+            // buttons take it, when the box holds no number).
             if (Vga_Controler.Current.info.Modelname.StartsWith("GV-N4090IXEB-24GD"))
             {
-                int sleepTime = Convert.ToInt32(txt_EnableERP.Text);
+                int sleepTime = int.TryParse(txt_EnableERP.Text.Trim(), out sleepTime) ? sleepTime : 10;
                 if (imgERPDisableC.Opacity == 1) sleepTime = 0;
 
                 InvkGvLedApi.GvSetN4090IXEBSleepTime(DeviceControl.LedId(Vga_Controler.CurrentId), sleepTime);
@@ -744,12 +747,12 @@ namespace ucVga.Views
         }
 
         /// <summary>
-        /// Rejects typed slash, colon, asterisk, question mark, double quote, angle brackets and
+        /// Rejects typed backslash, slash, colon, asterisk, question mark, double quote, angle brackets and
         /// bar in profile names.
         /// </summary>
         private void tb_PreviewProfileInput(object sender, TextCompositionEventArgs e)
         {
-            Regex reg = new Regex(@"[\/:*?""<>|]+");
+            Regex reg = new Regex(@"[\\/:*?""<>|]+");
             e.Handled = reg.IsMatch(e.Text);
         }
 
@@ -1057,8 +1060,8 @@ namespace ucVga.Views
 
         /// <summary>
         /// Runs on LostFocus and from OnApply. It parses the box, clamps the value to the memory
-        /// range and rewrites the box. Text that fails to parse or overflows int leaves both the
-        /// box and _MemClk unchanged.
+        /// range and rewrites the box. Text that fails to parse or overflows int leaves _MemClk
+        /// unchanged and puts it back in the box, so OnApply always reads a number.
         /// </summary>
         private void txt_MemClk_TextChanged(object sender, RoutedEventArgs e)
         {
@@ -1075,6 +1078,7 @@ namespace ucVga.Views
             }
             catch (Exception exc)
             {
+                txt_MemClk.Text = _MemClk.ToString();
                 return;
             }
         }
@@ -1107,6 +1111,7 @@ namespace ucVga.Views
             }
             catch (Exception exc)
             {
+                txt_Temp.Text = _Temp.ToString();
                 return;
             }
         }
@@ -1138,6 +1143,7 @@ namespace ucVga.Views
             }
             catch (Exception exc)
             {
+                txt_Power.Text = _Power.ToString();
                 return;
             }
         }
@@ -1161,6 +1167,7 @@ namespace ucVga.Views
             }
             catch (Exception exc)
             {
+                txt_GpuVol.Text = _Vol.ToString();
                 return;
             }
         }
@@ -1184,6 +1191,7 @@ namespace ucVga.Views
             }
             catch (Exception exc)
             {
+                txt_GpuClk.Text = _GpuClk.ToString();
                 return;
             }
         }
@@ -1472,13 +1480,13 @@ namespace ucVga.Views
         }
 
         /// <summary>
-        /// Opens the rename editor over the combo box, filled with the selected profile's name;
-        /// SaveProfileName_Click switches back to the combo box once a valid or unchanged name is
-        /// saved.
+        /// Opens the rename editor over the combo box, filled with the selected profile's name, and
+        /// a second click closes it; SaveProfileName_Click switches back to the combo box once a
+        /// valid or unchanged name is saved.
         /// </summary>
         private void EditBtn_Click(object sender, RoutedEventArgs e)
         {
-            if (cmbProfile.Visibility == Visibility.Collapsed)
+            if (cmbProfile.Visibility != Visibility.Visible)
             {
                 cmbProfile.Visibility = Visibility.Visible;
                 ProfileEdit.Visibility = Visibility.Hidden;

@@ -561,12 +561,12 @@ namespace ucVga.Views
             e.Handled = regex.IsMatch(e.Text);
         }
         /// <summary>
-        /// Rejects typed text that contains any of the characters / : * ? " &lt; &gt; | in a
+        /// Rejects typed text that contains any of the characters \ / : * ? " &lt; &gt; | in a
         /// profile name.
         /// </summary>
         void tb_PreviewProfileInput(object sender, TextCompositionEventArgs e)
         {
-            Regex regex = new Regex(@"[\/:*?""<>|]+");
+            Regex regex = new Regex(@"[\\/:*?""<>|]+");
             e.Handled = regex.IsMatch(e.Text);
         }
 
@@ -1129,12 +1129,21 @@ namespace ucVga.Views
             setting.GpuTuning.nGpuClkMax = (int)value;
         }
         /// <summary>
+        /// The number in a box for the step buttons; 0 when its text does not parse, as the
+        /// change handlers store it, so an emptied box steps up from the range minimum.
+        /// </summary>
+        private static int BoxValue(string text)
+        {
+            int value;
+            return int.TryParse(text, out value) ? value : 0;
+        }
+        /// <summary>
         /// Adds one step from the cached range and lets the change handler clamp, so repeated
         /// clicks stop at the range maximum.
         /// </summary>
         private void GpuClkMaxBtnUp(object sender, RoutedEventArgs e)
         {
-            tb_GPUClcMax.Text = (Convert.ToInt32
+            tb_GPUClcMax.Text = (BoxValue
                  (tb_GPUClcMax.Text) + (int)_Range.GpuMaxClk.Step).ToString() ?? "";
             GPUClcMaxChange(null, null);
         }
@@ -1143,7 +1152,7 @@ namespace ucVga.Views
         /// </summary>
         private void GpuClkMaxBtnDown(object sender, RoutedEventArgs e)
         {
-            tb_GPUClcMax.Text = (Convert.ToInt32
+            tb_GPUClcMax.Text = (BoxValue
                 (tb_GPUClcMax.Text) - (int)_Range.GpuMaxClk.Step).ToString() ?? "";
             GPUClcMaxChange(null, null);
         }
@@ -1185,7 +1194,7 @@ namespace ucVga.Views
         /// </summary>
         private void GpuClkMinBtnUp(object sender, RoutedEventArgs e)
         {
-            tb_GPUClkMin.Text = (Convert.ToInt32
+            tb_GPUClkMin.Text = (BoxValue
                  (tb_GPUClkMin.Text) + (int)_Range.GpuMinClk.Step).ToString() ?? "";
             GPUClkMinChange(null, null);
         }
@@ -1194,7 +1203,7 @@ namespace ucVga.Views
         /// </summary>
         private void GpuClkMinBtnDown(object sender, RoutedEventArgs e)
         {
-            tb_GPUClkMin.Text = (Convert.ToInt32
+            tb_GPUClkMin.Text = (BoxValue
                 (tb_GPUClkMin.Text) - (int)_Range.GpuMinClk.Step).ToString() ?? "";
             GPUClkMinChange(null, null);
         }
@@ -1239,7 +1248,7 @@ namespace ucVga.Views
         /// </summary>
         private void PowerVolBtnUp(object sender, RoutedEventArgs e)
         {
-            tb_PowerVol.Text = (Convert.ToInt32
+            tb_PowerVol.Text = (BoxValue
                  (tb_PowerVol.Text) + (int)_Range.GpuVol.Step).ToString() ?? "";
             PowerVolChnange(null, null);
         }
@@ -1248,7 +1257,7 @@ namespace ucVga.Views
         /// </summary>
         private void PowerVolBtnDown(object sender, RoutedEventArgs e)
         {
-            tb_PowerVol.Text = (Convert.ToInt32
+            tb_PowerVol.Text = (BoxValue
                 (tb_PowerVol.Text) - (int)_Range.GpuVol.Step).ToString() ?? "";
             PowerVolChnange(null, null);
         }
@@ -1293,7 +1302,7 @@ namespace ucVga.Views
         /// </summary>
         private void PowerLimitBtnUp(object sender, RoutedEventArgs e)
         {
-            tb_PowerLimit.Text = (Convert.ToInt32
+            tb_PowerLimit.Text = (BoxValue
                  (tb_PowerLimit.Text) + (int)_Range.Power.Step).ToString() ?? "";
             PowerLimitChnange(null, null);
         }
@@ -1302,7 +1311,7 @@ namespace ucVga.Views
         /// </summary>
         private void PowerLimitBtnDown(object sender, RoutedEventArgs e)
         {
-            tb_PowerLimit.Text = (Convert.ToInt32
+            tb_PowerLimit.Text = (BoxValue
                 (tb_PowerLimit.Text) - (int)_Range.Power.Step).ToString() ?? "";
             PowerLimitChnange(null, null);
         }
@@ -1344,7 +1353,7 @@ namespace ucVga.Views
         /// </summary>
         private void MemoryMaxFrequencyBtnUp(object sender, RoutedEventArgs e)
         {
-            tb_MemoryAdvancedCtrl.Text = (Convert.ToInt32
+            tb_MemoryAdvancedCtrl.Text = (BoxValue
                  (tb_MemoryAdvancedCtrl.Text) + (int)_Range.MemClk.Step).ToString() ?? "";
             MemoryAdvancedCtrlChange(null, null);
         }
@@ -1353,7 +1362,7 @@ namespace ucVga.Views
         /// </summary>
         private void MemoryMaxFrequencyBtnDown(object sender, RoutedEventArgs e)
         {
-            tb_MemoryAdvancedCtrl.Text = (Convert.ToInt32
+            tb_MemoryAdvancedCtrl.Text = (BoxValue
                 (tb_MemoryAdvancedCtrl.Text) - (int)_Range.MemClk.Step).ToString() ?? "";
             MemoryAdvancedCtrlChange(null, null);
         }

@@ -39,11 +39,19 @@ namespace ucVga
         public static void Select(int cardIndex)
         {
             CurrentId = cardIndex;
-            if (!displays.ContainsKey(cardIndex))
-                displays[cardIndex] = new GvDisplay(cardIndex);
-            Current = displays[cardIndex];
+            Current = Card(cardIndex);
             Profile = new Profile(ProfileId);
             DeviceControl.nLcdMode = -1;
+        }
+
+        /// <summary>
+        /// The GvDisplay of a card, made at its first use (the lighting page's monitoring reads each card through it).
+        /// </summary>
+        public static GvDisplay Card(int cardIndex)
+        {
+            if (!displays.ContainsKey(cardIndex))
+                displays[cardIndex] = new GvDisplay(cardIndex);
+            return displays[cardIndex];
         }
 
         /// <summary>
