@@ -293,16 +293,16 @@ namespace ucVga.Views
 
                 // Like the blocks above, style 5's white is put in front on a clone, so the
                 // stored colours stay as they are.
-                LedCfg cfg1 = cfgs[1].Clone();
-                if (cfg1.Style == 5)
+                LedCfg lf = cfgs[1].Clone();
+                if (lf.Style == 5)
                 {
-                    cfg1.clrArray[1] = cfg1.clrArray[0];
-                    cfg1.clrArray[0] = 0xffffff;
+                    lf.clrArray[1] = lf.clrArray[0];
+                    lf.clrArray[0] = 0xffffff;
                 }
                 // Ids 27, 28 and 29 take the first area's colour list with its ColorIndex; unlike
                 // the blocks above, no per-area shapes are painted here.
                 int[] hs = new int[] { 27, 28, 29 };
-                SetAreaColorList(hs, cfg1.clrArray, cfg1.ColorIndex);
+                SetAreaColorList(hs, lf.clrArray, lf.ColorIndex);
             }
 
             // Once painting is done, all areas are selected again and the fan colours are
