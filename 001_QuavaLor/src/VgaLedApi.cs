@@ -489,6 +489,7 @@ namespace QuavaLor
             switch (nDeviceId & 0xFF)
             {
                 case 0x01:
+                case 0x08:
                     InvkGvLedApi.GvLedSave(nDeviceId, cfg[0].ToCfgV1());
                     break;
                 case 0x0C:
