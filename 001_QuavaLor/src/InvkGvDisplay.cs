@@ -9,12 +9,12 @@ namespace QuavaLor
 
         // GvInitDispLib
         /// Return Type: DWORD->unsigned int
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvInitDispLib();
 
         // GvFreeDispLib
         /// Return Type: DWORD->unsigned int
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvFreeDispLib();
 
 
@@ -22,82 +22,82 @@ namespace QuavaLor
         /// Return Type: DWORD->unsigned int
         ///bOnBoard: BOOL*
         ///nGpuIndex: int
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvIsVgaOnBoard(ref int bOnBoard, int nGpuIndex = 0);
 
         // GvIsNvNewSeries
         /// Return Type: DWORD->unsigned int
         ///bNewNvSerials: BOOL*
         ///nGpuIndex: int
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvIsNvNewSeries(ref int bNewNvSerials, int nGpuIndex = 0);
 
         // GvIsNvBoost2
         /// Return Type: DWORD->unsigned int
         ///bNvBoost2: BOOL*
         ///nGpuIndex: int
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvIsNvBoost2(ref int bNvBoost2, int nGpuIndex = 0);
 
         // GvIsNvBoost3
         /// Return Type: DWORD->unsigned int
-        ///bNvBoost4: BOOL*
+        ///bNvBoost3: BOOL*
         ///nGpuIndex: int
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
-        public static extern uint GvIsNvBoost3(ref int bNvBoost4, int nGpuIndex = 0);
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        public static extern uint GvIsNvBoost3(ref int bNvBoost3, int nGpuIndex = 0);
 
         // GvIsNvBoost4
         /// Return Type: DWORD->unsigned int
         ///bNvBoost4: BOOL*
         ///nGpuIndex: int
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvIsNvBoost4(ref int bNvBoost4, int nGpuIndex = 0);
 
         // GvIsNvBoost5
         /// Return Type: DWORD->unsigned int
         ///bNvBoost5: BOOL*
         ///nGpuIndex: int
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvIsNvBoost5(ref int bNvBoost5, int nGpuIndex = 0);
 
         // GvIsOverDrive8
         /// Return Type: DWORD->unsigned int
         ///bOverDrive8: BOOL*
         ///nGpuIndex: int
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvIsOverDrive8(ref int bOverDrive8, int nGpuIndex = 0);
 
         // GvIsOverDriveN
         /// Return Type: DWORD->unsigned int
         ///bOverDriveN: BOOL*
         ///nGpuIndex: int
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvIsOverDriveN(ref int bOverDriveN, int nGpuIndex = 0);
 
         // GvIsSupportOcScan
         /// Return Type: DWORD->unsigned int
         ///bSupport: BOOL*
         ///nGpuIndex: int
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvIsSupportOcScan(ref int bSupport, int nGpuIndex = 0);
 
         // GvIsNvSLI
         /// Return Type: DWORD->unsigned int
         ///bNvSLI: BOOL*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvIsNvSLI(ref int bNvSLI);
 
         // GvGetVgaInfo
         /// Return Type: DWORD->unsigned int
         ///pInfo: GVDISP_VGA_INFO*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetVgaInfo(ref GVDISP_VGA_INFO pInfo);
 
         // GvGetRamType
         /// Return Type: DWORD->unsigned int
         ///nGpuIndex: int
         ///type: GVDISP_RAM_TYPE*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetRamType(int nGpuIndex, ref GVDISP_RAM_TYPE type);
 
         // GvGetPerfVoltageInfo
@@ -106,7 +106,7 @@ namespace QuavaLor
         ///id: GVDISP_VOLTAGE_DOMAIN_ID
         ///Info: GVDISP_VOLTAGE_INFO*
         ///mode: GVDISP_CTRL_MODE
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetPerfVoltageInfo(int nGpuIndex, GVDISP_VOLTAGE_DOMAIN_ID id, ref GVDISP_VOLTAGE_INFO Info, GVDISP_CTRL_MODE mode = GVDISP_CTRL_MODE.DRIVER);
 
         // GvGetPerfVoltage
@@ -115,7 +115,7 @@ namespace QuavaLor
         ///id: GVDISP_VOLTAGE_DOMAIN_ID
         ///Vols: GVDISP_VOLTAGES*
         ///mode: GVDISP_CTRL_MODE
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetPerfVoltage(int nGpuIndex, GVDISP_VOLTAGE_DOMAIN_ID id, ref GVDISP_VOLTAGES Vols, GVDISP_CTRL_MODE mode = GVDISP_CTRL_MODE.DRIVER);
 
         // GvGetPerfVoltageDefault
@@ -124,7 +124,7 @@ namespace QuavaLor
         ///id: GVDISP_VOLTAGE_DOMAIN_ID
         ///Vols: GVDISP_VOLTAGES*
         ///mode: GVDISP_CTRL_MODE
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetPerfVoltageDefault(int nGpuIndex, GVDISP_VOLTAGE_DOMAIN_ID id, ref GVDISP_VOLTAGES Vols, GVDISP_CTRL_MODE mode = GVDISP_CTRL_MODE.DRIVER);
 
         // GvSetPerfVoltage
@@ -134,7 +134,7 @@ namespace QuavaLor
         ///type: GVDISP_VOLTAGE_TYPE
         ///nVol: unsigned int
         ///mode: GVDISP_CTRL_MODE
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvSetPerfVoltage(int nGpuIndex, GVDISP_VOLTAGE_DOMAIN_ID id, GVDISP_VOLTAGE_TYPE type, uint nVol, GVDISP_CTRL_MODE mode = GVDISP_CTRL_MODE.DRIVER);
 
         // GvSetPerfVoltageDefault
@@ -142,41 +142,41 @@ namespace QuavaLor
         ///nGpuIndex: int
         ///id: GVDISP_VOLTAGE_DOMAIN_ID
         ///mode: GVDISP_CTRL_MODE
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvSetPerfVoltageDefault(int nGpuIndex, GVDISP_VOLTAGE_DOMAIN_ID id, GVDISP_CTRL_MODE mode = GVDISP_CTRL_MODE.DRIVER);
 
         // GvGetPerfOVoltageInfo
         /// Return Type: DWORD->unsigned int
         ///nGpuIndex: int
         ///Range: GVDISP_PARAM_RANGE*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetPerfOVoltageInfo(int nGpuIndex, ref GVDISP_PARAM_RANGE Range);
 
         // GvGetPerfOVoltage
         /// Return Type: DWORD->unsigned int
         ///nGpuIndex: int
         ///nPercent: int*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetPerfOVoltage(int nGpuIndex, ref int nPercent);
 
         // GvGetPerfOVoltageDefault
         /// Return Type: DWORD->unsigned int
         ///nGpuIndex: int
         ///nPercent: int*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetPerfOVoltageDefault(int nGpuIndex, ref int nPercent);
 
         // GvSetPerfOVoltage
         /// Return Type: DWORD->unsigned int
         ///nGpuIndex: int
         ///nPercent: int
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvSetPerfOVoltage(int nGpuIndex, int nPercent);
 
         // GvSetPerfOVoltageDefault
         /// Return Type: DWORD->unsigned int
         ///nGpuIndex: int
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvSetPerfOVoltageDefault(int nGpuIndex);
 
         // GvGetPerfClockInfo
@@ -184,7 +184,7 @@ namespace QuavaLor
         ///nGpuIndex: int
         ///id: GVDISP_CLOCK_DOMAIN_ID
         ///Info: GVDISP_CLOCK_INFO*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetPerfClockInfo(int nGpuIndex, GVDISP_CLOCK_DOMAIN_ID id, ref GVDISP_CLOCK_INFO Info);
 
         // GvGetPerfClock
@@ -192,7 +192,7 @@ namespace QuavaLor
         ///nGpuIndex: int
         ///id: GVDISP_CLOCK_DOMAIN_ID
         ///Clks: GVDISP_CLOCKS*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetPerfClock(int nGpuIndex, GVDISP_CLOCK_DOMAIN_ID id, ref GVDISP_CLOCKS Clks);
 
         // GvGetPerfClockDefault
@@ -200,7 +200,7 @@ namespace QuavaLor
         ///nGpuIndex: int
         ///id: GVDISP_CLOCK_DOMAIN_ID
         ///Clks: GVDISP_CLOCKS*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetPerfClockDefault(int nGpuIndex, GVDISP_CLOCK_DOMAIN_ID id, ref GVDISP_CLOCKS Clks);
 
         // GvSetPerfClock
@@ -209,7 +209,7 @@ namespace QuavaLor
         ///id: GVDISP_CLOCK_DOMAIN_ID
         ///nPLevel: int
         ///nClock: int
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvSetPerfClock(int nGpuIndex, GVDISP_CLOCK_DOMAIN_ID id, int nPLevel,
                                                  int nClock);
 
@@ -217,7 +217,7 @@ namespace QuavaLor
         /// Return Type: DWORD->unsigned int
         ///nGpuIndex: int
         ///id: GVDISP_CLOCK_DOMAIN_ID
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvSetPerfClockDefault(int nGpuIndex, GVDISP_CLOCK_DOMAIN_ID id);
 
         // GvGetVfClockInfo
@@ -225,7 +225,7 @@ namespace QuavaLor
         ///nGpuIndex: int
         ///id: GVDISP_CLOCK_DOMAIN_ID
         ///Info: GVDISP_CLOCK_VFINFO*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetVfClockInfo(int nGpuIndex, GVDISP_CLOCK_DOMAIN_ID id, ref GVDISP_CLOCK_VFINFO Info);
 
         // GvGetVfClock
@@ -233,7 +233,7 @@ namespace QuavaLor
         ///nGpuIndex: int
         ///id: GVDISP_CLOCK_DOMAIN_ID
         ///Clks: GVDISP_CLOCK_VFPTS*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetVfClock(int nGpuIndex, GVDISP_CLOCK_DOMAIN_ID id, ref GVDISP_CLOCK_VFPTS Clks);
 
         // GvGetVfClockOffset
@@ -241,7 +241,7 @@ namespace QuavaLor
         ///nGpuIndex: int
         ///id: GVDISP_CLOCK_DOMAIN_ID
         ///Clks: GVDISP_CLOCK_VFSET*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetVfClockOffset(int nGpuIndex, GVDISP_CLOCK_DOMAIN_ID id, ref GVDISP_CLOCK_VFSET Clks);
 
         // GvGetVfClockSet
@@ -249,7 +249,7 @@ namespace QuavaLor
         ///nGpuIndex: int
         ///nIndex: int
         ///nClock: int*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetVfClockSet(int nGpuIndex, int nIndex, ref int nClock);
 
         // GvGetVfClockDefault
@@ -257,7 +257,7 @@ namespace QuavaLor
         ///nGpuIndex: int
         ///id: GVDISP_CLOCK_DOMAIN_ID
         ///Clks: GVDISP_CLOCK_VFPTS*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetVfClockDefault(int nGpuIndex, GVDISP_CLOCK_DOMAIN_ID id, ref GVDISP_CLOCK_VFPTS Clks);
 
         // GvSetVfClock
@@ -266,7 +266,7 @@ namespace QuavaLor
         ///id: GVDISP_CLOCK_DOMAIN_ID
         ///nIndex: int
         ///nClock: int
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvSetVfClock(int nGpuIndex, GVDISP_CLOCK_DOMAIN_ID id, int nIndex,
                                                int nClock);
 
@@ -274,7 +274,7 @@ namespace QuavaLor
         /// Return Type: DWORD->unsigned int
         ///nGpuIndex: int
         ///id: GVDISP_CLOCK_DOMAIN_ID
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvSetVfClockDefault(int nGpuIndex, GVDISP_CLOCK_DOMAIN_ID id);
 
         // GvGetClockTuningSupport
@@ -282,7 +282,7 @@ namespace QuavaLor
         ///nGpuIndex: int
         ///id: GVDISP_CLOCK_TUNING_ID
         ///pSupported: unsigned __int64*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetClockTuningSupport(int nGpuIndex, GVDISP_CLOCK_TUNING_ID id,
                                                           ref ulong pSupported);
 
@@ -291,7 +291,7 @@ namespace QuavaLor
         ///nGpuIndex: int
         ///id: GVDISP_CLOCK_DOMAIN_ID
         ///pInfo: GVDISP_CLOCK_INFO*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetClockTuningInfo(int nGpuIndex, GVDISP_CLOCK_DOMAIN_ID id,
                                                        ref GVDISP_CLOCK_INFO pInfo);
 
@@ -299,20 +299,20 @@ namespace QuavaLor
         /// Return Type: DWORD->unsigned int
         ///nGpuIndex: int
         ///pVal: GVDISP_TUNING_VALUE*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetClockTuning(int nGpuIndex, ref GVDISP_TUNING_VALUE pVal);
 
         // GvSetClockTuning
         /// Return Type: DWORD->unsigned int
         ///nGpuIndex: int
         ///val: GVDISP_TUNING_VALUE
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvSetClockTuning(int nGpuIndex, GVDISP_TUNING_VALUE val);
 
         // GvSetClockTuningDefault
         /// Return Type: DWORD->unsigned int
         ///nGpuIndex: int
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvSetClockTuningDefault(int nGpuIndex);
 
         // GvGetPerfDisplayClockRange
@@ -320,7 +320,7 @@ namespace QuavaLor
         ///nGpuIndex: int
         ///id: GVDISP_DISPLAY_DOMAIN_ID
         ///Range: GVDISP_DISPLAY_RANGE*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetPerfDisplayClockRange(int nGpuIndex, GVDISP_DISPLAY_DOMAIN_ID id,
                                                              ref GVDISP_DISPLAY_RANGE Range);
 
@@ -329,7 +329,7 @@ namespace QuavaLor
         ///nGpuIndex: int
         ///id: GVDISP_DISPLAY_DOMAIN_ID
         ///Clks: GVDISP_DISPLAY*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetPerfDisplayClock(int nGpuIndex, GVDISP_DISPLAY_DOMAIN_ID id,
                                                         ref GVDISP_DISPLAY Clks);
 
@@ -338,7 +338,7 @@ namespace QuavaLor
         ///nGpuIndex: int
         ///id: GVDISP_DISPLAY_DOMAIN_ID
         ///Clks: GVDISP_DISPLAY*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetPerfDisplayClockDefault(int nGpuIndex, GVDISP_DISPLAY_DOMAIN_ID id,
                                                                ref GVDISP_DISPLAY Clks);
 
@@ -347,7 +347,7 @@ namespace QuavaLor
         ///nGpuIndex: int
         ///id: GVDISP_DISPLAY_DOMAIN_ID
         ///Clks: GVDISP_DISPLAY*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvSetPerfDisplayClock(int nGpuIndex, GVDISP_DISPLAY_DOMAIN_ID id,
                                                         ref GVDISP_DISPLAY Clks);
 
@@ -356,7 +356,7 @@ namespace QuavaLor
         ///nGpuIndex: int
         ///id: GVDISP_DISPLAY_DOMAIN_ID
         ///Range: GVDISP_DISPLAY_RANGE*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvSetPerfDisplayClockRange(int nGpuIndex, GVDISP_DISPLAY_DOMAIN_ID id,
                                                              ref GVDISP_DISPLAY_RANGE Range);
 
@@ -364,21 +364,21 @@ namespace QuavaLor
         /// Return Type: DWORD->unsigned int
         ///nGpuIndex: int
         ///mode: GVDISP_CTRL_MODE*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetFanCtrlMode(int nGpuIndex, ref GVDISP_CTRL_MODE mode);
 
         // GvSetFanCtrlMode
         /// Return Type: DWORD->unsigned int
         ///nGpuIndex: int
         ///mode: GVDISP_CTRL_MODE
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvSetFanCtrlMode(int nGpuIndex, GVDISP_CTRL_MODE mode);
 
         // GvGetFanCtrlCount
         /// Return Type: DWORD->unsigned int
         ///nGpuIndex: int
         ///nCount: int*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetFanCtrlCount(int nGpuIndex, ref int nCount);
 
         // GvGetFanSpeedInfo
@@ -388,7 +388,7 @@ namespace QuavaLor
         ///type: GVDISP_FANSPD_TYPE
         ///Info: GVDISP_FANSPEED_INFO*
         ///mode: GVDISP_CTRL_MODE
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetFanSpeedInfo(int nGpuIndex, int iFanIndex, GVDISP_FANSPD_TYPE type,
                                                     ref GVDISP_FANSPEED_INFO Info,
                                                     GVDISP_CTRL_MODE mode = GVDISP_CTRL_MODE.DRIVER);
@@ -400,7 +400,7 @@ namespace QuavaLor
         ///type: GVDISP_FANSPD_TYPE
         ///nFanSpeed: int*
         ///mode: GVDISP_CTRL_MODE
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetCurrentFanSpeed(int nGpuIndex, int iFanIndex, GVDISP_FANSPD_TYPE type,
                                                        ref int nFanSpeed,
                                                        GVDISP_CTRL_MODE mode = GVDISP_CTRL_MODE.DRIVER);
@@ -412,7 +412,7 @@ namespace QuavaLor
         ///type: GVDISP_FANSPD_TYPE
         ///nFanSpeed: int
         ///mode: GVDISP_CTRL_MODE
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvSetCurrentFanSpeed(int nGpuIndex, int iFanIndex, GVDISP_FANSPD_TYPE type,
                                                        int nFanSpeed,
                                                        GVDISP_CTRL_MODE mode = GVDISP_CTRL_MODE.DRIVER);
@@ -420,7 +420,7 @@ namespace QuavaLor
         // GvSetFanSpeedDefault
         /// Return Type: DWORD->unsigned int
         ///nGpuIndex: int
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvSetFanSpeedDefault(int nGpuIndex);
 
         // GvGetFanCurveDefault
@@ -428,7 +428,7 @@ namespace QuavaLor
         ///nGpuIndex: int
         ///curve: GVDISP_FANCURVE*
         ///nFanIndex: int
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetFanCurveDefault(int nGpuIndex, ref GVDISP_FANCURVE curve, int nFanIndex = 0);
 
         // GvGetFanCurve
@@ -436,7 +436,7 @@ namespace QuavaLor
         ///nGpuIndex: int
         ///curve: GVDISP_FANCURVE*
         ///nFanIndex: int
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetFanCurve(int nGpuIndex, ref GVDISP_FANCURVE curve, int nFanIndex = 0);
 
         // GvSetFanCurve
@@ -444,7 +444,7 @@ namespace QuavaLor
         ///nGpuIndex: int
         ///curve: GVDISP_FANCURVE
         ///nFanIndex: int
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvSetFanCurve(int nGpuIndex, GVDISP_FANCURVE curve, int nFanIndex = -1);
 
         // GvGetZeroFan
@@ -452,7 +452,7 @@ namespace QuavaLor
         ///nGpuIndex: int
         ///bEnable: bool*
         ///nFanIndex: int
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetZeroFan(int nGpuIndex, ref bool bEnable, int nFanIndex = -1);
 
         // GvSetZeroFan
@@ -460,41 +460,41 @@ namespace QuavaLor
         ///nGpuIndex: int
         ///bEnable: bool
         ///nFanIndex: int
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvSetZeroFan(int nGpuIndex, bool bEnable, int nFanIndex = -1);
 
         // GvGetPowerInfo
         /// Return Type: DWORD->unsigned int
         ///nGpuIndex: int
         ///pInfo: GVDISP_POWER_INFO*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetPowerInfo(int nGpuIndex, ref GVDISP_POWER_INFO pInfo);
 
         // GvGetPower
         /// Return Type: DWORD->unsigned int
         ///nGpuIndex: int
         ///nPower: int*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetPower(int nGpuIndex, ref int nPower);
 
         // GvGetPowerDefault
         /// Return Type: DWORD->unsigned int
         ///nGpuIndex: int
         ///nPower: int*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetPowerDefault(int nGpuIndex, ref int nPower);
 
         // GvSetPower
         /// Return Type: DWORD->unsigned int
         ///nGpuIndex: int
         ///nPower: int
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvSetPower(int nGpuIndex, int nPower);
 
         // GvSetPowerDefault
         /// Return Type: DWORD->unsigned int
         ///nGpuIndex: int
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvSetPowerDefault(int nGpuIndex);
 
 
@@ -502,21 +502,21 @@ namespace QuavaLor
         /// Return Type: DWORD->unsigned int
         ///nGpuIndex: int
         ///Info: GVDISP_TEMP_INFO*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetTempInfo(int nGpuIndex, ref GVDISP_TEMP_INFO Info);
 
         // GvGetTemp
         /// Return Type: DWORD->unsigned int
         ///nGpuIndex: int
         ///nTemp: int*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetTemp(int nGpuIndex, ref int nTemp);
 
         // GvGetTempDefault
         /// Return Type: DWORD->unsigned int
         ///nGpuIndex: int
         ///nTemp: int*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetTempDefault(int nGpuIndex, ref int nTemp);
 
         // GvSetTemp
@@ -524,55 +524,55 @@ namespace QuavaLor
         ///nGpuIndex: int
         ///nTemp: int
         ///bRemTdpLim: bool
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvSetTemp(int nGpuIndex, int nTemp, bool bRemTdpLim = false);
 
         // GvSetTempDefault
         /// Return Type: DWORD->unsigned int
         ///nGpuIndex: int
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvSetTempDefault(int nGpuIndex);
 
         // GvGetClockThermalInfo
         /// Return Type: DWORD->unsigned int
         ///nGpuIndex: int
         ///thermInfo: GVDISP_THERMAL_TFINFO*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetClockThermalInfo(int nGpuIndex, ref GVDISP_THERMAL_TFINFO thermInfo);
 
         // GvGetClockThermal
         /// Return Type: DWORD->unsigned int
         ///nGpuIndex: int
         ///thermInfo: GVDISP_THERMAL_TFPTS*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetClockThermal(int nGpuIndex, ref GVDISP_THERMAL_TFPTS thermInfo);
 
         // GvGetClockThermalDefault
         /// Return Type: DWORD->unsigned int
         ///nGpuIndex: int
         ///thermInfo: GVDISP_THERMAL_TFPTS*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetClockThermalDefault(int nGpuIndex, ref GVDISP_THERMAL_TFPTS thermInfo);
 
         // GvSetClockThermal
         /// Return Type: DWORD->unsigned int
         ///nGpuIndex: int
         ///thermInfo: GVDISP_THERMAL_TFPTS
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvSetClockThermal(int nGpuIndex, GVDISP_THERMAL_TFPTS thermInfo);
 
         // GvGetActivity
         /// Return Type: DWORD->unsigned int
         ///nGpuIndex: int
         ///Activity: GVDISP_ACTIVITY*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetActivity(int nGpuIndex, ref GVDISP_ACTIVITY Activity);
 
         // GvGetActivity
         /// Return Type: DWORD->unsigned int
         ///nGpuIndex: int
         ///Activity: GVDISP_ACTIVITY1*
-        [DllImport(@"GvDll\GvDisplayA.dll", EntryPoint = "GvGetActivity", CallingConvention = CallingConvention.Cdecl,
+        [DllImport(ModuleName, EntryPoint = "GvGetActivity", CallingConvention = CallingConvention.Cdecl,
             CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvGetActivity1(int nGpuIndex, IntPtr Activity);
 
@@ -581,7 +581,7 @@ namespace QuavaLor
         /// Return Type: DWORD->unsigned int
         ///nGpuIndex: int
         ///pRegAddr: GVDISP_I2C_REGADDR*
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvWriteI2C(int nGpuIndex, ref GVDISP_I2C_REGADDR pRegAddr);
 
         // GvReadI2C
@@ -590,7 +590,7 @@ namespace QuavaLor
         ///pRegAddr: GVDISP_I2C_REGADDR*
         ///szData: byte*
         ///nSize: int
-        [DllImport(@"GvDll\GvDisplayA.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
+        [DllImport(ModuleName, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Ansi, ExactSpelling = true)]
         public static extern uint GvReadI2C(int nGpuIndex, ref GVDISP_I2C_REGADDR pRegAddr, byte[] szData, 
                                             int nSize = 4);
     }
