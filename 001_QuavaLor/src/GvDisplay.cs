@@ -231,7 +231,7 @@ namespace QuavaLor
             GVDISP_RAM_TYPE r = GVDISP_RAM_TYPE.UNKNOWN;
             if (InvkGvDisplay.GvGetRamType(_GpuIndex, ref r) == 0)
             {
-                if (IsNvCard && (int)r >= 4)
+                if (IsNvCard && r >= GVDISP_RAM_TYPE.DDR3)
                 {
                     _MemDouble = 2;
                 }
@@ -608,7 +608,7 @@ namespace QuavaLor
         public bool GetMonitorData(int[] Types, ref Monitor data)
         {
             uint flgs = 0;
-            uint[] nFlgs = new uint[] { 1, 2, 8, 0, 0, 16, 64, 32 };
+            uint[] nFlgs = new uint[] { GVDISP_PERF.GPUCLK, GVDISP_PERF.MEMCLK, GVDISP_PERF.GPUVOL, 0, 0, GVDISP_PERF.POWER, GVDISP_PERF.TEMPERATURE, GVDISP_PERF.GPUUSAGE };
 
             for (int i = 0; i < Types.Length; i++)
                 flgs |= nFlgs[Types[i] - 1];
