@@ -8,7 +8,6 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Xml.Serialization;
 using QuavaLor.common;
-using static QuavaLor.GvDisplay;
 
 namespace QuavaLor
 {
@@ -816,7 +815,7 @@ namespace QuavaLor
             IntPtr window = GvDisplay.FindWindow(null, "GIGABYTE OC Scanner");
             if (window != IntPtr.Zero)
             {
-                GvDisplay.SendMessage(window, (int)0x0010, IntPtr.Zero, IntPtr.Zero);                
+                GvDisplay.SendMessage(window, 0x0010, IntPtr.Zero, IntPtr.Zero);                
             }
             _bScaning = false;
         }

@@ -91,24 +91,24 @@ namespace QuavaLor
             clrArray = new uint[8];
             fanClrArray = new uint[24];
 
-            Dirt = (int)cfg.Angle;
+            Dirt = cfg.Angle;
 
             Area = cfg.Area;
             Mode = cfg.Mode;
 
             for (int i = 0; i < (cfg.clrArray.Length > 8 ? 8 : cfg.clrArray.Length); i++)
             {
-                clrArray[i] = (uint)(cfg.clrArray[i]);
+                clrArray[i] = cfg.clrArray[i];
             }
 
             for (int i = 0; i < (cfg.fanClrArray.Length > 24 ? 24 : cfg.fanClrArray.Length); i++)
             {
-                fanClrArray[i] = (uint)(cfg.fanClrArray[i]);
+                fanClrArray[i] = cfg.fanClrArray[i];
             }
 
             if (ClrCount == 0)
             {
-                clrArray[0] = (uint)Color;
+                clrArray[0] = Color;
                 ClrCount = 1;
             }
         }
@@ -131,7 +131,7 @@ namespace QuavaLor
             cfg.nMinBright = 0;
             cfg.nMaxBright = Bright;
             cfg.nOn = On ? 0 : 1;
-            cfg.dwColor = (uint)Color;
+            cfg.dwColor = Color;
             cfg.nSync = 0;
             if (!On)
             {
@@ -143,7 +143,7 @@ namespace QuavaLor
 
         public GVLED_VCFG_N20 ToN20Cfg()
         {
-            GVLED_VCFG_N20 config = new GVLED_VCFG_N20(Type, Speed, Bright * 10, ClrCount, GlobalClr ? 1 : 0, (uint)Color, 0, 0, 0);
+            GVLED_VCFG_N20 config = new GVLED_VCFG_N20(Type, Speed, Bright * 10, ClrCount, GlobalClr ? 1 : 0, Color, 0, 0, 0);
 
 
             config.nClrIndex = 0;
@@ -183,7 +183,7 @@ namespace QuavaLor
 
         public GVLED_N30WATER_CFG ToN30WO()
         {
-            GVLED_N30WATER_CFG config = new GVLED_N30WATER_CFG(Type, Speed, Bright * 10, (uint)Color, GlobalClr ? 1 : 0);
+            GVLED_N30WATER_CFG config = new GVLED_N30WATER_CFG(Type, Speed, Bright * 10, Color, GlobalClr ? 1 : 0);
             config.nArea = Area;
             config.nDirection = Dirt;
             config.nClrIndex = ClrIndex;
@@ -206,7 +206,7 @@ namespace QuavaLor
         {
             int[] areaData = new int[] { 0, 2, 3, 5, 6, 0, 0 };
 
-            GVLED_COMM_CFG config = new GVLED_COMM_CFG(Type, Speed, Bright * 10, ClrIndex, GlobalClr ? 1 : 0, GlobalClr ? 1 : areaData[Area], (uint)Color, 0, 0, 0);
+            GVLED_COMM_CFG config = new GVLED_COMM_CFG(Type, Speed, Bright * 10, ClrIndex, GlobalClr ? 1 : 0, GlobalClr ? 1 : areaData[Area], Color, 0, 0, 0);
 
             config.nClrIndex = (Type == 9 || Type == 6) ? ClrIndex : 0;
             if (Type != 1 && Type != 2 && Type != 4 && Type != 8)
@@ -244,7 +244,7 @@ namespace QuavaLor
         {
             int[] areaData = new int[] { 0, 2, 5, 6, 0, 0, 0 };
 
-            GVLED_COMM_CFG config = new GVLED_COMM_CFG(Type, Speed, Bright * 10, ClrIndex, GlobalClr ? 1 : 0, GlobalClr ? 1 : areaData[Area], (uint)Color, 0, 0, 0);
+            GVLED_COMM_CFG config = new GVLED_COMM_CFG(Type, Speed, Bright * 10, ClrIndex, GlobalClr ? 1 : 0, GlobalClr ? 1 : areaData[Area], Color, 0, 0, 0);
 
             config.nClrIndex = (Type == 9 || Type == 6) ? ClrIndex : 0;
             if (Type != 1 && Type != 2 && Type != 4 && Type != 8)
@@ -282,7 +282,7 @@ namespace QuavaLor
         {
             int[] areaData = new int[] { 0, 2, 5, 6, 0, 0, 0 };
 
-            GVLED_COMM_CFG config = new GVLED_COMM_CFG(Type, Speed, Bright * 10, ClrIndex, GlobalClr ? 1 : 0, GlobalClr ? 1 : areaData[Area], (uint)Color, 0, 0, 0);
+            GVLED_COMM_CFG config = new GVLED_COMM_CFG(Type, Speed, Bright * 10, ClrIndex, GlobalClr ? 1 : 0, GlobalClr ? 1 : areaData[Area], Color, 0, 0, 0);
 
             config.nClrIndex = (Type == 9 || Type == 6) ? ClrIndex : 0;
             if (Type != 1 && Type != 2 && Type != 4 && Type != 8)
@@ -319,7 +319,7 @@ namespace QuavaLor
         public GVLED_ATC800CFG ToIXEBCfg()
         {
 
-            GVLED_ATC800CFG config = new GVLED_ATC800CFG(Type, Speed, Bright * 10, ClrIndex, GlobalClr ? 1 : 0, 0, (uint)Color, 0, 0, 0);
+            GVLED_ATC800CFG config = new GVLED_ATC800CFG(Type, Speed, Bright * 10, ClrIndex, GlobalClr ? 1 : 0, 0, Color, 0, 0, 0);
 
             if (Type == 7)
             {
@@ -343,7 +343,7 @@ namespace QuavaLor
                 config.nClrIndex = 0;
                 for (int i = 0; i < 8; i++)
                 {
-                    config.lFan1Clr[i] = (uint)Color;
+                    config.lFan1Clr[i] = Color;
                 }
             }
 
