@@ -120,13 +120,13 @@ namespace QuavaLor
 
         public GVLED_CFG_V1 ToCfgV1()
         {
-            Dictionary<int, int> korilData = new Dictionary<int, int>()
+            Dictionary<int, int> v1Types = new Dictionary<int, int>()
             {
                 {1, 1 },{2, 2 },{4, 3},{8, 4},{3,5 }
             };
 
             GVLED_CFG_V1 cfg = new GVLED_CFG_V1();
-            cfg.nType = korilData.ContainsKey(Type) ? korilData[Type] : 1;
+            cfg.nType = v1Types.ContainsKey(Type) ? v1Types[Type] : 1;
             cfg.nSpeed = Speed;
             cfg.nMinBright = 0;
             cfg.nMaxBright = Bright;
@@ -164,9 +164,7 @@ namespace QuavaLor
 
         public GVLED_N30_CFG ToN30Cfg()
         {
-            int nDirection = Dirt;
-
-            GVLED_N30_CFG config = new GVLED_N30_CFG(Type, Speed, Bright * 10, nDirection, ClrIndex, ClrCount);
+            GVLED_N30_CFG config = new GVLED_N30_CFG(Type, Speed, Bright * 10, Dirt, ClrIndex, ClrCount);
 
             config.nClrIndex = 0;
             config.lClrArr = (uint[])clrArray.Clone();
