@@ -42,9 +42,9 @@ namespace QuavaLor
                 string[] SectionName = System.Text.Encoding.Default.GetString(SectionNameBytes).Trim('\0').Split(new[] { '\0' }, StringSplitOptions.RemoveEmptyEntries);
 
                 List<string> ls = new List<string>();
-                foreach (string var in SectionName)
+                foreach (string section in SectionName)
                 {
-                    ls.Add(var);
+                    ls.Add(section);
                 }
                 return ls;
             }

@@ -375,7 +375,7 @@ namespace QuavaLor
             sVer1 = sVer1.Trim(new char[] {'F'});
             sVer2 = sVer2.Trim(new char[] {'F'});
 
-            return Convert.ToInt32(sVer1) > Convert.ToInt32(sVer2) ? true : false;
+            return Convert.ToInt32(sVer1) > Convert.ToInt32(sVer2);
 
         }
 
@@ -407,10 +407,10 @@ namespace QuavaLor
                 return iMainVer1 > iMainVer2;
             }
 
-            var sTemp        = sVer2.Substring(2, 1).ToUpper();
+            var sSubVer2     = sVer2.Substring(2, 1).ToUpper();
             var sSubVer1     = sVer1.Substring(2, 1).ToUpper();
             var iSubVer1     = String.IsNullOrEmpty(sSubVer1) ? 0 : ToInt(sSubVer1);
-            var iSubVer2     = String.IsNullOrEmpty(sTemp) ?    0  : ToInt (sTemp);
+            var iSubVer2     = String.IsNullOrEmpty(sSubVer2) ?    0  : ToInt (sSubVer2);
             
             if ((iSubVer1 < 0 && iSubVer2 >= 0) ||
                 (iSubVer2 < 0 && iSubVer1 >= 0))
