@@ -269,7 +269,7 @@ namespace QuavaLor
 
             for (int i = 0; i < DeviceIds.Length; i++)
             {
-                if (DeviceIds[i] <= 8192 || DeviceIds[i] == 16397 || DeviceIds[i] == 16400 || DeviceIds[i] == 16407)
+                if (DeviceIds[i] <= 8192 || DeviceIds[i] == (int)DEVICE_ID.X_GAMINGBOX || DeviceIds[i] == (int)DEVICE_ID.X_208TIXEB || DeviceIds[i] == (int)DEVICE_ID.X_4090IXEB)
                 {
                     if ((DeviceIds[i] & 0xFF) != 0x02 &&
                         (DeviceIds[i] & 0xFF) != 0x03 &&

@@ -367,97 +367,97 @@ namespace QuavaLor
             {
                 return "Unknown";
             }
-            else if (nDevId == 12289) 
+            else if (nDevId == (int)DEVICE_ID.M_XM300) 
             {
                 return "GM-XM300";
             }
-            else if (nDevId == 12290)
+            else if (nDevId == (int)DEVICE_ID.M_M3)
             {
                 return "GM-AORUS M3";
             }
-            else if (nDevId == 12291)
+            else if (nDevId == (int)DEVICE_ID.M_M5)
             {
                 return "GM-AORUS M5";
             }
-            else if (nDevId == 12292)
+            else if (nDevId == (int)DEVICE_ID.M_M2)
             {
                 return "GM-AORUS M2";
             }
-            else if (nDevId == 12293)
+            else if (nDevId == (int)DEVICE_ID.M_M4)
             {
                 return "GM-AORUS M4";
             }
-            else if (nDevId == 16385)
+            else if (nDevId == (int)DEVICE_ID.X_1070IXEB)
             {
                 return "GC-N1070IXEB-8GD";
             }
-            else if (nDevId == 16386)
+            else if (nDevId == (int)DEVICE_ID.X_1080IXEB)
             {
                 return "GC-N1080IXEB-8GD";
             }
-            else if (nDevId == 16387)
+            else if (nDevId == (int)DEVICE_ID.X_XTC700)
             {
                 return "GP-XTC700";
             }
-            else if (nDevId == 16388)
+            else if (nDevId == (int)DEVICE_ID.X_XC300W)
             {
                 return "GP-XC300W";
             }
-            else if (nDevId == 16389)
+            else if (nDevId == (int)DEVICE_ID.X_XC700W)
             {
                 return "GP-XC700W";
             }
-            else if (nDevId == 16390)
+            else if (nDevId == (int)DEVICE_ID.X_XH300)
             {
                 return "GP-XH300";
             }
-            else if (nDevId == 16391)
+            else if (nDevId == (int)DEVICE_ID.X_H5)
             {
                 return "GP-AORUS H5";
             }
-            else if (nDevId == 16392)
+            else if (nDevId == (int)DEVICE_ID.X_AC300W)
             {
                 return "GB-AC300W";
             }
-            else if (nDevId == 16393)
+            else if (nDevId == (int)DEVICE_ID.X_ATC700)
             {
                 return "GB-ATC700";
             }
-            else if (nDevId == 16394)
+            else if (nDevId == (int)DEVICE_ID.X_P7)
             {
                 return "GP-AORUS P7";
             }
-            else if (nDevId == 16395)
+            else if (nDevId == (int)DEVICE_ID.X_AC300W_LITE)
             {
                 return "GB-AC300W LITE";
             }
-            else if (nDevId == 16396)
+            else if (nDevId == (int)DEVICE_ID.X_ATC800)
             {
                 return "GP-ATC800";
             }
-            else if (nDevId == 16397)
+            else if (nDevId == (int)DEVICE_ID.X_GAMINGBOX)
             {
                 return "GAMING BOX";
             }
-            else if (nDevId == 16398)
+            else if (nDevId == (int)DEVICE_ID.X_AIO)
             {
                 byte[] model_name = new byte[200];
                 InvkGvLedApi.GvLedGetAIOModelName(nDevId,model_name);
                 return Encoding.UTF8.GetString(model_name).Replace("\0","");
             }
-            else if (nDevId == 16399)
+            else if (nDevId == (int)DEVICE_ID.X_AMP900)
             {
                 return "GP-AMP900";
             }
-            else if (nDevId == 16400)
+            else if (nDevId == (int)DEVICE_ID.X_208TIXEB)
             {
                 return "GC-N208TIXEB-11GC";
             }
-            else if (nDevId == 16401)
+            else if (nDevId == (int)DEVICE_ID.X_AC700G)
             {
                 return "GB-AC700G";
             }
-            else if (nDevId == 16402)
+            else if (nDevId == (int)DEVICE_ID.X_AIOV2)
             {
                 byte[] model_name = new byte[200];
                 InvkGvLedApi.GvLedGetAIOV2ModelName(nDevId,model_name);
