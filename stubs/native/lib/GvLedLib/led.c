@@ -14,7 +14,7 @@
 
 typedef unsigned int u32;
 
-/* the C# structs of typedef1.cs / typedef2.cs, field for field */
+/* the C# structs of GvLedStructs.cs, field for field */
 typedef struct { int nType, nSpeed; u32 dwTime1, dwTime2, dwTime3; int nMinBright, nMaxBright;
     u32 dwColor; int nAngle, nOn, nSync; } GVLED_CFG_V1;
 typedef struct { int nType, nSpeed, nBright, nClrIndex, nGlobalClr;
