@@ -1,5 +1,4 @@
 using System.Runtime.InteropServices;
-using UnmanagedType = System.Runtime.InteropServices.UnmanagedType;
 
 namespace QuavaLor
 {
