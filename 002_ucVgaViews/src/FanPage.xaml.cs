@@ -1052,7 +1052,7 @@ namespace ucVga.Views
                             0x40BDu, 0x40C9u, 0x40CEu, 0x40E5u,
                             0x40D9u
             };
-            if (lstLeftFan.Contains((uint)Vga_Controler.Current.info.SSID))
+            if (lstLeftFan.Contains(Vga_Controler.Current.info.SSID))
             {
                 m_nFanRealIndex[0] = 1; m_nFanRealIndex[1] = 0;
             }
@@ -1064,7 +1064,7 @@ namespace ucVga.Views
                             0x409Eu, 0x40A5u, 0x4041u, 0x4080u,
                             0x4055u, 0x4081u, 0x405Au, 0x4074u
             };
-            if (lstTrueFan.Contains((uint)Vga_Controler.Current.info.SSID))
+            if (lstTrueFan.Contains(Vga_Controler.Current.info.SSID))
             {
                 btn_both_fan.Style = this.FindResource("ToggleBothFanStyle") as Style;
                 btn_center_fan.Style = this.FindResource("ToggleCenterFanStyle") as Style;
@@ -1076,7 +1076,7 @@ namespace ucVga.Views
                             0x1470u, 0x4071u, 0x4072u
             };
             // This group uses the centre style on both buttons and narrows the left button to 220.
-            if (lstCenterFan.Contains((uint)Vga_Controler.Current.info.SSID))
+            if (lstCenterFan.Contains(Vga_Controler.Current.info.SSID))
             {
                 btn_both_fan.Width = 220;
 
@@ -1091,7 +1091,7 @@ namespace ucVga.Views
             };
             // This group swaps the two buttons' widths and spans, so the right button becomes the
             // wide one.
-            if (lstRightFan.Contains((uint)Vga_Controler.Current.info.SSID))
+            if (lstRightFan.Contains(Vga_Controler.Current.info.SSID))
             {
                 Grid.SetColumn(btn_center_fan, 1);
                 Grid.SetColumnSpan(btn_center_fan, 3);
@@ -1117,7 +1117,7 @@ namespace ucVga.Views
 
             // These three SSIDs hide the selection grid and show one tagged readout, which
             // MonitorTimer fills from whichever fan reports RPM.
-            if ((uint)Vga_Controler.Current.info.SSID == 0x40C4 || (uint)Vga_Controler.Current.info.SSID == 0x40C7 || (uint)Vga_Controler.Current.info.SSID == 0x40D6)
+            if (Vga_Controler.Current.info.SSID == 0x40C4 || Vga_Controler.Current.info.SSID == 0x40C7 || Vga_Controler.Current.info.SSID == 0x40D6)
             {
                 //one fans
                 grid_Fan.Visibility = Visibility.Collapsed;
@@ -1396,7 +1396,7 @@ namespace ucVga.Views
                 {
                     for (int j = 0; j < _defaultCurves[i].curve.Length; j++)
                     {
-                        if ((int)_defaultCurves[i].curve[j].Rpm > 0)
+                        if (_defaultCurves[i].curve[j].Rpm > 0)
                         {
                             lstValues.Add(_defaultCurves[i].curve[j].Rpm);
                             break;
@@ -1404,7 +1404,7 @@ namespace ucVga.Views
                     }
                 }
 
-                _nMinRpm = lstValues.Count > 0 ? (int)lstValues.Max() : 0;
+                _nMinRpm = lstValues.Count > 0 ? lstValues.Max() : 0;
             }
         }
 
