@@ -2055,7 +2055,7 @@ namespace ucVga.Views
 
         /// <summary>
         /// IsNvCard supports fan stop when the default curve has any point at 0 RPM; IsAmdCard
-        /// supports it when bit 0x80 of info.Feature is set; every other card reports no support.
+        /// supports it when info.Feature has the ZeroFan bit; every other card reports no support.
         /// _defaultCurve must be loaded first.
         /// </summary>
         private bool IsSupportFanStop()
@@ -2071,7 +2071,7 @@ namespace ucVga.Views
             }
             else if (Vga_Controler.Current.IsAmdCard)
             {
-                return (Vga_Controler.Current.info.Feature & 0x80) != 0;
+                return Vga_Controler.Current.info.IsSupport(Feature.ZeroFan);
 
             }
             return false;
