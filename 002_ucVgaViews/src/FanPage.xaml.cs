@@ -747,12 +747,11 @@ namespace ucVga.Views
 
             Point pt = e.GetPosition(CanvasGrid);
             historyPoint = new Point(pt.X, pt.Y);
-            Point position = pt;
 
             TipData.Text = GetPointText(nIndex);
             TipBox.Visibility = Visibility.Visible;
-            TipBox.SetValue(Canvas.LeftProperty, position.X);
-            TipBox.SetValue(Canvas.TopProperty, position.Y);
+            TipBox.SetValue(Canvas.LeftProperty, pt.X);
+            TipBox.SetValue(Canvas.TopProperty, pt.Y);
         }
 
         /// <summary>
@@ -1360,13 +1359,11 @@ namespace ucVga.Views
             {
                 List<int> lstMaxValues = new List<int>();
 
-                int value1 = _defaultCurves[0].curve[_defaultCurves[0].curve.Length - 1].Rpm;
-                lstMaxValues.Add(value1);
+                lstMaxValues.Add(_defaultCurves[0].curve[_defaultCurves[0].curve.Length - 1].Rpm);
 
                 foreach (int j in _FanIndex)
                 {
-                    int value = _defaultCurves[j].curve[_defaultCurves[j].curve.Length - 1].Rpm;
-                    lstMaxValues.Add(value);
+                    lstMaxValues.Add(_defaultCurves[j].curve[_defaultCurves[j].curve.Length - 1].Rpm);
                 }
 
                 _nMaxRpm = lstMaxValues.Min();
@@ -1428,8 +1425,7 @@ namespace ucVga.Views
             dMin = 0;
             if (Vga_Controler.Current.IsNvCard)
             {
-                int nMax = _nMaxRpm;
-                dMin = _nMinRpm * 100.0 / nMax;
+                dMin = _nMinRpm * 100.0 / _nMaxRpm;
             }
             else
             {
