@@ -125,8 +125,8 @@ namespace ucVga.Views
                 {
                     // Line layout is "time:source:message" followed by CRLF, with the time in the
                     // current culture's DateTime format.
-                    String Log_Time = "" + DateTime.Now.ToString() + ":" + Log_Source + ":" + Log_Message + "\r\n";
-                    System.IO.File.AppendAllText(f_logFilePathName, Log_Time);
+                    String Log_Line = "" + DateTime.Now.ToString() + ":" + Log_Source + ":" + Log_Message + "\r\n";
+                    System.IO.File.AppendAllText(f_logFilePathName, Log_Line);
                 }
             }
             catch (Exception ex)
@@ -174,15 +174,15 @@ namespace ucVga.Views
                 // shows 1300.
                 if (this.All_fan_text.Tag?.ToString() == "W4Fan1")
                 {
-                    int temp = 0;
+                    int rpm = 0;
                     int fan0 = monitor.FanRpm[0];
                     int fan1 = monitor.FanRpm[1];
                     if (fan0 > 0)
-                        temp = fan0;
+                        rpm = fan0;
                     if (fan1 > 0)
-                        temp = fan1;
+                        rpm = fan1;
 
-                    this.All_fan_text.Text = temp.ToString();
+                    this.All_fan_text.Text = rpm.ToString();
                 }
                 else
                 {
@@ -913,10 +913,10 @@ namespace ucVga.Views
                 lst.Add(data);
             }
 
-            ProfileNames value = new ProfileNames();
-            value.Name = (string)FindResource("AddProfiles");
-            value.Index = lstProfileName.Count;
-            lst.Add(value);
+            ProfileNames addItem = new ProfileNames();
+            addItem.Name = (string)FindResource("AddProfiles");
+            addItem.Index = lstProfileName.Count;
+            lst.Add(addItem);
 
             cmbProfile.ItemsSource = lst;
             cmbProfile.SelectedIndex = nIndex;
@@ -1241,12 +1241,12 @@ namespace ucVga.Views
         /// </summary>
         private void ViewProfile(FanSetting[] settings)
         {
-            FanSetting index = GetMinFanSetting(settings);
-            _curve = index.Curve;
+            FanSetting setting = GetMinFanSetting(settings);
+            _curve = setting.Curve;
 
-            fd_trigger.IsChecked = index.Stop;
+            fd_trigger.IsChecked = setting.Stop;
 
-            switch (index.Mode)
+            switch (setting.Mode)
             {
                 case FanSetting.FanMode.Auto:
                     imgAutoModeC.Opacity = 1;
@@ -1284,7 +1284,7 @@ namespace ucVga.Views
                     grid_Fan.IsEnabled = Vga_Controler.Current.FanCount > 2 ? false : true && Vga_Controler.Current.FanCount > 1;
                     btn_both_fan.IsChecked = btn_center_fan.IsChecked = true;
 
-                    ViewCurve(index.Curve, index.Curve.curve.Length);
+                    ViewCurve(setting.Curve, setting.Curve.curve.Length);
                     break;
 
                 case FanSetting.FanMode.Manual:
@@ -1305,7 +1305,7 @@ namespace ucVga.Views
 
                     btn_both_fan.IsChecked = btn_center_fan.IsChecked = true;
                     // Fixed mode draws one point at the stored speed, which Apply and Save send.
-                    _Percent = index.Speed;
+                    _Percent = setting.Speed;
                     ViewSpeed(_Percent);
                     _Mode = 1;
                     break;
@@ -1761,9 +1761,9 @@ namespace ucVga.Views
             }
             else if (cmbProfile.SelectedIndex >= 0 && cmbProfile.SelectedIndex != _CurrentProfile)
             {
-                string newProfileName = ProfileList[cmbProfile.SelectedIndex].Name;
+                string profileName = ProfileList[cmbProfile.SelectedIndex].Name;
 
-                if (!Vga_Controler.Profile.Get(ref settings, newProfileName))
+                if (!Vga_Controler.Profile.Get(ref settings, profileName))
                     for (int i = 0; i < settings.Length; i++)
                         settings[i] = DefaultProfile(i);
                 ViewProfile(settings);
@@ -1796,9 +1796,9 @@ namespace ucVga.Views
                 ProfileList.RemoveAll(u => u.Index == (int)btn_Del.Tag);
                 UpdateCmbProfile(ProfileList);
                 cmbProfile.SelectedIndex = nIndex;
-                string newProfileName = ProfileList[cmbProfile.SelectedIndex].Name;
+                string profileName = ProfileList[cmbProfile.SelectedIndex].Name;
 
-                if (!Vga_Controler.Profile.Get(ref this.settings, newProfileName))
+                if (!Vga_Controler.Profile.Get(ref this.settings, profileName))
                     for (int i = 0; i < settings.Length; i++)
                         settings[i] = DefaultProfile(i);
                 ViewProfile(this.settings);
