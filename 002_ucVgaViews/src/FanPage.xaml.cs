@@ -77,7 +77,7 @@ namespace ucVga.Views
         private FanCurve _defaultCurve = null;       //預設曲線列表
         /// <summary>
         /// Per-fan curves read from the card in LoadDevice; _defaultCurve is the one
-        /// GetMinDefaultFanSetting picks from these.
+        /// GetMinDefaultFanCurve picks from these.
         /// </summary>
         private FanCurve[] _defaultCurves = null;       //預設曲線列表
         /// <summary>
@@ -1026,11 +1026,11 @@ namespace ucVga.Views
                     }
                 }
 
-                // GetMaxRpm must run before GetMinDefaultFanSetting, which looks for a point whose
+                // GetMaxRpm must run before GetMinDefaultFanCurve, which looks for a point whose
                 // RPM equals _nMaxRpm.
                 GetMaxRpm();
                 GetMinRpm();
-                _defaultCurve = GetMinDefaultFanSetting(_defaultCurves);
+                _defaultCurve = GetMinDefaultFanCurve(_defaultCurves);
 
 
             }
@@ -1185,9 +1185,9 @@ namespace ucVga.Views
         /// last one wins. Fan 0's clone is used when there is one fan or no match. For example,
         /// with tops 3000 and 3200, _nMaxRpm is 3000 and fan 0 is chosen.
         /// </summary>
-        private FanCurve GetMinDefaultFanSetting(FanCurve[] fanCurves)
+        private FanCurve GetMinDefaultFanCurve(FanCurve[] fanCurves)
         {
-            FanCurve fan = fanCurves[0].DeepClone();
+            FanCurve curve = fanCurves[0].DeepClone();
             if(Vga_Controler.Current.FanCount > 1)
             {
                 int nMaxFan = _nMaxRpm;
@@ -1199,17 +1199,17 @@ namespace ucVga.Views
                         {
                             // A match returns the array element itself, not a clone, so changes to
                             // the result also change that _defaultCurves entry.
-                            fan = fanCurves[i];
+                            curve = fanCurves[i];
                             break;
                         }
                     }
                 }
             }
-            return fan;
+            return curve;
         }
 
         /// <summary>
-        /// Same selection as GetMinDefaultFanSetting, applied to stored settings: it returns the
+        /// Same selection as GetMinDefaultFanCurve, applied to stored settings: it returns the
         /// setting whose curve contains a point at _nMaxRpm, or a clone of the first one. Other
         /// cards than NVIDIA keep the page's setting in the first entry only (Apply), so they show it.
         /// </summary>
