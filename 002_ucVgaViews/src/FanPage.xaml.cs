@@ -1646,7 +1646,7 @@ namespace ucVga.Views
         /// </summary>
         private void RemoveAllPoint()
         {
-            Ellipse[] points = CanvasGrid.Children.OfType<Ellipse>().Select(r => r).ToArray();
+            Ellipse[] points = CanvasGrid.Children.OfType<Ellipse>().ToArray();
             foreach (var point in points)
                 CanvasGrid.Children.Remove(point);
         }
