@@ -75,8 +75,8 @@ namespace ucVga.Views
             arg.fromY = (int)LcdPage.cLast_Clip.rcClip.Top;
             arg.fromWidth = (int)LcdPage.cLast_Clip.rcClip.Width;
             arg.fromHeight = (int)LcdPage.cLast_Clip.rcClip.Height;
-            arg.newWidth = (int)320;
-            arg.newHeight = (int)170;
+            arg.newWidth = 320;
+            arg.newHeight = 170;
             try
             {
                 // If the text is not a number, softDepth keeps its default value.
@@ -143,7 +143,7 @@ namespace ucVga.Views
                 img.uSize = img_size;
                 // nType 1 pairs with the uncompressed mode 3, and nType 0 pairs with the RLE
                 // modes.
-                img.nType = m_nMode == 3 ? (int)1 : (int)0;
+                img.nType = m_nMode == 3 ? 1 : 0;
 
                 if (info != null)
                 {
@@ -163,9 +163,9 @@ namespace ucVga.Views
                     // Progress reaches 100 and shows 100 at the end; as a background thread it
                     // does not keep the program running should the transfer never end.
                     Thread.Sleep(1000);
-                    while ((int)device.Progress < 100)
+                    while (device.Progress < 100)
                     {
-                        SetProgress((int)device.Progress, true);
+                        SetProgress(device.Progress, true);
                         //读取进度
                     }
                     SetProgress(100, true);

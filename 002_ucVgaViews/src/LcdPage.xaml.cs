@@ -221,9 +221,9 @@ namespace ucVga.Views
             {
                 this.m_uLastDisplay = 255;
             }
-            this.chk_LCD.IsChecked = new bool?(bLed);
+            this.chk_LCD.IsChecked = bLed;
             this.cb_DisplayMode.SelectedIndex = nMode;
-            this.chk_CarouselInfo.IsChecked = new bool?(uDisplay != 0);
+            this.chk_CarouselInfo.IsChecked = uDisplay != 0;
             
             // The two arrays are paired by position: a box is ticked when its Display flag is set
             // in the mask. SetDisplay rebuilds the mask from the same checkbox order using bit i,
@@ -233,7 +233,7 @@ namespace ucVga.Views
                                             VgaPanel.Display.MEM_CLOCK, VgaPanel.Display.MEM_USAGE, VgaPanel.Display.FPS, VgaPanel.Display.TGP };
             for (int i = 0; i < display.Length; i++)
             {
-                checks[i].IsChecked = new bool?(((uint)display[i] & uDisplay) != 0);
+                checks[i].IsChecked = ((uint)display[i] & uDisplay) != 0;
             }
 
             // The interval items are "1" to "10", so an interval of n seconds selects index n-1;
@@ -245,7 +245,7 @@ namespace ucVga.Views
             // flag, not whether the sensor mask is non-zero.
             if (nMode == 3 || nMode == 5)
             {
-                this.chk_CarouselInfo.IsChecked = new bool?(nMode == 3 ? m_tplImg.bEnable : m_tplGif.bEnable);
+                this.chk_CarouselInfo.IsChecked = nMode == 3 ? m_tplImg.bEnable : m_tplGif.bEnable;
             }
             // The list first: setting the interval text sends the loop from the list.
             UpdateCarouselList(Carousel);
@@ -305,7 +305,7 @@ namespace ucVga.Views
             }
             foreach (TextBlock tb in this.cb_FontSize.Items)
             {
-                if (Convert.ToInt32((tb as TextBlock).Text) == param.nSize)
+                if (Convert.ToInt32(tb.Text) == param.nSize)
                 {
                     this.cb_FontSize.SelectedItem = tb;
                     break;
@@ -1016,7 +1016,7 @@ namespace ucVga.Views
             System.Threading.Thread.Sleep(1000);
             while (Device.Progress < 100)
             {
-                SetProgress((int)Device.Progress, true);
+                SetProgress(Device.Progress, true);
             }
             SetProgress(100, false);
         }
@@ -1267,7 +1267,7 @@ namespace ucVga.Views
             {
                 if(checks[i].IsChecked == true)
                 {
-                    uDisplay |= (uint)1 << i;
+                    uDisplay |= 1u << i;
                 }
             }
             Device.SetDisplay(uDisplay, cb_InfoInterval.SelectedIndex + 1);
