@@ -138,9 +138,8 @@ namespace ucVga.Views
                 {
                     ImageDealer.IsEnabled = btn_Cancel.IsEnabled = btn_OK.IsEnabled = false;
                 });
-                ulong img_size = (ulong)buff.Length;
                 img.pData = buff;
-                img.uSize = img_size;
+                img.uSize = (ulong)buff.Length;
                 // nType 1 pairs with the uncompressed mode 3, and nType 0 pairs with the RLE
                 // modes.
                 img.nType = m_nMode == 3 ? 1 : 0;

@@ -644,10 +644,9 @@ namespace ucVga.Views
                 // Choosing "None" on the trailing row itself changes nothing in the list.
                 if ((int)cb_candidate.Tag != CarouselList.Count - 1)
                 {
-                    ComboBox cb_none = sender as ComboBox;
                     CarouselList.RemoveAll(delegate (Carousel u)
                     {
-                        return u.Tag == (int)cb_none.Tag;
+                        return u.Tag == (int)cb_candidate.Tag;
                     });
                     if (CarouselList[CarouselList.Count - 1].Index != cb_candidate.Items.Count - 1)
                     {
@@ -932,7 +931,6 @@ namespace ucVga.Views
         {
             VgaPanel.IMG_DATA data = new VgaPanel.IMG_DATA();
             byte[] pData = null;
-            ulong size;
             using (StreamReader sr = new StreamReader(CutImagePage.GetSavePath(this.cb_DisplayMode.SelectedIndex, true)))
             {
                 using (MemoryStream ms = new MemoryStream())
@@ -947,9 +945,8 @@ namespace ucVga.Views
                     pData = ms.ToArray();
                 }
             }
-            size = (ulong)pData.Length;
             data.pData = pData;
-            data.uSize = size;
+            data.uSize = (ulong)pData.Length;
             data.nType = 2;
             return data;
         }
