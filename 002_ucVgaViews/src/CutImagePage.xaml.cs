@@ -82,7 +82,7 @@ namespace ucVga.Views
                 // If the text is not a number, softDepth keeps its default value.
                 arg.softDepth = Convert.ToInt32(tbSoftEdge.Text);
             }
-            catch (Exception ee)
+            catch (Exception)
             {
 
             }
