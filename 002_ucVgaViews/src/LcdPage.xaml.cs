@@ -201,15 +201,15 @@ namespace ucVga.Views
             this.txt_ModelName.Text = Current.info.Modelname;
             bool bLed = false;
             int nMode = Device.GetMode(ref bLed);
-            int nTimer = 0;
-            int nTime = 0;
+            int nInfoInterval = 0;
+            int nCarouselInterval = 0;
             uint uDisplay = 0;
             // nType is set before reading; the two GetImageTpl calls differ only in it.
             m_tplGif.nType = VgaPanel.TPL_CFG.TYPE.ANIMATION;
             m_tplImg.nType = VgaPanel.TPL_CFG.TYPE.IMAGE;
-            List<int> Carousel = new List<int>();
-            Device.GetDisplay(ref uDisplay, ref nTimer);
-            Device.GetLoop(Carousel, ref nTime);
+            List<int> loop = new List<int>();
+            Device.GetDisplay(ref uDisplay, ref nInfoInterval);
+            Device.GetLoop(loop, ref nCarouselInterval);
             Device.GetImageTpl(ref m_tplImg);
             Device.GetImageTpl(ref m_tplGif);
             this.m_uLastDisplay = this.m_uDisplay = uDisplay;
@@ -239,7 +239,7 @@ namespace ucVga.Views
             // The interval items are "1" to "10", so an interval of n seconds selects index n-1;
             // for example, 3 selects index 2. An interval of 0 gives -1, which leaves nothing
             // selected.
-            this.cb_InfoInterval.SelectedIndex = nTimer - 1;
+            this.cb_InfoInterval.SelectedIndex = nInfoInterval - 1;
 
             // In image and GIF modes the information checkbox shows the overlay template's enable
             // flag, not whether the sensor mask is non-zero.
@@ -248,8 +248,8 @@ namespace ucVga.Views
                 this.chk_CarouselInfo.IsChecked = nMode == 3 ? m_tplImg.bEnable : m_tplGif.bEnable;
             }
             // The list first: setting the interval text sends the loop from the list.
-            UpdateCarouselList(Carousel);
-            this.tb_CarouselInserval.Text = nTime.ToString();
+            UpdateCarouselList(loop);
+            this.tb_CarouselInserval.Text = nCarouselInterval.ToString();
             // DisplayModeUpdate shows that mode's panels first, as the mode drop-down does: its
             // CloseAll clears the preview (tbLastSelect is not yet set), so ViewMediaTpl then loads
             // the saved media into it.
@@ -444,15 +444,15 @@ namespace ucVga.Views
                 this.row_CarouselInfo.Height = new GridLength(57.116);
                 // The digit comes from the item's element name. For example, tb_ENTHUSIAST02 gives
                 // "2", which selects Faith2.bmp or Logo_Faith2.bmp.
-                string SEnthusiast = ((TextBlock)this.cb_DisplayMode.SelectedItem).Name;
-                string sSEnthusiast = SEnthusiast.Substring(SEnthusiast.Length - 1);
+                string sItemName = ((TextBlock)this.cb_DisplayMode.SelectedItem).Name;
+                string sDigit = sItemName.Substring(sItemName.Length - 1);
                 if (this.chk_CarouselInfo.IsChecked == false)
                 {
-                    this.ig_LCD.Source = new BitmapImage(new Uri("pack://application:,,,/ucVga;component/Resources/LCD/Logo_Faith" + sSEnthusiast + ".bmp"));
+                    this.ig_LCD.Source = new BitmapImage(new Uri("pack://application:,,,/ucVga;component/Resources/LCD/Logo_Faith" + sDigit + ".bmp"));
                     this.tb_Tips.Text = (string)this.FindResource("Enable carousel");
                     return;
                 }
-                this.ig_LCD.Source = new BitmapImage(new Uri("pack://application:,,,/ucVga;component/Resources/LCD/Faith" + sSEnthusiast + ".bmp"));
+                this.ig_LCD.Source = new BitmapImage(new Uri("pack://application:,,,/ucVga;component/Resources/LCD/Faith" + sDigit + ".bmp"));
                 this.grid_CarouselInfo.Visibility = Visibility.Visible;
                 this.tb_Tips.Text = (string)this.FindResource("Customize LED");
                 this.tb_Hyperlink.Visibility = Visibility.Visible;
@@ -834,18 +834,18 @@ namespace ucVga.Views
         /// </summary>
         public static string GetSavePath(int nMode, bool bCopy = false)
         {
-            string[] str = { "static", "text", "animation" };
-            string[] str1 = { ".bmp", ".bmp", ".gif" };
+            string[] names = { "static", "text", "animation" };
+            string[] suffixes = { ".bmp", ".bmp", ".gif" };
             string folder = Path.Combine(AssemblyDirectory, "Assets\\");
             if (!Directory.Exists(folder))
             {
                 Directory.CreateDirectory(folder);
             }
-            string path = Path.Combine(folder, str[nMode - 3] + str1[nMode - 3]);
+            string path = Path.Combine(folder, names[nMode - 3] + suffixes[nMode - 3]);
             if(bCopy)//复制文件避免占用
             {
-                File.Copy(path, Path.Combine(Path.GetTempPath(), str[nMode - 3] + str1[nMode - 3]), true);
-                path = Path.Combine(Path.GetTempPath(), str[nMode - 3] + str1[nMode - 3]);
+                File.Copy(path, Path.Combine(Path.GetTempPath(), names[nMode - 3] + suffixes[nMode - 3]), true);
+                path = Path.Combine(Path.GetTempPath(), names[nMode - 3] + suffixes[nMode - 3]);
             }
             return path;
         }
@@ -937,10 +937,10 @@ namespace ucVga.Views
                 {
                     byte[] arrDatabyte = new byte[512];
 
-                    int Res;
-                    while ((Res = sr.BaseStream.Read(arrDatabyte, 0, arrDatabyte.Length)) > 0)
+                    int bytesRead;
+                    while ((bytesRead = sr.BaseStream.Read(arrDatabyte, 0, arrDatabyte.Length)) > 0)
                     {
-                        ms.Write(arrDatabyte, 0, Res);
+                        ms.Write(arrDatabyte, 0, bytesRead);
                     }
                     pData = ms.ToArray();
                 }
@@ -1067,9 +1067,9 @@ namespace ucVga.Views
             {
                 if (e.LeftButton != MouseButtonState.Pressed)
                     return;
-                System.Windows.Point dragStart2 = e.GetPosition(this.canvas_LCD);
-                double newLeft = Canvas.GetLeft(this.ig_Status) + (dragStart2.X - this.dragStart_status.X);
-                double newTop = Canvas.GetTop(this.ig_Status) + (dragStart2.Y - this.dragStart_status.Y);
+                System.Windows.Point position = e.GetPosition(this.canvas_LCD);
+                double newLeft = Canvas.GetLeft(this.ig_Status) + (position.X - this.dragStart_status.X);
+                double newTop = Canvas.GetTop(this.ig_Status) + (position.Y - this.dragStart_status.Y);
                 if (newLeft < 0)
                 {
                     newLeft = 0;
@@ -1088,7 +1088,7 @@ namespace ucVga.Views
                 }
                 Canvas.SetLeft(this.ig_Status, newLeft);
                 Canvas.SetTop(this.ig_Status, newTop);
-                this.dragStart_status = dragStart2;
+                this.dragStart_status = position;
             }
         }
         /// <summary>
