@@ -152,7 +152,7 @@ namespace ucVga.Views
                     img.nDelay = info.lstDelay[0];
                 }
 
-                bool bMd5 = false;
+                bool bFinish = false;
                 // The service is stopped before the transfer and restarted on both branches below.
                 QuavaLor.GvDisplay.execnowait(System.IO.Path.Combine(DeviceControl.AssemblyDirectory, @"Service//MonitorService.exe"), "stop");
                 // 启线程查询发送进度
@@ -174,7 +174,7 @@ namespace ucVga.Views
                 bool bSent = false;
                 try
                 {
-                    bSent = device.SendImage(img, ref bMd5);
+                    bSent = device.SendImage(img, ref bFinish);
                 }
                 catch (Exception)
                 {
