@@ -76,7 +76,7 @@ namespace ucVga.Views
         /// </summary>
         private VgaPanel.TPL_CFG m_tplImg = new VgaPanel.TPL_CFG();
         private VgaPanel.TPL_CFG m_tplGif = new VgaPanel.TPL_CFG();
-        public static BitmapSource bt;
+        public static BitmapSource cutBitmap;
         /// <summary>
         /// Static path of the file picked for upload, set together with cLast_Clip.sPath just
         /// before the crop dialog opens.
