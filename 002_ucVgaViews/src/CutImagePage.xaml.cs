@@ -46,7 +46,7 @@ namespace ucVga.Views
 
         private void ImageDealer_OnOnCutImaging(object sender, RoutedEventArgs e)
         {
-            LcdPage.cutBitmap = ((BitmapSource)e.OriginalSource);
+            LcdPage.cutBitmap = (BitmapSource)e.OriginalSource;
         }
 
         /// <summary>

@@ -187,7 +187,7 @@ namespace ucVga.Views
                 return;
 
             Device = new VgaPanel(CurrentId, LedId(CurrentId));
-            UICulture((sCurrent_lang));
+            UICulture(sCurrent_lang);
             LoadSetting();
         }
         /// <summary>
@@ -269,7 +269,7 @@ namespace ucVga.Views
         private VgaPanel.TextParam GetTextParam()
         {
             VgaPanel.TextParam param = new VgaPanel.TextParam();
-            param.Font = ((this.cb_font.SelectedItem as FontNames).FontName);
+            param.Font = (this.cb_font.SelectedItem as FontNames).FontName;
             param.nSize = Convert.ToInt32((this.cb_FontSize.SelectedItem as TextBlock).Text);
             param.bBold = (this.chk_Blod.IsChecked == true);
             param.bItalics = (this.chk_Italic.IsChecked == true);
@@ -312,7 +312,7 @@ namespace ucVga.Views
                 }
             }
             // The preview is three times the panel's scale, so a saved size of 24 is shown at 72.
-            this.tb_ShowText.FontSize = (param.nSize * 3);
+            this.tb_ShowText.FontSize = param.nSize * 3;
             this.chk_Blod.IsChecked = param.bBold;
             this.chk_Italic.IsChecked = param.bItalics;
             this.tb_ShowText.Text = this.tb_Front.Text = param.Text;
