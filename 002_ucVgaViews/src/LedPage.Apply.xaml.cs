@@ -109,7 +109,7 @@ namespace ucVga.Views
             if (settingTmp.Style < 0) //Temperature Pattern
             {
                 settingTmp.CmbIndex = cb_monitoring_item.SelectedIndex;
-                lstCardStyle[Vga_Controler.CurrentId] = (int)cb_monitoring_item.SelectedIndex;
+                lstCardStyle[Vga_Controler.CurrentId] = cb_monitoring_item.SelectedIndex;
                 settings[0] = settingTmp.Clone();
 
                 for (int i = 0; i < settings.Length; i++)
@@ -525,8 +525,8 @@ namespace ucVga.Views
             Button CusColorBtn = sender as Button;
             if (CusColorBtn == null)
                 return;
-            if ((Visibility)cb_ColorShift.Visibility == Visibility.Visible && cb_ColorShift.SelectedIndex == 1 ||
-                (Visibility)cb_TriColor.Visibility == Visibility.Visible && cb_TriColor.SelectedIndex == 2)
+            if (cb_ColorShift.Visibility == Visibility.Visible && cb_ColorShift.SelectedIndex == 1 ||
+                cb_TriColor.Visibility == Visibility.Visible && cb_TriColor.SelectedIndex == 2)
                 CusColorBtn.Opacity = 1;
             else
                 return;            
@@ -570,24 +570,24 @@ namespace ucVga.Views
 
             if (nStyle == 6)
             {
-                cb_ColorShift.SelectedIndex = (int)nIndex;
+                cb_ColorShift.SelectedIndex = nIndex;
             }
             if (nStyle == 9)
             {
-                cb_ColorShift.SelectedIndex = (int)nIndex;
+                cb_ColorShift.SelectedIndex = nIndex;
             }
             if (nStyle == 13)
             {
-                cb_ColorShift.SelectedIndex = (int)nIndex;
+                cb_ColorShift.SelectedIndex = nIndex;
             }
             // Style 11 writes whichever of the two combos is visible, or both if both are.
-            if ((nStyle == 11) && (Visibility)cb_TriColor.Visibility == Visibility.Visible) // For Tricolor setting
+            if ((nStyle == 11) && cb_TriColor.Visibility == Visibility.Visible) // For Tricolor setting
             {
-                cb_TriColor.SelectedIndex = (int)nIndex;
+                cb_TriColor.SelectedIndex = nIndex;
             }
-            if ((nStyle == 11) && (Visibility)cb_ColorShift.Visibility == Visibility.Visible) // For enable Color shift and pulse
+            if ((nStyle == 11) && cb_ColorShift.Visibility == Visibility.Visible) // For enable Color shift and pulse
             {
-                cb_ColorShift.SelectedIndex = (int)nIndex;
+                cb_ColorShift.SelectedIndex = nIndex;
             }
         }
 
@@ -618,11 +618,11 @@ namespace ucVga.Views
             {
                 return cb_ColorShift.SelectedIndex;
             }
-            if ((nStyle == 11) && (Visibility)cb_ColorShift.Visibility == Visibility.Visible) // For enable Color shift and pulse
+            if ((nStyle == 11) && cb_ColorShift.Visibility == Visibility.Visible) // For enable Color shift and pulse
             {
                 return cb_ColorShift.SelectedIndex;
             }
-            if ((nStyle == 11) && (Visibility)cb_TriColor.Visibility == Visibility.Visible) // For Tricolor setting
+            if ((nStyle == 11) && cb_TriColor.Visibility == Visibility.Visible) // For Tricolor setting
             {
                 return cb_TriColor.SelectedIndex;
             }
@@ -791,8 +791,8 @@ namespace ucVga.Views
         /// </summary>
         private void qscButton_DecreaseClick(object sender, RoutedEventArgs e)
         {
-            if (((Visibility)cb_ColorShift.Visibility == Visibility.Visible && cb_ColorShift.SelectedIndex == 1) ||
-                ((Visibility)cb_TriColor.Visibility == Visibility.Visible && cb_TriColor.SelectedIndex == 2))// For Enable Color shift and Pulse
+            if ((cb_ColorShift.Visibility == Visibility.Visible && cb_ColorShift.SelectedIndex == 1) ||
+                (cb_TriColor.Visibility == Visibility.Visible && cb_TriColor.SelectedIndex == 2))// For Enable Color shift and Pulse
             {
                 if (_ColorIndex < 3)
                     return;
@@ -835,8 +835,8 @@ namespace ucVga.Views
         /// </summary>
         private void qscButton_AddClick(object sender, RoutedEventArgs e)
         {
-            if (((Visibility)cb_ColorShift.Visibility == Visibility.Visible && cb_ColorShift.SelectedIndex == 1) ||
-                ((Visibility)cb_TriColor.Visibility == Visibility.Visible && cb_TriColor.SelectedIndex == 2))// For Enable Color shift and Pulse
+            if ((cb_ColorShift.Visibility == Visibility.Visible && cb_ColorShift.SelectedIndex == 1) ||
+                (cb_TriColor.Visibility == Visibility.Visible && cb_TriColor.SelectedIndex == 2))// For Enable Color shift and Pulse
             {
                 if (_ColorIndex > 7)
                     return;
@@ -1012,7 +1012,7 @@ namespace ucVga.Views
                     }
 
             }
-            lstCardStyle[Vga_Controler.CurrentId] = (int)cb_monitoring_item.SelectedIndex;
+            lstCardStyle[Vga_Controler.CurrentId] = cb_monitoring_item.SelectedIndex;
         }
 
         /// <summary>
@@ -1034,8 +1034,8 @@ namespace ucVga.Views
         /// </summary>
         private void qscButton_Click(object sender, RoutedEventArgs e)
         {
-            if (((Visibility)cb_ColorShift.Visibility == Visibility.Visible && cb_ColorShift.SelectedIndex == 1) ||
-                ((Visibility)cb_TriColor.Visibility == Visibility.Visible && cb_TriColor.SelectedIndex == 2))// For Enable Color shift and Pulse)
+            if ((cb_ColorShift.Visibility == Visibility.Visible && cb_ColorShift.SelectedIndex == 1) ||
+                (cb_TriColor.Visibility == Visibility.Visible && cb_TriColor.SelectedIndex == 2))// For Enable Color shift and Pulse)
             {
                 Button qscButton = sender as Button;
                 if (qscButton == null)
@@ -1088,7 +1088,7 @@ namespace ucVga.Views
             dicArea.Add(N407TAM_Grid, _N407TAMLcdAreas);
             foreach(KeyValuePair<Grid, Shape[]> kvp in dicArea)
             {
-                if ((Visibility)kvp.Key.Visibility == Visibility.Visible)
+                if (kvp.Key.Visibility == Visibility.Visible)
                     return kvp.Value;
             }
             return null;
@@ -1106,7 +1106,7 @@ namespace ucVga.Views
             dicArea.Add(N407TAM_Grid, _N407TAMLcdButton);
             foreach (KeyValuePair<Grid, Button[]> kvp in dicArea)
             {
-                if ((Visibility)kvp.Key.Visibility == Visibility.Visible)
+                if (kvp.Key.Visibility == Visibility.Visible)
                     return kvp.Value;
             }
             return null;

@@ -370,7 +370,7 @@ namespace ucVga.Views
             // Pattern buttons are rebuilt for the current LED id across all areas, and then the
             // button for tag is marked selected.
             Style_Pattern_Button(DeviceControl.LedId(Vga_Controler.CurrentId), AREA.All, false);
-            Pattern_Obj.Set_But_Selected((int)tag);
+            Pattern_Obj.Set_But_Selected(tag);
         }
 
         /// <summary>
