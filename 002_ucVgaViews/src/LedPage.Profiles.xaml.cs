@@ -129,7 +129,7 @@ namespace ucVga.Views
                 Vga_Controler.Profile.List(ref lstProfileName, ref currentItem, "Leds");
                 // Removing the entry from the combo's own list keeps it aligned with
                 // lstProfileName before UpdateCmbProfile rebuilds the view.
-                _ = items.RemoveAll(u => u.Index == (int)btn_Del.Tag);
+                items.RemoveAll(u => u.Index == (int)btn_Del.Tag);
                 UpdateCmbProfile(items);
 
                 cmbProfile.SelectedIndex = currentItem;
@@ -189,15 +189,15 @@ namespace ucVga.Views
                 // RefreshStyle act on it alone; the selection is reset to null after the loop.
                 _AreaSelects = new int[] { i };
                 _Color = clr;
-                // The array named _ is sized 8, matching nColors as ViewProfile sets it up. It
-                // takes the area's first nColors.Length colours and becomes the custom colour list
-                // for that area's style.
-                var _ = new uint[8];
+                // customColors is sized 8, matching nColors as ViewProfile sets it up. It takes the
+                // area's first nColors.Length colours and becomes the custom colour list for that
+                // area's style.
+                var customColors = new uint[8];
                 for (int j = 0; j < nColors.Length; j++)
                 {
-                    _[j] = cfg.clrArray[j];
+                    customColors[j] = cfg.clrArray[j];
                 }
-                lstCustomClr[cfg.Style] = _;
+                lstCustomClr[cfg.Style] = customColors;
                 SetColorIndex(cfg.Style, cfg.CmbIndex);
                 RefreshStyle(nStyle);
             }
