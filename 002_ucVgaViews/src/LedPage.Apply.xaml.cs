@@ -409,7 +409,7 @@ namespace ucVga.Views
 
                 // Only the low byte of DeviceId is compared. For example, 0x0112 has low byte 0x12
                 // = 18 and gets Dazzle mapped to style 11 when all areas are selected.
-                if (((DeviceId & 0xFF) == 18) || ((DeviceId & 0xFF) == 22))
+                if (((DeviceId & 0xFF) == (int)DeviceDefs.LgId.N3Ring) || ((DeviceId & 0xFF) == (int)DeviceDefs.LgId.N3R_with_BK))
                 {
                     if (Area == AREA.All)
                     {
@@ -427,7 +427,7 @@ namespace ucVga.Views
                 // Tricolor always appears on a gaming box. Elsewhere it is excluded for low byte
                 // 13, ring devices and VGA, and the N40 family gets it only for All or AllFan.
                 if (IsGamingBox() ||
-                    (!((DeviceId & 0xFF) == 13 || Is3Ring() || Is3RingWithBk() || IsVGA()) &&
+                    (!((DeviceId & 0xFF) == (int)DeviceDefs.LgId.N30 || Is3Ring() || Is3RingWithBk() || IsVGA()) &&
                     (Area == AREA.All || Area == AREA.AllFan || !(IsN40() || IsN407TAE() || IsN407TAM()))))
                 {
                     Pattern_SingleInfo = new Pattern_But_Usercontrol.Pattern_Info();
@@ -447,7 +447,7 @@ namespace ucVga.Views
 
                     // Low bytes 19, 20 and 21 get Rainbow (10), Claws (9) and Dazzle (13) in that
                     // order.
-                    if ((DeviceId & 0xFF) == 19 || (DeviceId & 0xFF) == 20 || (DeviceId & 0xFF) == 21)
+                    if ((DeviceId & 0xFF) == (int)DeviceDefs.LgId.N40_Series || (DeviceId & 0xFF) == (int)DeviceDefs.LgId.N407TAM_Series || (DeviceId & 0xFF) == (int)DeviceDefs.LgId.N407TAE_Series)
                     {
                         Pattern_SingleInfo = new Pattern_But_Usercontrol.Pattern_Info();
                         Pattern_SingleInfo.PatternType = 41;
@@ -459,7 +459,7 @@ namespace ucVga.Views
                         }
                     }
 
-                    if ((DeviceId & 0xFF) == 19 || (DeviceId & 0xFF) == 20 || (DeviceId & 0xFF) == 21)
+                    if ((DeviceId & 0xFF) == (int)DeviceDefs.LgId.N40_Series || (DeviceId & 0xFF) == (int)DeviceDefs.LgId.N407TAM_Series || (DeviceId & 0xFF) == (int)DeviceDefs.LgId.N407TAE_Series)
                     {
                         Pattern_SingleInfo = new Pattern_But_Usercontrol.Pattern_Info();
                         Pattern_SingleInfo.PatternType = 40;
@@ -471,7 +471,7 @@ namespace ucVga.Views
                         }
                     }
 
-                    if ((DeviceId & 0xFF) == 19 || (DeviceId & 0xFF) == 20 || (DeviceId & 0xFF) == 21)
+                    if ((DeviceId & 0xFF) == (int)DeviceDefs.LgId.N40_Series || (DeviceId & 0xFF) == (int)DeviceDefs.LgId.N407TAM_Series || (DeviceId & 0xFF) == (int)DeviceDefs.LgId.N407TAE_Series)
                     {
                         Pattern_SingleInfo = new Pattern_But_Usercontrol.Pattern_Info();
                         Pattern_SingleInfo.PatternType = 58;

@@ -84,7 +84,7 @@ namespace ucVga.Views
 
             // Cards whose LED id has low byte 20 use their own layout. For example, in mode 1 the
             // date region sits at 614,820 with size 214 by 44 instead of at 636,830.
-            if ((DeviceControl.LedId(Vga_Controler.CurrentId) & 0xff) == 20)
+            if ((DeviceControl.LedId(Vga_Controler.CurrentId) & 0xff) == (int)DeviceDefs.LgId.N407TAM_Series)
             {
                 display = new Dictionary<int, List<double[]>>()
                 {
@@ -228,9 +228,9 @@ namespace ucVga.Views
             int n = Convert.ToInt32((sender as Shape).Tag);
             for (var i = 0; i < colorAreas.Length; i++)
                 colorAreas[i].Opacity = 0.3;
-            if ((DeviceControl.LedId(Vga_Controler.CurrentId) & 0xff) == 21)
+            if ((DeviceControl.LedId(Vga_Controler.CurrentId) & 0xff) == (int)DeviceDefs.LgId.N407TAE_Series)
                 colorAreas[n + 3].Opacity = 1.0f;
-            else if ((DeviceControl.LedId(Vga_Controler.CurrentId) & 0xff) == 20)
+            else if ((DeviceControl.LedId(Vga_Controler.CurrentId) & 0xff) == (int)DeviceDefs.LgId.N407TAM_Series)
                 colorAreas[n + 6].Opacity = 1.0f;
             else
                 colorAreas[n + 7].Opacity = 1.0f;
@@ -250,9 +250,9 @@ namespace ucVga.Views
                 && nStyle != 4 && nStyle != 8) {
                 SelectAllCirle(true);
             } else { 
-            if ((DeviceControl.LedId(Vga_Controler.CurrentId) & 0xff) == 21)
+            if ((DeviceControl.LedId(Vga_Controler.CurrentId) & 0xff) == (int)DeviceDefs.LgId.N407TAE_Series)
                 _AreaSelects = new int[] { n + 3 };
-            else if ((DeviceControl.LedId(Vga_Controler.CurrentId) & 0xff) == 20)
+            else if ((DeviceControl.LedId(Vga_Controler.CurrentId) & 0xff) == (int)DeviceDefs.LgId.N407TAM_Series)
                 _AreaSelects = new int[] { n + 6 };
             else
                 _AreaSelects = new int[] { n + 7 };
@@ -277,9 +277,9 @@ namespace ucVga.Views
             // low byte 21, 6 to 29 for 20, and 7 to 30 otherwise.
             for (var i = 0; i < 24; i++)
             {
-                if ((DeviceControl.LedId(Vga_Controler.CurrentId) & 0xff) == 21)
+                if ((DeviceControl.LedId(Vga_Controler.CurrentId) & 0xff) == (int)DeviceDefs.LgId.N407TAE_Series)
                     selected.Add(i + 3);
-                else if ((DeviceControl.LedId(Vga_Controler.CurrentId) & 0xff) == 20)
+                else if ((DeviceControl.LedId(Vga_Controler.CurrentId) & 0xff) == (int)DeviceDefs.LgId.N407TAM_Series)
                     selected.Add(i + 6);
                 else
                     selected.Add(i + 7);
@@ -287,9 +287,9 @@ namespace ucVga.Views
 
             // Three more areas right after the ring are added, making 27 consecutive colour areas,
             // for example 6 to 32 for low byte 20.
-            if ((DeviceControl.LedId(Vga_Controler.CurrentId) & 0xff) == 21)
+            if ((DeviceControl.LedId(Vga_Controler.CurrentId) & 0xff) == (int)DeviceDefs.LgId.N407TAE_Series)
                 selected.AddRange(new int[] { 27, 28, 29 });
-            else if ((DeviceControl.LedId(Vga_Controler.CurrentId) & 0xff) == 20)
+            else if ((DeviceControl.LedId(Vga_Controler.CurrentId) & 0xff) == (int)DeviceDefs.LgId.N407TAM_Series)
                 selected.AddRange(new int[] { 30, 31, 32 });
             else
                 selected.AddRange(new int[] { 31, 32, 33 });

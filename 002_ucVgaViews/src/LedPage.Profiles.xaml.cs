@@ -685,7 +685,7 @@ namespace ucVga.Views
                     cfg.fanClrArray = settings[1].fanClrArray.Clone() as uint[];
                 for (int i = 0; i < clone.Length; i++)
                 {
-                    if ((DeviceControl.LedId(Vga_Controler.CurrentId) & 0xff) == 0x15)//N407TAM
+                    if ((DeviceControl.LedId(Vga_Controler.CurrentId) & 0xff) == (int)DeviceDefs.LgId.N407TAE_Series)
                     {
                         if (clone[i] < 3)
                         {
@@ -703,7 +703,7 @@ namespace ucVga.Views
                             cfg.fanClrArray[clone[i] - 3] = cfg.Color;
                         }
                     }
-                    else if ((DeviceControl.LedId(Vga_Controler.CurrentId) & 0xff) == 0x14)//N407TAE
+                    else if ((DeviceControl.LedId(Vga_Controler.CurrentId) & 0xff) == (int)DeviceDefs.LgId.N407TAM_Series)
                     {
                         if (clone[i] < 6)
                         {
