@@ -140,7 +140,7 @@ namespace ucVga.Views
                     switch (dev.Value)
                     {
                         case 0:
-                            Card.GetMonitorData(new[] { 7 }, ref Monitor);
+                            Card.GetMonitorData(new[] { (int)Perf.Temperature }, ref Monitor);
                             // Two limits split three bands: 40 or less, above 40 up to 70, and
                             // above 70; a temperature of 55 gives the second colour.
                             if (Monitor.Temperature <= 40)
@@ -151,7 +151,7 @@ namespace ucVga.Views
                                 Color = MonitorCollors[2];
                             break;
                         case 1:
-                            Card.GetMonitorData(new[] { 8 }, ref Monitor);
+                            Card.GetMonitorData(new[] { (int)Perf.GpuUsage }, ref Monitor);
                             // Uses the same 40 and 70 limits as temperature; a usage of 85 gives
                             // the third colour.
                             if (Monitor.GpuUsage <= 40)
@@ -162,7 +162,7 @@ namespace ucVga.Views
                                 Color = MonitorCollors[2];
                             break;
                         case 2:
-                            Card.GetMonitorData(new[] { 5 }, ref Monitor);
+                            Card.GetMonitorData(new[] { (int)Perf.FanRpm }, ref Monitor);
                             // Only the first fan's speed is judged, with limits of 1500 and 2200
                             // rpm, so 1800 rpm gives the second colour.
                             if (Monitor.FanRpm[0] <= 1500)
