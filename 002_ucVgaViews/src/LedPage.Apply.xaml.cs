@@ -150,7 +150,7 @@ namespace ucVga.Views
                     {
                         // The old style and colour are read before the entry is replaced, so the
                         // device-specific rules below can put them back.
-                        int iCmbIndex = settings[i].Style;
+                        int nStyle = settings[i].Style;
                         uint iColor = settings[i].Color;
                         settings[i] = settingTmp.Clone();
                         settings[i].Area = i;
@@ -165,11 +165,11 @@ namespace ucVga.Views
                         // are not moved to the new pattern.
                         if (IsN40() && i > 4)
                         {
-                            settings[i].Style = iCmbIndex;
+                            settings[i].Style = nStyle;
                         }
                         if (IsN407TAM() && i > 3)
                         {
-                            settings[i].Style = iCmbIndex;
+                            settings[i].Style = nStyle;
                         }
                         
                         // The device check sits in the loop condition, so the 24 fan colours are

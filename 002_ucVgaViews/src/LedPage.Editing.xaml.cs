@@ -558,12 +558,12 @@ namespace ucVga.Views
             // Finds the button type whose stored style equals the zone's style. With no match
             // FirstOrDefault gives the default key 0. A zone that is switched off always shows
             // button 8, the off pattern in RefreshStyle.
-            var style = Styles.FirstOrDefault(s => s.Value == settings[nIndex + 1].Style).Key;
+            var patternType = Styles.FirstOrDefault(s => s.Value == settings[nIndex + 1].Style).Key;
             if (!settings[nIndex + 1].On)
             {
-                style = 8;
+                patternType = 8;
             }
-            Pattern_Obj.Set_But_Selected(style);
+            Pattern_Obj.Set_But_Selected(patternType);
         }
 
         #region static private function
@@ -611,9 +611,9 @@ namespace ucVga.Views
                     case (int)DeviceDefs.LgId.RX590_N30:
                         // Some layouts depend on the model name text as well as the LED id, so
                         // txt_ModelName must already be set, as LoadDevice does.
-                        var n30 = txt_ModelName.Text.IndexOf("GV-N40") > -1;
-                        var n50 = txt_ModelName.Text.IndexOf("GV-R79") > -1;
-                        if (n30 || n50)
+                        var isN40Model = txt_ModelName.Text.IndexOf("GV-N40") > -1;
+                        var isR79Model = txt_ModelName.Text.IndexOf("GV-R79") > -1;
+                        if (isN40Model || isR79Model)
                         {
                             VGA_N40Grid.Visibility = Visibility.Visible;
                         }

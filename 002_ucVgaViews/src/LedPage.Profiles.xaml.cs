@@ -178,12 +178,12 @@ namespace ucVga.Views
                 shapes[i].Fill = new SolidColorBrush(Color.FromRgb((byte)(clr >> 16), (byte)((clr >> 8) & 0xff), (byte)(clr & 0xff)));
                 // Styles maps a button key to a style value. The reverse lookup finds the key, and
                 // a style with no entry gives 0.
-                int nStyle = Styles.FirstOrDefault(s => s.Value == cfg.Style).Key;
+                int patternType = Styles.FirstOrDefault(s => s.Value == cfg.Style).Key;
                 // A switched-off area is shown with style key 8, the same key ViewProfile uses for
                 // off.
                 if (!cfg.On)
                 {
-                    nStyle = 8;
+                    patternType = 8;
                 }
                 // _AreaSelects and _Color are narrowed to this one area so that SetColorIndex and
                 // RefreshStyle act on it alone; the selection is reset to null after the loop.
@@ -199,7 +199,7 @@ namespace ucVga.Views
                 }
                 lstCustomClr[cfg.Style] = customColors;
                 SetColorIndex(cfg.Style, cfg.CmbIndex);
-                RefreshStyle(nStyle);
+                RefreshStyle(patternType);
             }
             // Clearing the selection puts later handlers back into all-areas mode.
             _AreaSelects = null;
@@ -358,19 +358,19 @@ namespace ucVga.Views
                 _AreaSelects = new int[] { led.Area - 1 };
             }
             SetColorControlColor(_Color);
-            int tag = Styles.FirstOrDefault(s => s.Value == led.Style).Key;
+            int patternType = Styles.FirstOrDefault(s => s.Value == led.Style).Key;
             // An off config overrides the style key with 8 before the pattern button is chosen.
             if (!led.On)
             {
-                tag = 8;
+                patternType = 8;
             }
             this.SetColorIndex(led.Style, led.CmbIndex);
-            RefreshStyle(tag);
+            RefreshStyle(patternType);
 
             // Pattern buttons are rebuilt for the current LED id across all areas, and then the
-            // button for tag is marked selected.
+            // button for patternType is marked selected.
             Style_Pattern_Button(DeviceControl.LedId(Vga_Controler.CurrentId), AREA.All, false);
-            Pattern_Obj.Set_But_Selected(tag);
+            Pattern_Obj.Set_But_Selected(patternType);
         }
 
         /// <summary>
@@ -502,12 +502,12 @@ namespace ucVga.Views
             string profile = "";
             if (nDeviceId >= 0)
             {
-                int newItem = 0;
+                int currentItem = 0;
                 if (Vga_Controler.Profile == null)
                     Vga_Controler.Profile = new Profile(sProfileId);
-                Vga_Controler.Profile.List(ref lstProfileName, ref newItem, "Leds");
-                // newItem comes back from List as the index of the current profile.
-                profile = lstProfileName[newItem];
+                Vga_Controler.Profile.List(ref lstProfileName, ref currentItem, "Leds");
+                // currentItem comes back from List as the index of the current profile.
+                profile = lstProfileName[currentItem];
             }
             else
             {
