@@ -796,16 +796,16 @@ namespace ucVga.Views
             {
                 if (_ColorIndex < 3)
                     return;
-                Button btnTmp = (Button)this.FindName("btn_CusColor" + (_ColorIndex));
-                if (btnTmp == null)
+                Button btnCusColor = (Button)this.FindName("btn_CusColor" + (_ColorIndex));
+                if (btnCusColor == null)
                     return;
-                btnTmp.Background = new SolidColorBrush(Color.FromRgb(0, 0, 0));
-                btnTmp.IsEnabled = false;
+                btnCusColor.Background = new SolidColorBrush(Color.FromRgb(0, 0, 0));
+                btnCusColor.IsEnabled = false;
                 _ColorIndex--;
-                // tmp is the array stored in lstCustomClr, not a copy, so the zeroed slot stays in
-                // the saved list.
-                uint[] tmp = this.lstCustomClr[_Style];
-                tmp[_ColorIndex] = 0;
+                // customColors is the array stored in lstCustomClr, not a copy, so the zeroed slot
+                // stays in the saved list.
+                uint[] customColors = this.lstCustomClr[_Style];
+                customColors[_ColorIndex] = 0;
                 
                 Shape[] areaShapes = this.GetColorArea();
                 if (areaShapes == null)
@@ -816,14 +816,14 @@ namespace ucVga.Views
                 {
                     // The last argument is the live colour count while colour shift is visible,
                     // and a fixed 3 for tricolor.
-                    SetAreaColorList(areaShapes, tmp, grid_ColorShift.Visibility == Visibility.Visible ? _ColorIndex : 3);
+                    SetAreaColorList(areaShapes, customColors, grid_ColorShift.Visibility == Visibility.Visible ? _ColorIndex : 3);
                 }
                 else
                 {
-                    SetAreaColorList(_AreaSelects, tmp, grid_ColorShift.Visibility == Visibility.Visible ? _ColorIndex : 3);
+                    SetAreaColorList(_AreaSelects, customColors, grid_ColorShift.Visibility == Visibility.Visible ? _ColorIndex : 3);
                 }
                 // Apply reads nColors, so the clone taken here is what the next send uses.
-                nColors = (uint[])tmp.Clone();
+                nColors = (uint[])customColors.Clone();
                 Apply(false, true, false);
             }
         }
@@ -840,16 +840,16 @@ namespace ucVga.Views
             {
                 if (_ColorIndex > 7)
                     return;
-                uint[] tmp = this.lstCustomClr[_Style];
-                tmp[_ColorIndex] = _Color;
+                uint[] customColors = this.lstCustomClr[_Style];
+                customColors[_ColorIndex] = _Color;
                 _ColorIndex++;
-                Button btnTmp = (Button)this.FindName("btn_CusColor" + (_ColorIndex));
-                if (btnTmp == null)
+                Button btnCusColor = (Button)this.FindName("btn_CusColor" + (_ColorIndex));
+                if (btnCusColor == null)
                     return;
                 // Colours are packed as 0xRRGGBB. For example, 0x12AB34 gives red 0x12, green 0xAB
                 // and blue 0x34.
-                btnTmp.Background = new SolidColorBrush(Color.FromRgb((byte)(_Color >> 16), (byte)((_Color >> 8) & 0xFF), (byte)(_Color & 0xFF)));
-                btnTmp.IsEnabled = true;
+                btnCusColor.Background = new SolidColorBrush(Color.FromRgb((byte)(_Color >> 16), (byte)((_Color >> 8) & 0xFF), (byte)(_Color & 0xFF)));
+                btnCusColor.IsEnabled = true;
 
                 Shape[] areaShapes = this.GetColorArea();
                 if (areaShapes == null)
@@ -857,14 +857,14 @@ namespace ucVga.Views
 
                 if (_AreaSelects == null)
                 {
-                    SetAreaColorList(areaShapes, tmp, grid_ColorShift.Visibility == Visibility.Visible ? _ColorIndex : 3);
+                    SetAreaColorList(areaShapes, customColors, grid_ColorShift.Visibility == Visibility.Visible ? _ColorIndex : 3);
                 }
                 else
                 {
-                    SetAreaColorList(_AreaSelects, tmp, grid_ColorShift.Visibility == Visibility.Visible ? _ColorIndex : 3);
+                    SetAreaColorList(_AreaSelects, customColors, grid_ColorShift.Visibility == Visibility.Visible ? _ColorIndex : 3);
                 }
 
-                nColors = (uint[])tmp.Clone();
+                nColors = (uint[])customColors.Clone();
                 Apply(false, true, false);
             }
         }
@@ -1045,8 +1045,8 @@ namespace ucVga.Views
                 unselect_CusColorBtn(iCusColorSelected);
                 iCusColorSelected = Convert.ToInt32(qscButton.Name.Substring(qscButton.Name.Length - 1)) - 1;
 
-                uint[] tmp = this.lstCustomClr[_Style];
-                tmp[iCusColorSelected] = _Color;
+                uint[] customColors = this.lstCustomClr[_Style];
+                customColors[iCusColorSelected] = _Color;
                 qscButton.Background = new SolidColorBrush(Color.FromRgb((byte)(_Color >> 16), (byte)((_Color >> 8) & 0xFF), (byte)(_Color & 0xFF)));
 
                 Shape[] areaShapes = this.GetColorArea();
@@ -1055,14 +1055,14 @@ namespace ucVga.Views
 
                 if (this._AreaSelects == null)
                 {
-                    SetAreaColorList(areaShapes, tmp, grid_ColorShift.Visibility == Visibility.Visible ? _ColorIndex : 3);
+                    SetAreaColorList(areaShapes, customColors, grid_ColorShift.Visibility == Visibility.Visible ? _ColorIndex : 3);
                 }
                 else
                 {
-                    SetAreaColorList(this._AreaSelects, tmp, grid_ColorShift.Visibility == Visibility.Visible ? _ColorIndex : 3);
+                    SetAreaColorList(this._AreaSelects, customColors, grid_ColorShift.Visibility == Visibility.Visible ? _ColorIndex : 3);
                 }
 
-                nColors = (uint[])tmp.Clone();
+                nColors = (uint[])customColors.Clone();
                 Apply(false, true, false);
             }
         }

@@ -719,8 +719,8 @@ namespace ucVga.Views
             int iMode = 0, iMode2 = 0;
             uint[] color = new uint[8], color2 = new uint[8];
 
-            int[] arr = LedApi.GetVgaDevices();
-            if (arr.Length != 0 && GetVGADefaultStyle(DeviceControl.LedId(Vga_Controler.CurrentId), ref iMode, color, ref iMode2, color2) != 0)
+            int[] devices = LedApi.GetVgaDevices();
+            if (devices.Length != 0 && GetVGADefaultStyle(DeviceControl.LedId(Vga_Controler.CurrentId), ref iMode, color, ref iMode2, color2) != 0)
             {
                 color = GetDefaultColorList();
                 iMode = GetDefaultStyle();
@@ -774,10 +774,10 @@ namespace ucVga.Views
                 profileName.Index = i;
                 ProfileList.Add(profileName);
             }
-            ProfileNames profileName2 = new ProfileNames();
-            profileName2.Name = (string)this.FindResource("AddProfiles");
-            profileName2.Index = lstProfileName.Count;
-            ProfileList.Add(profileName2);
+            ProfileNames addProfileItem = new ProfileNames();
+            addProfileItem.Name = (string)this.FindResource("AddProfiles");
+            addProfileItem.Index = lstProfileName.Count;
+            ProfileList.Add(addProfileItem);
             cmbProfile.ItemsSource = ProfileList;
             cmbProfile.SelectedIndex = nDefIndex;
             // When reading fails, every element is rebuilt with DefaultProfile(i), so element i

@@ -113,25 +113,25 @@ namespace ucVga.Views
             // table's bounds.
             if (uDisplay != 0 && display.ContainsKey(nMode))
             {
-                List<double[]> doubles = display[nMode];
+                List<double[]> regions = display[nMode];
                 for (int n = 0; n < 3; n++)
                 {
-                    Canvas.SetLeft(lcdArea[n], doubles[n][0]);
-                    Canvas.SetTop(lcdArea[n], doubles[n][1]);
-                    lcdArea[n].Width = doubles[n][2];
-                    lcdArea[n].Height = doubles[n][3];
+                    Canvas.SetLeft(lcdArea[n], regions[n][0]);
+                    Canvas.SetTop(lcdArea[n], regions[n][1]);
+                    lcdArea[n].Width = regions[n][2];
+                    lcdArea[n].Height = regions[n][3];
 
-                    Canvas.SetLeft(lcdButton[n], doubles[n][0]);
-                    Canvas.SetTop(lcdButton[n], doubles[n][1]);
-                    lcdButton[n].Width = doubles[n][2];
-                    lcdButton[n].Height = doubles[n][3];
+                    Canvas.SetLeft(lcdButton[n], regions[n][0]);
+                    Canvas.SetTop(lcdButton[n], regions[n][1]);
+                    lcdButton[n].Width = regions[n][2];
+                    lcdButton[n].Height = regions[n][3];
                     lcdButton[n].Visibility = Visibility.Visible;
                     lcdArea[n].Visibility = Visibility.Visible;
                 }
             }
             else if (uDisplay == 0 || nMode == 4)
             {
-                double[] pp = new double[] { 636, 793, 214, 118 };//area
+                double[] region = new double[] { 636, 793, 214, 118 };//area
                 for (int n = 0; n < 3; n++)
                 {
                     if (n > 0)
@@ -140,15 +140,15 @@ namespace ucVga.Views
                         lcdArea[n].Visibility = Visibility.Hidden;
                         continue;
                     }
-                    Canvas.SetLeft(lcdArea[n], pp[0]);
-                    Canvas.SetTop(lcdArea[n], pp[1]);
-                    lcdArea[n].Width = pp[2];
-                    lcdArea[n].Height = pp[3];
+                    Canvas.SetLeft(lcdArea[n], region[0]);
+                    Canvas.SetTop(lcdArea[n], region[1]);
+                    lcdArea[n].Width = region[2];
+                    lcdArea[n].Height = region[3];
 
-                    Canvas.SetLeft(lcdButton[n], pp[0]);
-                    Canvas.SetTop(lcdButton[n], pp[1]);
-                    lcdButton[n].Width = pp[2];
-                    lcdButton[n].Height = pp[3];
+                    Canvas.SetLeft(lcdButton[n], region[0]);
+                    Canvas.SetTop(lcdButton[n], region[1]);
+                    lcdButton[n].Width = region[2];
+                    lcdButton[n].Height = region[3];
                 }
 
                 // With the flags zero, modes 0 to 2 preview these images instead of the ones

@@ -219,7 +219,7 @@ namespace ucVga.Views
 
                 // Ids 31, 32 and 33 are given the colour list of cfgs[1]. The clone keeps the
                 // rearranging below off the stored config.
-                int[] hs = new int[] { 31, 32, 33 };
+                int[] circleAreas = new int[] { 31, 32, 33 };
                 LedCfg lf = cfgs[1].Clone();
                 // For style 5 the list is rearranged on the clone: the first colour moves to slot
                 // 1, slot 0 becomes white (0xffffff), and a count of 2 is passed. For example,
@@ -228,29 +228,29 @@ namespace ucVga.Views
                 {
                     lf.clrArray[1] = lf.clrArray[0];
                     lf.clrArray[0] = 0xffffff;
-                    SetAreaColorList(hs, lf.clrArray, 2);
+                    SetAreaColorList(circleAreas, lf.clrArray, 2);
                 }
                 else
-                    SetAreaColorList(hs, lf.clrArray, lf.ColorIndex);
+                    SetAreaColorList(circleAreas, lf.clrArray, lf.ColorIndex);
                 // Areas 4 to 6 are painted here, each from cfgs[area + 1]. Styles 1, 2, 4 and 8
                 // fill the shape with the single Color, style 5 gets the white-first two-colour
                 // list, and any other style gets its own list with ColorIndex.
-                int[] array = new int[] { 4, 5, 6 };
-                for (int i = 0; i < array.Length; i++)
+                int[] lcdAreas = new int[] { 4, 5, 6 };
+                for (int i = 0; i < lcdAreas.Length; i++)
                 {
-                    LedCfg cfg = cfgs[array[i] + 1].Clone();
+                    LedCfg cfg = cfgs[lcdAreas[i] + 1].Clone();
                     if (new int[] { 1, 2, 4, 8 }.Contains(cfg.Style))
                     {
-                        shapes[array[i]].Fill = new SolidColorBrush(Color.FromRgb((byte)(cfg.Color >> 16), (byte)((cfg.Color >> 8) & 0xff), (byte)(cfg.Color & 0xff)));
+                        shapes[lcdAreas[i]].Fill = new SolidColorBrush(Color.FromRgb((byte)(cfg.Color >> 16), (byte)((cfg.Color >> 8) & 0xff), (byte)(cfg.Color & 0xff)));
                     }
                     else if (cfg.Style == 5)
                     {
                         cfg.clrArray[1] = cfg.clrArray[0];
                         cfg.clrArray[0] = 0xffffff;
-                        SetAreaColorList(new int[] { array[i] }, cfg.clrArray, 2);
+                        SetAreaColorList(new int[] { lcdAreas[i] }, cfg.clrArray, 2);
                     }
                     else
-                        SetAreaColorList(new int[] { array[i] }, cfg.clrArray, cfg.ColorIndex);
+                        SetAreaColorList(new int[] { lcdAreas[i] }, cfg.clrArray, cfg.ColorIndex);
                 }
             }
             if (IsN407TAM())
@@ -258,32 +258,32 @@ namespace ucVga.Views
                 N407TAMControl.IsEnabled = _Style != 13 && _Style != -1 && _Style != 0 && _Style != 6 && _Style != 10 && _Style != 9;
 
                 // Same handling as the N40 block, using ids 30 to 32 and areas 3 to 5.
-                int[] hs = new int[] { 30, 31, 32 };
+                int[] circleAreas = new int[] { 30, 31, 32 };
                 LedCfg lf = cfgs[1].Clone();
                 if (lf.Style == 5)
                 {
                     lf.clrArray[1] = lf.clrArray[0];
                     lf.clrArray[0] = 0xffffff;
-                    SetAreaColorList(hs, lf.clrArray, 2);
+                    SetAreaColorList(circleAreas, lf.clrArray, 2);
                 }
                 else
-                    SetAreaColorList(hs, lf.clrArray, lf.ColorIndex);
-                int[] array = new int[] { 3, 4, 5 };
-                for (int i = 0; i < array.Length; i++)
+                    SetAreaColorList(circleAreas, lf.clrArray, lf.ColorIndex);
+                int[] lcdAreas = new int[] { 3, 4, 5 };
+                for (int i = 0; i < lcdAreas.Length; i++)
                 {
-                    LedCfg cfg = cfgs[array[i] + 1].Clone();
+                    LedCfg cfg = cfgs[lcdAreas[i] + 1].Clone();
                     if (new int[] { 1, 2, 4, 8 }.Contains(cfg.Style))
                     {
-                        shapes[array[i]].Fill = new SolidColorBrush(Color.FromRgb((byte)(cfg.Color >> 16), (byte)((cfg.Color >> 8) & 0xff), (byte)(cfg.Color & 0xff)));
+                        shapes[lcdAreas[i]].Fill = new SolidColorBrush(Color.FromRgb((byte)(cfg.Color >> 16), (byte)((cfg.Color >> 8) & 0xff), (byte)(cfg.Color & 0xff)));
                     }
                     else if (cfg.Style == 5)
                     {
                         cfg.clrArray[1] = cfg.clrArray[0];
                         cfg.clrArray[0] = 0xffffff;
-                        SetAreaColorList(new int[] { array[i] }, cfg.clrArray, 2);
+                        SetAreaColorList(new int[] { lcdAreas[i] }, cfg.clrArray, 2);
                     }
                     else
-                        SetAreaColorList(new int[] { array[i] }, cfg.clrArray, cfg.ColorIndex);
+                        SetAreaColorList(new int[] { lcdAreas[i] }, cfg.clrArray, cfg.ColorIndex);
                 }
             }
 
@@ -301,8 +301,8 @@ namespace ucVga.Views
                 }
                 // Ids 27, 28 and 29 take the first area's colour list with its ColorIndex; unlike
                 // the blocks above, no per-area shapes are painted here.
-                int[] hs = new int[] { 27, 28, 29 };
-                SetAreaColorList(hs, lf.clrArray, lf.ColorIndex);
+                int[] circleAreas = new int[] { 27, 28, 29 };
+                SetAreaColorList(circleAreas, lf.clrArray, lf.ColorIndex);
             }
 
             // Once painting is done, all areas are selected again and the fan colours are
@@ -680,7 +680,7 @@ namespace ucVga.Views
             int[] clone = _AreaSelects.Clone() as int[];
             if (IsN40() || IsN407TAM() || IsN407TAE())
             {
-                List<int> t = new List<int>();
+                List<int> areas = new List<int>();
                 if (cfg != null)
                     cfg.fanClrArray = settings[1].fanClrArray.Clone() as uint[];
                 for (int i = 0; i < clone.Length; i++)
@@ -689,13 +689,13 @@ namespace ucVga.Views
                     {
                         if (clone[i] < 3)
                         {
-                            t.Add(clone[i]);
+                            areas.Add(clone[i]);
                         }
                         else
                         {
                             {
-                                if (!t.Contains(0))
-                                    t.Add(0);
+                                if (!areas.Contains(0))
+                                    areas.Add(0);
                             }
                         }
                         if (clone[i] >= 3 && cfg != null)
@@ -707,13 +707,13 @@ namespace ucVga.Views
                     {
                         if (clone[i] < 6)
                         {
-                            t.Add(clone[i]);
+                            areas.Add(clone[i]);
                         }
                         else
                         {
                             {
-                                if (!t.Contains(0))
-                                    t.Add(0);
+                                if (!areas.Contains(0))
+                                    areas.Add(0);
                             }
                         }
                         if (clone[i] >= 6 && cfg != null)
@@ -725,13 +725,13 @@ namespace ucVga.Views
                     {//N40
                         if (clone[i] < 7)
                         {
-                            t.Add(clone[i]);
+                            areas.Add(clone[i]);
                         }
                         else
                         {
                             {
-                                if (!t.Contains(0))
-                                    t.Add(0);
+                                if (!areas.Contains(0))
+                                    areas.Add(0);
                             }
                         }
                         if (clone[i] >= 7 && cfg != null)
@@ -740,7 +740,7 @@ namespace ucVga.Views
                         }
                     }
                 }
-                clone = t.ToArray();
+                clone = areas.ToArray();
             }
             return clone;
         }
@@ -855,7 +855,7 @@ namespace ucVga.Views
             if (DeviceControl.HasLcd(Vga_Controler.CurrentId) && !(new int[] { 1, 3, 5, 7 }).Contains(_Style))
             {
                 var shapes = GetColorArea();
-                List<int> cf = new List<int>();
+                List<int> selection = new List<int>();
                 for (int i = 0; i < shapes.Length; i++)
                 {
                     shapes[i].Opacity = 0.3;
@@ -863,7 +863,7 @@ namespace ucVga.Views
                     {
                         if (shapes[i]?.Tag?.ToString() != "Lcd")
                         {
-                            cf.Add(i);
+                            selection.Add(i);
                             shapes[i].Opacity = 1;
                         }
 
@@ -873,36 +873,36 @@ namespace ucVga.Views
                 // example, tags {null, Lcd, null} give {0, 2}.
                 if (_Style == -1 || _Style == 0 || _Style == 6)
                 {
-                    cf.Clear();
+                    selection.Clear();
                     for (int i = 0; i < shapes.Length; i++)
                     {
                         if (shapes[i]?.Tag?.ToString() != "Lcd")
                         {
-                            cf.Add(i);
+                            selection.Add(i);
                             shapes[i].Opacity = 1;
                         }
                     }
                 }
                 // The result becomes an explicit selection, so _AreaSelects is never null after
                 // this branch.
-                _AreaSelects = cf.ToArray();
+                _AreaSelects = selection.ToArray();
             }
             else if (DeviceControl.HasLcd(Vga_Controler.CurrentId) && (new int[] { 1, 3, 5, 7 }).Contains(_Style))
             {
                 // For styles 1, 3, 5 and 7, Lcd shapes can be selected like any other shape, and a
                 // null selection takes every shape.
                 var shapes = GetColorArea();
-                List<int> cf = new List<int>();
+                List<int> selection = new List<int>();
                 for (int i = 0; i < shapes.Length; i++)
                 {
                     shapes[i].Opacity = 0.3;
                     if (_AreaSelects == null || _AreaSelects.Contains(i))
                     {
                         shapes[i].Opacity = 1;
-                        cf.Add(i);
+                        selection.Add(i);
                     }
                 }
-                _AreaSelects = cf.ToArray();
+                _AreaSelects = selection.ToArray();
             }
         }
     }

@@ -115,9 +115,9 @@ namespace ucVga.Views
                     // reflection. GetField(string) only finds public instance fields, so those
                     // fields must stay public.
                     var clrList = (uint[])GetType().GetField("dColors" + (cb_TriColor.SelectedIndex + 1)).GetValue(this);
-                    var num = clrList.Length;
+                    var count = clrList.Length;
                     var i = 0;
-                    while (i < num)
+                    while (i < count)
                     {
                         var btn = (Button)FindName("btn_CusColor" + (i + 1));
                         btn.Background = new SolidColorBrush(Color.FromRgb((byte)(clrList[i] >> 16 & 255U),
@@ -126,10 +126,10 @@ namespace ucVga.Views
                         i++;
                     }
 
-                    var shapes3 = GetColorArea();
-                    if (shapes3 == null) return;
+                    var shapes = GetColorArea();
+                    if (shapes == null) return;
                     if (_AreaSelects == null)
-                        SetAreaColorList(shapes3, clrList, 3);
+                        SetAreaColorList(shapes, clrList, 3);
                     else
                         SetAreaColorList(_AreaSelects, clrList, 3);
 
@@ -158,10 +158,10 @@ namespace ucVga.Views
                         btn.IsEnabled = true;
                     }
 
-                    var shapes3 = GetColorArea();
-                    if (shapes3 == null) return;
+                    var shapes = GetColorArea();
+                    if (shapes == null) return;
                     if (_AreaSelects == null)
-                        SetAreaColorList(shapes3, clrList, 3);
+                        SetAreaColorList(shapes, clrList, 3);
                     else
                         SetAreaColorList(_AreaSelects, clrList, 3);
                     nColors = clrList.Clone() as uint[];
