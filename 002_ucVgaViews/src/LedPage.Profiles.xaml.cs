@@ -616,23 +616,23 @@ namespace ucVga.Views
             }
             if (nStyle == 7)
             {
-                this.btn_Clock.IsChecked = new bool?(nDirt == 0);
-                this.btn_AntiClock.IsChecked = new bool?(nDirt == 1);
+                this.btn_Clock.IsChecked = nDirt == 0;
+                this.btn_AntiClock.IsChecked = nDirt == 1;
             }
             else if (nStyle == 5)
             {
-                this.btn_Clock.IsChecked = new bool?(nDirt == 3);
-                this.btn_AntiClock.IsChecked = new bool?(nDirt == 4);
+                this.btn_Clock.IsChecked = nDirt == 3;
+                this.btn_AntiClock.IsChecked = nDirt == 4;
             }
             else if (nStyle == 6)
             {
-                this.btn_Clock.IsChecked = new bool?(nDirt == 4);
-                this.btn_AntiClock.IsChecked = new bool?(nDirt == 3);
+                this.btn_Clock.IsChecked = nDirt == 4;
+                this.btn_AntiClock.IsChecked = nDirt == 3;
             }
             else if (nStyle == 11)
             {
-                this.btn_Clock_TriColor.IsChecked = new bool?(nDirt == 4);
-                this.btn_AntiClock_TriColor.IsChecked = new bool?(nDirt == 3);
+                this.btn_Clock_TriColor.IsChecked = nDirt == 4;
+                this.btn_AntiClock_TriColor.IsChecked = nDirt == 3;
             }
         }
 
@@ -646,23 +646,19 @@ namespace ucVga.Views
         {
             if (nStyle == 7)
             {
-                bool? isChecked = this.btn_Clock.IsChecked;
-                return (isChecked.GetValueOrDefault() == true & isChecked.HasValue) ? 0 : 1;
+                return this.btn_Clock.IsChecked == true ? 0 : 1;
             }
             else if (nStyle == 5)
             {
-                bool? isChecked = this.btn_Clock.IsChecked;
-                return (isChecked.GetValueOrDefault() == true & isChecked.HasValue) ? 3 : 4;
+                return this.btn_Clock.IsChecked == true ? 3 : 4;
             }
             else if (nStyle == 6)
             {
-                bool? isChecked = this.btn_Clock.IsChecked;
-                return (isChecked.GetValueOrDefault() == true & isChecked.HasValue) ? 4 : 3;
+                return this.btn_Clock.IsChecked == true ? 4 : 3;
             }
             else if (nStyle == 11)
             {
-                bool? isChecked = this.btn_AntiClock_TriColor.IsChecked;
-                return (isChecked.GetValueOrDefault() == true & isChecked.HasValue) ? 3 : 4;
+                return this.btn_AntiClock_TriColor.IsChecked == true ? 3 : 4;
             }
             return 0;
         }
