@@ -85,8 +85,8 @@ namespace ucVga.Views
             // The three fan containers are joined in fan 1, 2, 3 order before the whole fan block
             // is appended to _N40Areas.
             _N40FanAreas = N40_Fan1Areas.Children.OfType<Shape>().Select(r => r).ToArray();
-            _N40FanAreas = _N40FanAreas.Concat(N40_Fan2Areas.Children.OfType<Shape>().Select(r => r).ToArray().ToArray()).ToArray();
-            _N40FanAreas = _N40FanAreas.Concat(N40_Fan3Areas.Children.OfType<Shape>().Select(r => r).ToArray().ToArray()).ToArray();
+            _N40FanAreas = _N40FanAreas.Concat(N40_Fan2Areas.Children.OfType<Shape>().Select(r => r).ToArray()).ToArray();
+            _N40FanAreas = _N40FanAreas.Concat(N40_Fan3Areas.Children.OfType<Shape>().Select(r => r).ToArray()).ToArray();
             _N40Areas = _N40Areas.Concat(_N40FanAreas.ToArray()).ToArray();
 
             // The ARGB circle shapes come last, after body, LCD and fan shapes; adding a shape to
@@ -99,8 +99,8 @@ namespace ucVga.Views
 
             _N407TAEAreas = N407TAE_RectList.Children.OfType<Shape>().Select(r => r).ToArray();
             _N407TAEFanAreas = N407TAE_Fan1Areas.Children.OfType<Shape>().Select(r => r).ToArray();
-            _N407TAEFanAreas = _N407TAEFanAreas.Concat(N407TAE_Fan2Areas.Children.OfType<Shape>().Select(r => r).ToArray().ToArray()).ToArray();
-            _N407TAEFanAreas = _N407TAEFanAreas.Concat(N407TAE_Fan3Areas.Children.OfType<Shape>().Select(r => r).ToArray().ToArray()).ToArray();
+            _N407TAEFanAreas = _N407TAEFanAreas.Concat(N407TAE_Fan2Areas.Children.OfType<Shape>().Select(r => r).ToArray()).ToArray();
+            _N407TAEFanAreas = _N407TAEFanAreas.Concat(N407TAE_Fan3Areas.Children.OfType<Shape>().Select(r => r).ToArray()).ToArray();
             // Built the same way as the N40 set: body shapes, then fans 1 to 3, then the circle,
             // with no LCD block in between.
             _N407TAEAreas = _N407TAEAreas.Concat(_N407TAEFanAreas.ToArray()).ToArray();
@@ -114,8 +114,8 @@ namespace ucVga.Views
             _N407TAMAreas = _N407TAMAreas.Concat(_N407TAMLcdAreas.ToArray()).ToArray();
 
             _N407TAMFanAreas = N407TAM_Fan1Areas.Children.OfType<Shape>().Select(r => r).ToArray();
-            _N407TAMFanAreas = _N407TAMFanAreas.Concat(N407TAM_Fan2Areas.Children.OfType<Shape>().Select(r => r).ToArray().ToArray()).ToArray();
-            _N407TAMFanAreas = _N407TAMFanAreas.Concat(N407TAM_Fan3Areas.Children.OfType<Shape>().Select(r => r).ToArray().ToArray()).ToArray();
+            _N407TAMFanAreas = _N407TAMFanAreas.Concat(N407TAM_Fan2Areas.Children.OfType<Shape>().Select(r => r).ToArray()).ToArray();
+            _N407TAMFanAreas = _N407TAMFanAreas.Concat(N407TAM_Fan3Areas.Children.OfType<Shape>().Select(r => r).ToArray()).ToArray();
             _N407TAMAreas = _N407TAMAreas.Concat(_N407TAMFanAreas.ToArray()).ToArray();
             _N407TAMAreas = _N407TAMAreas.Concat(N407TAMCirle.Children.OfType<Shape>().Select(r => r).ToArray()).ToArray();//加入ARGB圓圈
 
