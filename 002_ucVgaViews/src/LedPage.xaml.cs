@@ -189,8 +189,7 @@ namespace ucVga.Views
             // through to the custom colour.
             if (imgDefaultC.Opacity == 1.0)
             {
-                var selectedIndex = cb_gradient.SelectedIndex;
-                switch (selectedIndex)
+                switch (cb_gradient.SelectedIndex)
                 {
                     case 0:
                         linearGradientBrush.GradientStops.Add(new GradientStop(Colors.Red, 1.0));
