@@ -337,7 +337,7 @@ namespace ucVga.Views
             }
             // The id list selects which readings GetMonitorData fills. The monitor object is sized
             // by the card's fan count before the call.
-            int[] ids = new int[] { 1, 2, 3, 8, 7 };
+            int[] ids = new int[] { (int)GvDisplay.Perf.GpuClock, (int)GvDisplay.Perf.MemClock, (int)GvDisplay.Perf.GpuVoltage, (int)GvDisplay.Perf.GpuUsage, (int)GvDisplay.Perf.Temperature };
             QuavaLor.GvDisplay.Monitor monitor = new QuavaLor.GvDisplay.Monitor(Vga_Controler.Current.FanCount);
             Vga_Controler.Current.GetMonitorData(ids, ref monitor);
             // Statistics are updated before display, so the min, max and average shown include
@@ -467,13 +467,13 @@ namespace ucVga.Views
                     // and their own results are not checked.
                     if (Vga_Controler.Current.SetTuning(gpuTuning))
                     {
-                        Vga_Controler.Current.SetPerformance((GvDisplay.Perf)3, nVol, 0);
-                        Vga_Controler.Current.SetPerformance((GvDisplay.Perf)6, nPower, 0);
+                        Vga_Controler.Current.SetPerformance(GvDisplay.Perf.GpuVoltage, nVol, 0);
+                        Vga_Controler.Current.SetPerformance(GvDisplay.Perf.Power, nPower, 0);
                         // A memory clock of 0 marks the timing-level method, so no memory
                         // frequency is sent.
                         if (nMemClk > 0)
                         {
-                            Vga_Controler.Current.SetPerformance((GvDisplay.Perf)2, nMemClk, 0);
+                            Vga_Controler.Current.SetPerformance(GvDisplay.Perf.MemClock, nMemClk, 0);
                         }
                     }
                 }
