@@ -239,24 +239,22 @@ namespace ucVga.Views
             ViewProfile(setting);
 
             // GetTuningSupport fills the list with the automatic values the card accepts. The
-            // buttons start collapsed in XAML and only supported ones are shown. The numbers 0 to
-            // 3 are matched to Default, Overclock GPU, Undervolt GPU and Overclock VRAM in that
-            // order.
+            // buttons start collapsed in XAML and only supported ones are shown.
             List<int> supports = new List<int>();
             Vga_Controler.Current.GetTuningSupport(GVDISP_CLOCK_TUNING_ID.GVDISP_CLOCK_TUNING_AUTO, supports);
-            if (supports.Contains(0))
+            if (supports.Contains((int)GVDISP_CLOCK_AUTO_ID.GVDISP_CLOCK_AUTO_DEFAULT))
             {
                 btn_AutomaticTuning_Default.Visibility = Visibility.Visible;
             }
-            if (supports.Contains(1))
+            if (supports.Contains((int)GVDISP_CLOCK_AUTO_ID.GVDISP_CLOCK_AUTO_OVERCLOCK_GPU))
             {
                 btn_AutomaticTuning_OverclockGPU.Visibility = Visibility.Visible;
             }
-            if (supports.Contains(2))
+            if (supports.Contains((int)GVDISP_CLOCK_AUTO_ID.GVDISP_CLOCK_AUTO_UNDERVOLT_GPU))
             {
                 btn_AutomaticTuning_UndervoltGPU.Visibility = Visibility.Visible;
             }
-            if (supports.Contains(3))
+            if (supports.Contains((int)GVDISP_CLOCK_AUTO_ID.GVDISP_CLOCK_AUTO_OVERCLOCK_VRAM))
             {
                 btn_AutomaticTuning_OverclockVRAM.Visibility = Visibility.Visible;
             }
