@@ -399,7 +399,7 @@ namespace ucVga.Views
                 // The helper's arguments are the mode digit and the integer value of the automatic
                 // choice, separated by a space.
                 ExecUtil.Action(sGvDllPath, "0" + " " + ((int)Automatic_Tuning_Mode_Value).ToString());
-                gpuTuning.autoVal = (GVDISP_CLOCK_AUTO_ID)Automatic_Tuning_Mode_Value;
+                gpuTuning.autoVal = Automatic_Tuning_Mode_Value;
                 setting.GpuTuning = gpuTuning;
             }
             else if (setting.nMode == 1)
@@ -407,7 +407,7 @@ namespace ucVga.Views
                 // Same helper and argument format, with mode 1 and the integer value of the preset
                 // choice.
                 ExecUtil.Action(sGvDllPath, "1" + " " + ((int)Preset_Tuning_Mode_Value).ToString());
-                gpuTuning.presetVal = (GVDISP_CLOCK_PRESET_ID)Preset_Tuning_Mode_Value;
+                gpuTuning.presetVal = Preset_Tuning_Mode_Value;
                 setting.GpuTuning = gpuTuning;
             }
             else if (setting.nMode == 2)
