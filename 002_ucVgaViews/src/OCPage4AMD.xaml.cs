@@ -341,32 +341,32 @@ namespace ucVga.Views
             // Statistics are updated before display, so the min, max and average shown include
             // this sample.
             UpdateMonitor(monitor);
-            tb_GpuClk.Text = monitor.GpuClk.ToString() ?? "";
-            tb_MemClk.Text = monitor.MemClk.ToString() ?? "";
+            tb_GpuClk.Text = monitor.GpuClk.ToString();
+            tb_MemClk.Text = monitor.MemClk.ToString();
             // Voltage values are divided by 1000 for the volts column; for example, 1125 shows as
             // 1.125.
-            tb_GpuVol.Text = (monitor.GpuVol / 1000d).ToString() ?? "";
-            tb_GpuUsage.Text = monitor.GpuUsage.ToString() ?? "";
-            tb_GpuTemp.Text = monitor.Temperature.ToString() ?? "";
+            tb_GpuVol.Text = (monitor.GpuVol / 1000d).ToString();
+            tb_GpuUsage.Text = monitor.GpuUsage.ToString();
+            tb_GpuTemp.Text = monitor.Temperature.ToString();
 
-            tb_GpuClkMin.Text = nMinGpuClk.ToString() ?? "";
-            tb_MemClkMin.Text = nMinMemClk.ToString() ?? "";
-            tb_GpuVolMin.Text = (nMinGpuVol / 1000d).ToString() ?? "";
-            tb_GpuUsageMin.Text = nMinGpuUsage.ToString() ?? "";
-            tb_GpuTempMin.Text = nMinGpuTemp.ToString() ?? "";
+            tb_GpuClkMin.Text = nMinGpuClk.ToString();
+            tb_MemClkMin.Text = nMinMemClk.ToString();
+            tb_GpuVolMin.Text = (nMinGpuVol / 1000d).ToString();
+            tb_GpuUsageMin.Text = nMinGpuUsage.ToString();
+            tb_GpuTempMin.Text = nMinGpuTemp.ToString();
 
-            tb_GpuClkMax.Text = nMaxGpuClk.ToString() ?? "";
-            tb_MemClkMax.Text = nMaxMemClk.ToString() ?? "";
-            tb_GpuVolMax.Text = (nMaxGpuVol / 1000d).ToString() ?? "";
-            tb_GpuUsageMax.Text = nMaxGpuUsage.ToString() ?? "";
-            tb_GpuTempMax.Text = nMaxGpuTemp.ToString() ?? "";
+            tb_GpuClkMax.Text = nMaxGpuClk.ToString();
+            tb_MemClkMax.Text = nMaxMemClk.ToString();
+            tb_GpuVolMax.Text = (nMaxGpuVol / 1000d).ToString();
+            tb_GpuUsageMax.Text = nMaxGpuUsage.ToString();
+            tb_GpuTempMax.Text = nMaxGpuTemp.ToString();
 
             // Averages are truncated toward zero for display; for example, 849.9 shows as 849.
-            tb_GpuClkAvg.Text = ((int)nAvgGpuClk).ToString() ?? "";
-            tb_MemClkAvg.Text = ((int)nAvgMemClk).ToString() ?? "";
-            tb_GpuVolAvg.Text = ((int)nAvgGpuVol / 1000d).ToString() ?? "";
-            tb_GpuUsageAvg.Text = ((int)nAvgGpuUsage).ToString() ?? "";
-            tb_GpuTempAvg.Text = ((int)nAvgGpuTemp).ToString() ?? "";
+            tb_GpuClkAvg.Text = ((int)nAvgGpuClk).ToString();
+            tb_MemClkAvg.Text = ((int)nAvgMemClk).ToString();
+            tb_GpuVolAvg.Text = ((int)nAvgGpuVol / 1000d).ToString();
+            tb_GpuUsageAvg.Text = ((int)nAvgGpuUsage).ToString();
+            tb_GpuTempAvg.Text = ((int)nAvgGpuTemp).ToString();
         }
 
         /// <summary>
@@ -1142,7 +1142,7 @@ namespace ucVga.Views
         private void GpuClkMaxBtnUp(object sender, RoutedEventArgs e)
         {
             tb_GPUClcMax.Text = (BoxValue
-                 (tb_GPUClcMax.Text) + (int)_Range.GpuMaxClk.Step).ToString() ?? "";
+                 (tb_GPUClcMax.Text) + (int)_Range.GpuMaxClk.Step).ToString();
             GPUClcMaxChange(null, null);
         }
         /// <summary>
@@ -1151,7 +1151,7 @@ namespace ucVga.Views
         private void GpuClkMaxBtnDown(object sender, RoutedEventArgs e)
         {
             tb_GPUClcMax.Text = (BoxValue
-                (tb_GPUClcMax.Text) - (int)_Range.GpuMaxClk.Step).ToString() ?? "";
+                (tb_GPUClcMax.Text) - (int)_Range.GpuMaxClk.Step).ToString();
             GPUClcMaxChange(null, null);
         }
         /// <summary>
@@ -1193,7 +1193,7 @@ namespace ucVga.Views
         private void GpuClkMinBtnUp(object sender, RoutedEventArgs e)
         {
             tb_GPUClkMin.Text = (BoxValue
-                 (tb_GPUClkMin.Text) + (int)_Range.GpuMinClk.Step).ToString() ?? "";
+                 (tb_GPUClkMin.Text) + (int)_Range.GpuMinClk.Step).ToString();
             GPUClkMinChange(null, null);
         }
         /// <summary>
@@ -1202,7 +1202,7 @@ namespace ucVga.Views
         private void GpuClkMinBtnDown(object sender, RoutedEventArgs e)
         {
             tb_GPUClkMin.Text = (BoxValue
-                (tb_GPUClkMin.Text) - (int)_Range.GpuMinClk.Step).ToString() ?? "";
+                (tb_GPUClkMin.Text) - (int)_Range.GpuMinClk.Step).ToString();
             GPUClkMinChange(null, null);
         }
 
@@ -1247,7 +1247,7 @@ namespace ucVga.Views
         private void PowerVolBtnUp(object sender, RoutedEventArgs e)
         {
             tb_PowerVol.Text = (BoxValue
-                 (tb_PowerVol.Text) + (int)_Range.GpuVol.Step).ToString() ?? "";
+                 (tb_PowerVol.Text) + (int)_Range.GpuVol.Step).ToString();
             PowerVolChnange(null, null);
         }
         /// <summary>
@@ -1256,7 +1256,7 @@ namespace ucVga.Views
         private void PowerVolBtnDown(object sender, RoutedEventArgs e)
         {
             tb_PowerVol.Text = (BoxValue
-                (tb_PowerVol.Text) - (int)_Range.GpuVol.Step).ToString() ?? "";
+                (tb_PowerVol.Text) - (int)_Range.GpuVol.Step).ToString();
             PowerVolChnange(null, null);
         }
         /// <summary>
@@ -1301,7 +1301,7 @@ namespace ucVga.Views
         private void PowerLimitBtnUp(object sender, RoutedEventArgs e)
         {
             tb_PowerLimit.Text = (BoxValue
-                 (tb_PowerLimit.Text) + (int)_Range.Power.Step).ToString() ?? "";
+                 (tb_PowerLimit.Text) + (int)_Range.Power.Step).ToString();
             PowerLimitChnange(null, null);
         }
         /// <summary>
@@ -1310,7 +1310,7 @@ namespace ucVga.Views
         private void PowerLimitBtnDown(object sender, RoutedEventArgs e)
         {
             tb_PowerLimit.Text = (BoxValue
-                (tb_PowerLimit.Text) - (int)_Range.Power.Step).ToString() ?? "";
+                (tb_PowerLimit.Text) - (int)_Range.Power.Step).ToString();
             PowerLimitChnange(null, null);
         }
         /// <summary>
@@ -1352,7 +1352,7 @@ namespace ucVga.Views
         private void MemoryMaxFrequencyBtnUp(object sender, RoutedEventArgs e)
         {
             tb_MemoryAdvancedCtrl.Text = (BoxValue
-                 (tb_MemoryAdvancedCtrl.Text) + (int)_Range.MemClk.Step).ToString() ?? "";
+                 (tb_MemoryAdvancedCtrl.Text) + (int)_Range.MemClk.Step).ToString();
             MemoryAdvancedCtrlChange(null, null);
         }
         /// <summary>
@@ -1361,7 +1361,7 @@ namespace ucVga.Views
         private void MemoryMaxFrequencyBtnDown(object sender, RoutedEventArgs e)
         {
             tb_MemoryAdvancedCtrl.Text = (BoxValue
-                (tb_MemoryAdvancedCtrl.Text) - (int)_Range.MemClk.Step).ToString() ?? "";
+                (tb_MemoryAdvancedCtrl.Text) - (int)_Range.MemClk.Step).ToString();
             MemoryAdvancedCtrlChange(null, null);
         }
         #endregion
