@@ -123,25 +123,25 @@ namespace ucVga.Views
         /// </summary>
         public void UICulture(string CurrentUICulture)
         {
-            string str = "eng.xaml";
+            string langFile = "eng.xaml";
             if (CurrentUICulture == "en-US")
             {
-                str = "eng.xaml";
+                langFile = "eng.xaml";
             }
             else if (CurrentUICulture == "zh-CN")
             {
-                str = "chs.xaml";
+                langFile = "chs.xaml";
             }
             else if (CurrentUICulture == "zh-TW")
             {
-                str = "cht.xaml";
+                langFile = "cht.xaml";
             }
             // The pack URI loads the dictionary compiled into the ucVga assembly under its Lang
             // folder.
             ResourceDictionary language = new ResourceDictionary
             {
                 Source = new Uri(
-                        "pack://application:,,,/ucVga;component/Lang/" + str,
+                        "pack://application:,,,/ucVga;component/Lang/" + langFile,
                         UriKind.Absolute)
             };
             this.Resources.MergedDictionaries.Add(language);
@@ -167,10 +167,10 @@ namespace ucVga.Views
 
             for (int i = 0; i < lstProfileName.Count; i++)
             {
-                ProfileNames profile1 = new ProfileNames();
-                profile1.Name = lstProfileName[i];
-                profile1.Index = i;
-                comboItemsSource.Add(profile1);
+                ProfileNames profileItem = new ProfileNames();
+                profileItem.Name = lstProfileName[i];
+                profileItem.Index = i;
+                comboItemsSource.Add(profileItem);
             }
 
             // The last item is the add-profile sentinel, and its Index equals the number of real
@@ -261,25 +261,25 @@ namespace ucVga.Views
 
             // Preset support is checked with the enum values cast to int, so a preset missing from
             // the list keeps its button collapsed.
-            List<int> supports1 = new List<int>();
-            Vga_Controler.Current.GetTuningSupport(GVDISP_CLOCK_TUNING_ID.GVDISP_CLOCK_TUNING_PRESET, supports1);
-            if (supports1.Contains((int)GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_POWER_SAVER))
+            List<int> presetSupports = new List<int>();
+            Vga_Controler.Current.GetTuningSupport(GVDISP_CLOCK_TUNING_ID.GVDISP_CLOCK_TUNING_PRESET, presetSupports);
+            if (presetSupports.Contains((int)GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_POWER_SAVER))
             {
                 btn_PresetTuning_PowerSaver.Visibility = Visibility.Visible;
             }
-            if (supports1.Contains((int)GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_QUIET))
+            if (presetSupports.Contains((int)GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_QUIET))
             {
                 btn_PresetTuning_Quiet.Visibility = Visibility.Visible;
             }
-            if (supports1.Contains((int)GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_BALANCED))
+            if (presetSupports.Contains((int)GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_BALANCED))
             {
                 btn_PresetTuning_Balanced.Visibility = Visibility.Visible;
             }
-            if (supports1.Contains((int)GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_TURBO))
+            if (presetSupports.Contains((int)GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_TURBO))
             {
                 btn_PresetTuning_Turbo.Visibility = Visibility.Visible;
             }
-            if (supports1.Contains((int)GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_RAGE_MODE))
+            if (presetSupports.Contains((int)GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_RAGE_MODE))
             {
                 btn_PresetTuning_Rage.Visibility = Visibility.Visible;
             }
@@ -954,10 +954,10 @@ namespace ucVga.Views
                 // collapsed in XAML. Collapsed items still count in Items, so when any level is
                 // reported, the first item, Automatic, is preselected even if hidden. A matching
                 // saved level replaces it below.
-                List<int> supports1 = new List<int>();
-                Vga_Controler.Current.GetTuningSupport(GVDISP_CLOCK_TUNING_ID.GVDISP_CLOCK_TUNING_VRAMLATENCY, supports1);
+                List<int> latencySupports = new List<int>();
+                Vga_Controler.Current.GetTuningSupport(GVDISP_CLOCK_TUNING_ID.GVDISP_CLOCK_TUNING_VRAMLATENCY, latencySupports);
 
-                foreach (int VRAMLATENCY in supports1)
+                foreach (int VRAMLATENCY in latencySupports)
                 {
                     if (VRAMLATENCY == (int)GVDISP_CLOCK_VRAM_LEVEL_ID.VRAMLATENCY_STRAP_AUTO)
                     {
