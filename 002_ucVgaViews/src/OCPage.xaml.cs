@@ -844,8 +844,7 @@ namespace ucVga.Views
             {
                 ScannerPage s = new ScannerPage();
                 s.SetPoint(setting.toVfs());
-                bool? x = s.ShowDialog();
-                if (x == true)
+                if (s.ShowDialog() == true)
                 {
                     setting.vfs = s.vfs;
                     setting.bOc = true;
@@ -1275,8 +1274,7 @@ namespace ucVga.Views
             {
                 TemperaturePage temperaturePage = new TemperaturePage();
                 temperaturePage.SetPoint(Vga_Controler.Current.ToCurve(setting.toTfs()));
-                bool? b = temperaturePage.ShowDialog();
-                if (b == true)
+                if (temperaturePage.ShowDialog() == true)
                 {
                     btn_tempersture_custom.IsChecked = true;
                     setting.bTempCurve = true;
