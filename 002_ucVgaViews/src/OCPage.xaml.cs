@@ -607,7 +607,7 @@ namespace ucVga.Views
             setting.bTempCurve = btn_tempersture_custom.IsChecked == true;
             // The OC scanner counts as chosen exactly when its selected image is fully opaque, the
             // marker set by btnOCScanner and cleared by btnBoostClock.
-            setting.bOc = imgOCScannerC.Opacity == 1 ? true : false;
+            setting.bOc = imgOCScannerC.Opacity == 1;
             // The mode is read back from which mode button is disabled, because each mode handler
             // disables only its own button. With none disabled the mode is Custom (3).
             if (btn_OC_Mode.IsEnabled == false) setting.nMode = 0;
