@@ -1290,8 +1290,8 @@ namespace ucVga.Views
         /// </summary>
         private void btn_ERPClick(Object sender, RoutedEventArgs e)
         {
-            Button btn_tag = (Button)sender;
-            if (btn_tag.Name == "btn_erp_enable")
+            Button button = (Button)sender;
+            if (button.Name == "btn_erp_enable")
             {
                 imgERPEnableN.Opacity = 0;
                 imgERPEnableC.Opacity = 1;
@@ -1301,7 +1301,7 @@ namespace ucVga.Views
                 btn_enable_up.IsEnabled = true;
                 btn_enable_down.IsEnabled = true;             
             }
-            else if (btn_tag.Name == "btn_erp_disable")
+            else if (button.Name == "btn_erp_disable")
             {
                 imgERPEnableN.Opacity = 1;
                 imgERPEnableC.Opacity = 0;
