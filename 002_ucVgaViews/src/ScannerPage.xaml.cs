@@ -128,7 +128,7 @@ namespace ucVga.Views
             // line must be drawn after it or it would be wiped.
             RemoveAllPoint();
             this.DrawDefaultLine();
-            this.DrawCustomFanLine();
+            this.DrawCustomLine();
         }
 
         private void RemoveAllPoint()
@@ -150,7 +150,7 @@ namespace ucVga.Views
            
         }
 
-        private void DrawCustomFanLine()
+        private void DrawCustomLine()
         {
             Polyline polyline = new Polyline();
             polyline.Stroke = new SolidColorBrush(Color.FromRgb(255, 100, 0));
@@ -222,7 +222,7 @@ namespace ucVga.Views
 
             RemoveAllPoint();
             this.DrawDefaultLine();
-            this.DrawCustomFanLine();
+            this.DrawCustomLine();
         }
 
         private void SetProgress(int nPercent,bool bShow)
