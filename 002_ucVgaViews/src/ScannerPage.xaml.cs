@@ -52,7 +52,7 @@ namespace ucVga.Views
         /// Public output of 255 clock/voltage points, filled only when the dialog is confirmed or
         /// closed.
         /// </summary>
-        public QuavaLor.OcVFPoint[] vfs = new OcVFPoint[255];
+        public QuavaLor.OcVFPoint[] vfs = new OcVFPoint[Define.GVDISP_VFPT_MAXNUM];
 
         public ScannerPage()
         {
@@ -317,7 +317,7 @@ namespace ucVga.Views
             Vga_Controler.Current.GetCurClockCurve(ref gVF, false);
             // Example: a default clock of 1800 with an offset of 150000 gives 1800 + 150 = 1950;
             // voltage is copied unchanged from the default curve.
-            for (int i = 0; i < 255; i++)
+            for (int i = 0; i < Define.GVDISP_VFPT_MAXNUM; i++)
             {
                 this.vfs[i] = new OcVFPoint();
                 this.vfs[i].Clock = Vga_Controler.Current.clkDefaultCurve.vfs[i].value.nClock + _result.nOffset[i] / 1000;
@@ -333,7 +333,7 @@ namespace ucVga.Views
             Vga_Controler.Current.GetCurClockCurve(ref gVF, false);
             // Builds the same output as OK, so closing the window also reports a confirmed result
             // to the caller.
-            for (int i = 0; i < 255; i++)
+            for (int i = 0; i < Define.GVDISP_VFPT_MAXNUM; i++)
             {
                 this.vfs[i] = new OcVFPoint();
                 this.vfs[i].Clock = Vga_Controler.Current.clkDefaultCurve.vfs[i].value.nClock + _result.nOffset[i] / 1000;
