@@ -248,10 +248,10 @@ namespace ucVga.Views
                     }
                     // Exactly three temperature-clock points are built, each taken from
                     // TempDefaultCurve after the GetTempClockCurve call.
-                    setting.tfs = new TempClockPoint[3];
+                    setting.tfs = new TempClockPoint[Define.GVDISP_TFPT_MAXNUM];
                     GVDISP_THERMAL_TFPTS pPoints = new GVDISP_THERMAL_TFPTS();
                     Vga_Controler.Current.GetTempClockCurve(ref pPoints, true);
-                    for (int i = 0; i < 3; i++)
+                    for (int i = 0; i < Define.GVDISP_TFPT_MAXNUM; i++)
                     {
                         setting.tfs[i] = new TempClockPoint();
                         setting.tfs[i].Clock = Vga_Controler.Current.TempDefaultCurve.value[i].nClock;
@@ -922,10 +922,10 @@ namespace ucVga.Views
                 Setting.vfs[i].Clock = Vga_Controler.Current.clkDefaultCurve.vfs[i].value.nClock;
                 Setting.vfs[i].Voltage = Vga_Controler.Current.clkDefaultCurve.vfs[i].value.nVoltage;
             }
-            Setting.tfs = new TempClockPoint[3];
+            Setting.tfs = new TempClockPoint[Define.GVDISP_TFPT_MAXNUM];
             GVDISP_THERMAL_TFPTS pPoints = new GVDISP_THERMAL_TFPTS();
             Vga_Controler.Current.GetTempClockCurve(ref pPoints, true);
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < Define.GVDISP_TFPT_MAXNUM; i++)
             {
                 Setting.tfs[i] = new TempClockPoint();
                 Setting.tfs[i].Clock = Vga_Controler.Current.TempDefaultCurve.value[i].nClock;

@@ -14,7 +14,7 @@ namespace ucVga.Views
         /// <summary>
         /// The three edited points, filled on OK.
         /// </summary>
-        public TempClockPoint[] tfs = new TempClockPoint[3];
+        public TempClockPoint[] tfs = new TempClockPoint[Define.GVDISP_TFPT_MAXNUM];
 
         public TemperaturePage()
         {
@@ -30,7 +30,7 @@ namespace ucVga.Views
             tb_Clock0.Text = tf.value[0].nClock.ToString();
             TextBox[] temps = { txt_Temp1, txt_Temp2, txt_Temp3 };
             TextBox[] clocks = { txt_Clock1, txt_Clock2, txt_Clock3 };
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < Define.GVDISP_TFPT_MAXNUM; i++)
             {
                 temps[i].Text = tf.value[i + 1].nTemperature.ToString();
                 clocks[i].Text = tf.value[i + 1].nClock.ToString();
@@ -47,10 +47,10 @@ namespace ucVga.Views
         {
             TextBox[] temps = { txt_Temp1, txt_Temp2, txt_Temp3 };
             TextBox[] clocks = { txt_Clock1, txt_Clock2, txt_Clock3 };
-            TempClockPoint[] points = new TempClockPoint[3];
+            TempClockPoint[] points = new TempClockPoint[Define.GVDISP_TFPT_MAXNUM];
             try
             {
-                for (int i = 0; i < 3; i++)
+                for (int i = 0; i < Define.GVDISP_TFPT_MAXNUM; i++)
                 {
                     points[i] = new TempClockPoint();
                     points[i].Temp = Convert.ToInt32(temps[i].Text);
