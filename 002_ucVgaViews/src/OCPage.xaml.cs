@@ -223,11 +223,11 @@ namespace ucVga.Views
                 // off.
                 if (!Ocprofile.Get(ref setting, lstProfileName[targetIndex]))
                 {
-                    Vga_Controler.Current.GetPerformance(GvDisplay.Perf.GPU_CLK, ref _GpuClk, 0);
-                    Vga_Controler.Current.GetPerformance(GvDisplay.Perf.MEM_CLK, ref _MemClk, 0);
-                    Vga_Controler.Current.GetPerformance(GvDisplay.Perf.POWER, ref _Power, 0);
-                    Vga_Controler.Current.GetPerformance(GvDisplay.Perf.TEMP, ref _Temp, 0);
-                    Vga_Controler.Current.GetPerformance(GvDisplay.Perf.VOL, ref _Vol, 0);
+                    Vga_Controler.Current.GetPerformance(GvDisplay.Perf.GpuClock, ref _GpuClk, 0);
+                    Vga_Controler.Current.GetPerformance(GvDisplay.Perf.MemClock, ref _MemClk, 0);
+                    Vga_Controler.Current.GetPerformance(GvDisplay.Perf.Power, ref _Power, 0);
+                    Vga_Controler.Current.GetPerformance(GvDisplay.Perf.Temperature, ref _Temp, 0);
+                    Vga_Controler.Current.GetPerformance(GvDisplay.Perf.GpuVoltage, ref _Vol, 0);
 
                     setting.GpuClk = _GpuClk;
                     setting.MemClk = _MemClk;
@@ -367,7 +367,7 @@ namespace ucVga.Views
             else
             {
                 // The temperature-curve button and the OC scanner group are both shown only when
-                // the card reports TEMP_CURVE support; Collapsed removes them from the layout
+                // the card reports TempCurve support; Collapsed removes them from the layout
                 // rather than just hiding them.
                 this.grid_GpuBoostClock.Visibility = Visibility.Visible;
                 this.grid_PowerTemperature.Visibility = Visibility.Visible;
@@ -376,10 +376,10 @@ namespace ucVga.Views
                 this.GpuVolGrid.Visibility = Visibility.Visible;
                 this.LinkImage.Visibility = Visibility.Visible;
                 this.TempLabel.Visibility = Visibility.Visible;
-                this.btn_tempersture_custom.Visibility = Vga_Controler.Current.info.IsSupport(GvDisplay.Feature.TEMP_CURVE) ? Visibility.Visible : Visibility.Collapsed;
+                this.btn_tempersture_custom.Visibility = Vga_Controler.Current.info.IsSupport(GvDisplay.Feature.TempCurve) ? Visibility.Visible : Visibility.Collapsed;
                 this.TempGrid.Visibility = Visibility.Visible;
                 this.toggle_Link.Visibility = Visibility.Visible;
-                this.OC_Scan_Stack.Visibility = Vga_Controler.Current.info.IsSupport(GvDisplay.Feature.TEMP_CURVE) ? Visibility.Visible : Visibility.Collapsed;
+                this.OC_Scan_Stack.Visibility = Vga_Controler.Current.info.IsSupport(GvDisplay.Feature.TempCurve) ? Visibility.Visible : Visibility.Collapsed;
             }
 
             return 1;
@@ -433,9 +433,9 @@ namespace ucVga.Views
             if (Vga_Controler.Current == null || !this.IsVisible)
                 return;
 
-            GvDisplay.Perf[] array = { GvDisplay.Perf.GPU_CLK, GvDisplay.Perf.MEM_CLK, GvDisplay.Perf.VOL, GvDisplay.Perf.GPU, GvDisplay.Perf.TEMP };
+            GvDisplay.Perf[] perfs = { GvDisplay.Perf.GpuClock, GvDisplay.Perf.MemClock, GvDisplay.Perf.GpuVoltage, GvDisplay.Perf.GpuUsage, GvDisplay.Perf.Temperature };
             GvDisplay.Monitor data = new GvDisplay.Monitor(Vga_Controler.Current.FanCount);
-            Vga_Controler.Current.GetMonitorData(Array.ConvertAll(array, p => (int)p), ref data);
+            Vga_Controler.Current.GetMonitorData(Array.ConvertAll(perfs, p => (int)p), ref data);
 
             UpdateMonitor(data);
             tb_GpuClk.Text = data.GpuClk.ToString();
@@ -481,7 +481,7 @@ namespace ucVga.Views
             if (toggle_Link.IsChecked == false)
             {
                 bSetting = true;
-                _Temp = SetLinkedPowerTemp(GvDisplay.Perf.POWER, _Power);
+                _Temp = SetLinkedPowerTemp(GvDisplay.Perf.Power, _Power);
                 txt_Temp.Text = _Temp.ToString();
                 bSetting = false;
                 UpdateOffsetView(txt_TempOffset, _Temp - Vga_Controler.Current.TempDefault, "°C");
@@ -502,7 +502,7 @@ namespace ucVga.Views
             if (toggle_Link.IsChecked == false)
             {
                 bSetting = true;
-                _Temp = SetLinkedPowerTemp(GvDisplay.Perf.POWER, _Power);
+                _Temp = SetLinkedPowerTemp(GvDisplay.Perf.Power, _Power);
                 txt_Temp.Text = _Temp.ToString();
                 bSetting = false;
                 UpdateOffsetView(txt_TempOffset, _Temp - Vga_Controler.Current.TempDefault, "°C");
@@ -523,7 +523,7 @@ namespace ucVga.Views
             if (toggle_Link.IsChecked == false)
             {
                 bSetting = true;
-                _Power = SetLinkedPowerTemp(GvDisplay.Perf.TEMP, _Temp);
+                _Power = SetLinkedPowerTemp(GvDisplay.Perf.Temperature, _Temp);
                 txt_Power.Text = _Power.ToString();
                 bSetting = false;
                 UpdateOffsetView(txt_PowerOffset, _Power - Vga_Controler.Current.PowerDefault, "%");
@@ -544,7 +544,7 @@ namespace ucVga.Views
             if (toggle_Link.IsChecked == false)
             {
                 bSetting = true;
-                _Power = SetLinkedPowerTemp(GvDisplay.Perf.TEMP, _Temp);
+                _Power = SetLinkedPowerTemp(GvDisplay.Perf.Temperature, _Temp);
                 txt_Power.Text = _Power.ToString();
                 bSetting = false;
                 UpdateOffsetView(txt_PowerOffset, _Power - Vga_Controler.Current.PowerDefault, "%");
@@ -633,30 +633,30 @@ namespace ucVga.Views
             {
                 if (setting.nMode == 0)
                 {
-                    Vga_Controler.Current.SetPerformance(GvDisplay.Perf.GPU_CLK, Vga_Controler.Current.GpuDefaultClk + 25);
+                    Vga_Controler.Current.SetPerformance(GvDisplay.Perf.GpuClock, Vga_Controler.Current.GpuDefaultClk + 25);
                 }
                 else if (setting.nMode == 1)
                 {
-                    Vga_Controler.Current.SetPerformance(GvDisplay.Perf.GPU_CLK, Vga_Controler.Current.GpuDefaultClk);
+                    Vga_Controler.Current.SetPerformance(GvDisplay.Perf.GpuClock, Vga_Controler.Current.GpuDefaultClk);
                 }
                 else if (setting.nMode == 2)
                 {
-                    Vga_Controler.Current.SetPerformance(GvDisplay.Perf.GPU_CLK, Vga_Controler.Current.GpuDefaultClk - 25);
+                    Vga_Controler.Current.SetPerformance(GvDisplay.Perf.GpuClock, Vga_Controler.Current.GpuDefaultClk - 25);
                 }
                 else
                 {
-                    Vga_Controler.Current.SetPerformance(GvDisplay.Perf.VOL, setting.Vol);
-                    Vga_Controler.Current.SetPerformance(GvDisplay.Perf.POWER, setting.Power);
+                    Vga_Controler.Current.SetPerformance(GvDisplay.Perf.GpuVoltage, setting.Vol);
+                    Vga_Controler.Current.SetPerformance(GvDisplay.Perf.Power, setting.Power);
                     // The wait gives the voltage and power writes a second before any clock or
                     // curve is set.
                     Thread.Sleep(1000);
                     if (setting.bOc == false)
-                        Vga_Controler.Current.SetPerformance(GvDisplay.Perf.GPU_CLK, setting.GpuClk);
+                        Vga_Controler.Current.SetPerformance(GvDisplay.Perf.GpuClock, setting.GpuClk);
                     else
                         Vga_Controler.Current.SetClockCurve(setting.toVfs());
-                    Vga_Controler.Current.SetPerformance(GvDisplay.Perf.MEM_CLK, setting.MemClk);
+                    Vga_Controler.Current.SetPerformance(GvDisplay.Perf.MemClock, setting.MemClk);
                     if (setting.bTempCurve == false)
-                        Vga_Controler.Current.SetPerformance(GvDisplay.Perf.TEMP, setting.Temp);
+                        Vga_Controler.Current.SetPerformance(GvDisplay.Perf.Temperature, setting.Temp);
                     else
                         Vga_Controler.Current.SetTempCurve(setting.toTfs());
                 }
@@ -688,7 +688,7 @@ namespace ucVga.Views
             btn_OC_Mode.IsEnabled = false;
             grid_Status.Visibility = Visibility.Visible;
             setting.nMode = 0;
-            Vga_Controler.Current.SetPerformance(GvDisplay.Perf.GPU_CLK, Vga_Controler.Current.GpuDefaultClk + 25);
+            Vga_Controler.Current.SetPerformance(GvDisplay.Perf.GpuClock, Vga_Controler.Current.GpuDefaultClk + 25);
         }
 
         /// <summary>
@@ -703,7 +703,7 @@ namespace ucVga.Views
             btn_OC_Mode.IsEnabled = true;
             grid_Status.Visibility = Visibility.Visible;
             setting.nMode = 1;
-            Vga_Controler.Current.SetPerformance(GvDisplay.Perf.GPU_CLK, Vga_Controler.Current.GpuDefaultClk);
+            Vga_Controler.Current.SetPerformance(GvDisplay.Perf.GpuClock, Vga_Controler.Current.GpuDefaultClk);
         }
 
         /// <summary>
@@ -718,7 +718,7 @@ namespace ucVga.Views
             btn_OC_Mode.IsEnabled = true;
             grid_Status.Visibility = Visibility.Visible;
             setting.nMode = 2;
-            Vga_Controler.Current.SetPerformance(GvDisplay.Perf.GPU_CLK, Vga_Controler.Current.GpuDefaultClk - 25);
+            Vga_Controler.Current.SetPerformance(GvDisplay.Perf.GpuClock, Vga_Controler.Current.GpuDefaultClk - 25);
         }
 
         /// <summary>
@@ -1102,7 +1102,7 @@ namespace ucVga.Views
                 if (toggle_Link.IsChecked == false)
                 {
                     bSetting = true;
-                    _Power = SetLinkedPowerTemp(GvDisplay.Perf.TEMP, _Temp);
+                    _Power = SetLinkedPowerTemp(GvDisplay.Perf.Temperature, _Temp);
                     txt_Power.Text = _Power.ToString();
                     bSetting = false;
                     UpdateOffsetView(txt_PowerOffset, _Power - Vga_Controler.Current.PowerDefault, "%");
@@ -1134,7 +1134,7 @@ namespace ucVga.Views
                 if (toggle_Link.IsChecked == false)
                 {
                     bSetting = true;
-                    _Temp = SetLinkedPowerTemp(GvDisplay.Perf.POWER, _Power);
+                    _Temp = SetLinkedPowerTemp(GvDisplay.Perf.Power, _Power);
                     txt_Temp.Text = _Temp.ToString();
                     bSetting = false;
                     UpdateOffsetView(txt_TempOffset, _Temp - Vga_Controler.Current.TempDefault, "°C");
@@ -1205,7 +1205,7 @@ namespace ucVga.Views
         private int SetLinkedPowerTemp(GvDisplay.Perf dwPerfs, int nValue)
         {
             float nOtherValue;
-            if (dwPerfs == GvDisplay.Perf.POWER)
+            if (dwPerfs == GvDisplay.Perf.Power)
             {
                 if (nValue > Vga_Controler.Current.PowerDefault)
                 {

@@ -95,7 +95,7 @@ namespace ucVga.Views
         /// resets them from each profile it shows.
         /// </summary>
         GVDISP_CLOCK_AUTO_ID Automatic_Tuning_Mode_Value;
-        GVDISP_CLOCK_PRESET_ID Preset_Tuning_Mode_Value = GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_BALANCED;
+        GVDISP_CLOCK_PRESET_ID Preset_Tuning_Mode_Value = GVDISP_CLOCK_PRESET_ID.BALANCED;
 
         /// <summary>
         /// Builds the XAML tree, then sets the WPF AppContext switch that selects pointer-message
@@ -191,8 +191,8 @@ namespace ucVga.Views
             if (!profile.Get(ref setting, lstProfileName[nCurrentProfile]))
             {
                 GvDisplay.GpuTuning gpuTuning = new GvDisplay.GpuTuning();
-                gpuTuning.tuningType = GVDISP_CLOCK_TUNING_ID.GVDISP_CLOCK_TUNING_AUTO;
-                gpuTuning.autoVal = GVDISP_CLOCK_AUTO_ID.GVDISP_CLOCK_AUTO_DEFAULT;
+                gpuTuning.tuningType = GVDISP_CLOCK_TUNING_ID.AUTO;
+                gpuTuning.autoVal = GVDISP_CLOCK_AUTO_ID.DEFAULT;
                 setting.GpuTuning = gpuTuning;
             }
             // A stored profile may carry no GpuTuning. ViewProfile and Apply dereference it, so it
@@ -200,8 +200,8 @@ namespace ucVga.Views
             if (setting.GpuTuning == null)
             {
                 GvDisplay.GpuTuning gpuTuning = new GvDisplay.GpuTuning();
-                gpuTuning.tuningType = GVDISP_CLOCK_TUNING_ID.GVDISP_CLOCK_TUNING_AUTO;
-                gpuTuning.autoVal = GVDISP_CLOCK_AUTO_ID.GVDISP_CLOCK_AUTO_DEFAULT;
+                gpuTuning.tuningType = GVDISP_CLOCK_TUNING_ID.AUTO;
+                gpuTuning.autoVal = GVDISP_CLOCK_AUTO_ID.DEFAULT;
                 setting.GpuTuning = gpuTuning;
             }
             return setting;
@@ -241,20 +241,20 @@ namespace ucVga.Views
             // GetTuningSupport fills the list with the automatic values the card accepts. The
             // buttons start collapsed in XAML and only supported ones are shown.
             List<int> supports = new List<int>();
-            Vga_Controler.Current.GetTuningSupport(GVDISP_CLOCK_TUNING_ID.GVDISP_CLOCK_TUNING_AUTO, supports);
-            if (supports.Contains((int)GVDISP_CLOCK_AUTO_ID.GVDISP_CLOCK_AUTO_DEFAULT))
+            Vga_Controler.Current.GetTuningSupport(GVDISP_CLOCK_TUNING_ID.AUTO, supports);
+            if (supports.Contains((int)GVDISP_CLOCK_AUTO_ID.DEFAULT))
             {
                 btn_AutomaticTuning_Default.Visibility = Visibility.Visible;
             }
-            if (supports.Contains((int)GVDISP_CLOCK_AUTO_ID.GVDISP_CLOCK_AUTO_OVERCLOCK_GPU))
+            if (supports.Contains((int)GVDISP_CLOCK_AUTO_ID.OVERGCLK))
             {
                 btn_AutomaticTuning_OverclockGPU.Visibility = Visibility.Visible;
             }
-            if (supports.Contains((int)GVDISP_CLOCK_AUTO_ID.GVDISP_CLOCK_AUTO_UNDERVOLT_GPU))
+            if (supports.Contains((int)GVDISP_CLOCK_AUTO_ID.UNDERVOLT))
             {
                 btn_AutomaticTuning_UndervoltGPU.Visibility = Visibility.Visible;
             }
-            if (supports.Contains((int)GVDISP_CLOCK_AUTO_ID.GVDISP_CLOCK_AUTO_OVERCLOCK_VRAM))
+            if (supports.Contains((int)GVDISP_CLOCK_AUTO_ID.OVERVRAM))
             {
                 btn_AutomaticTuning_OverclockVRAM.Visibility = Visibility.Visible;
             }
@@ -262,24 +262,24 @@ namespace ucVga.Views
             // Preset support is checked with the enum values cast to int, so a preset missing from
             // the list keeps its button collapsed.
             List<int> presetSupports = new List<int>();
-            Vga_Controler.Current.GetTuningSupport(GVDISP_CLOCK_TUNING_ID.GVDISP_CLOCK_TUNING_PRESET, presetSupports);
-            if (presetSupports.Contains((int)GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_POWER_SAVER))
+            Vga_Controler.Current.GetTuningSupport(GVDISP_CLOCK_TUNING_ID.PRESET, presetSupports);
+            if (presetSupports.Contains((int)GVDISP_CLOCK_PRESET_ID.POWERSAVER))
             {
                 btn_PresetTuning_PowerSaver.Visibility = Visibility.Visible;
             }
-            if (presetSupports.Contains((int)GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_QUIET))
+            if (presetSupports.Contains((int)GVDISP_CLOCK_PRESET_ID.QUIET))
             {
                 btn_PresetTuning_Quiet.Visibility = Visibility.Visible;
             }
-            if (presetSupports.Contains((int)GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_BALANCED))
+            if (presetSupports.Contains((int)GVDISP_CLOCK_PRESET_ID.BALANCED))
             {
                 btn_PresetTuning_Balanced.Visibility = Visibility.Visible;
             }
-            if (presetSupports.Contains((int)GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_TURBO))
+            if (presetSupports.Contains((int)GVDISP_CLOCK_PRESET_ID.TURBO))
             {
                 btn_PresetTuning_Turbo.Visibility = Visibility.Visible;
             }
-            if (presetSupports.Contains((int)GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_RAGE_MODE))
+            if (presetSupports.Contains((int)GVDISP_CLOCK_PRESET_ID.RAGE))
             {
                 btn_PresetTuning_Rage.Visibility = Visibility.Visible;
             }
@@ -453,7 +453,7 @@ namespace ucVga.Views
                 // GpuTuning, and the memory clock goes in setting.MemClk. Voltage and power are
                 // not copied here, because the LostFocus handlers already stored them in
                 // setting.Vol and setting.Power.
-                gpuTuning.tuningType = GVDISP_CLOCK_TUNING_ID.GVDISP_CLOCK_TUNING_MANUAL;
+                gpuTuning.tuningType = GVDISP_CLOCK_TUNING_ID.MANUAL;
                 gpuTuning.nGpuClkMax = nGPUClcMax;
                 gpuTuning.nGpuClkMin = nGPUClcMin;
                 gpuTuning.vramLevel = nMemoryTiming;
@@ -634,8 +634,8 @@ namespace ucVga.Views
             btn_Customize_Mode.IsEnabled = true;
 
             GvDisplay.GpuTuning gpuTuning = new GvDisplay.GpuTuning();
-            gpuTuning.tuningType = GVDISP_CLOCK_TUNING_ID.GVDISP_CLOCK_TUNING_AUTO;
-            gpuTuning.autoVal = GVDISP_CLOCK_AUTO_ID.GVDISP_CLOCK_AUTO_DEFAULT;
+            gpuTuning.tuningType = GVDISP_CLOCK_TUNING_ID.AUTO;
+            gpuTuning.autoVal = GVDISP_CLOCK_AUTO_ID.DEFAULT;
             setting.GpuTuning = gpuTuning;
             return setting;
         }
@@ -844,30 +844,30 @@ namespace ucVga.Views
                 btn_AutomaticTuning_OverclockVRAM.IsEnabled = true;
                 btn_AutomaticTuning_UndervoltGPU.IsEnabled = true;
 
-                if (setting.GpuTuning.autoVal== GVDISP_CLOCK_AUTO_ID.GVDISP_CLOCK_AUTO_DEFAULT)
+                if (setting.GpuTuning.autoVal== GVDISP_CLOCK_AUTO_ID.DEFAULT)
                 {
                     btn_AutomaticTuning_Default.IsEnabled = false;
-                    Automatic_Tuning_Mode_Value = GVDISP_CLOCK_AUTO_ID.GVDISP_CLOCK_AUTO_DEFAULT;
+                    Automatic_Tuning_Mode_Value = GVDISP_CLOCK_AUTO_ID.DEFAULT;
                 }
-                else if (setting.GpuTuning.autoVal == GVDISP_CLOCK_AUTO_ID.GVDISP_CLOCK_AUTO_OVERCLOCK_GPU)
+                else if (setting.GpuTuning.autoVal == GVDISP_CLOCK_AUTO_ID.OVERGCLK)
                 {
                     btn_AutomaticTuning_OverclockGPU.IsEnabled = false;
-                    Automatic_Tuning_Mode_Value = GVDISP_CLOCK_AUTO_ID.GVDISP_CLOCK_AUTO_OVERCLOCK_GPU;
+                    Automatic_Tuning_Mode_Value = GVDISP_CLOCK_AUTO_ID.OVERGCLK;
                 }
-                else if (setting.GpuTuning.autoVal == GVDISP_CLOCK_AUTO_ID.GVDISP_CLOCK_AUTO_OVERCLOCK_VRAM)
+                else if (setting.GpuTuning.autoVal == GVDISP_CLOCK_AUTO_ID.OVERVRAM)
                 {
                     btn_AutomaticTuning_OverclockVRAM.IsEnabled = false;
-                    Automatic_Tuning_Mode_Value = GVDISP_CLOCK_AUTO_ID.GVDISP_CLOCK_AUTO_OVERCLOCK_VRAM;
+                    Automatic_Tuning_Mode_Value = GVDISP_CLOCK_AUTO_ID.OVERVRAM;
                 }
-                else if (setting.GpuTuning.autoVal == GVDISP_CLOCK_AUTO_ID.GVDISP_CLOCK_AUTO_UNDERVOLT_GPU)
+                else if (setting.GpuTuning.autoVal == GVDISP_CLOCK_AUTO_ID.UNDERVOLT)
                 {
                     btn_AutomaticTuning_UndervoltGPU.IsEnabled = false;
-                    Automatic_Tuning_Mode_Value = GVDISP_CLOCK_AUTO_ID.GVDISP_CLOCK_AUTO_UNDERVOLT_GPU;
+                    Automatic_Tuning_Mode_Value = GVDISP_CLOCK_AUTO_ID.UNDERVOLT;
                 }
                 else
                 {
                     btn_AutomaticTuning_Default.IsEnabled = false;
-                    Automatic_Tuning_Mode_Value = GVDISP_CLOCK_AUTO_ID.GVDISP_CLOCK_AUTO_DEFAULT;
+                    Automatic_Tuning_Mode_Value = GVDISP_CLOCK_AUTO_ID.DEFAULT;
                 }
 
                 // Automatic mode hides the profile row and manual settings and widens the status
@@ -900,35 +900,35 @@ namespace ucVga.Views
                 btn_PresetTuning_PowerSaver.IsEnabled = true;
                 // Unknown preset values fall back to Balanced, which is also the field's initial
                 // value.
-                if (setting.GpuTuning.presetVal == GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_BALANCED)
+                if (setting.GpuTuning.presetVal == GVDISP_CLOCK_PRESET_ID.BALANCED)
                 {
                     btn_PresetTuning_Balanced.IsEnabled = false;
-                    Preset_Tuning_Mode_Value = GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_BALANCED;
+                    Preset_Tuning_Mode_Value = GVDISP_CLOCK_PRESET_ID.BALANCED;
                 }
-                else if(setting.GpuTuning.presetVal == GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_QUIET)
+                else if(setting.GpuTuning.presetVal == GVDISP_CLOCK_PRESET_ID.QUIET)
                 {
                     btn_PresetTuning_Quiet.IsEnabled = false;
-                    Preset_Tuning_Mode_Value = GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_QUIET;
+                    Preset_Tuning_Mode_Value = GVDISP_CLOCK_PRESET_ID.QUIET;
                 }
-                else if (setting.GpuTuning.presetVal == GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_TURBO)
+                else if (setting.GpuTuning.presetVal == GVDISP_CLOCK_PRESET_ID.TURBO)
                 {
                     btn_PresetTuning_Turbo.IsEnabled = false;
-                    Preset_Tuning_Mode_Value = GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_TURBO;
+                    Preset_Tuning_Mode_Value = GVDISP_CLOCK_PRESET_ID.TURBO;
                 }
-                else if (setting.GpuTuning.presetVal == GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_RAGE_MODE)
+                else if (setting.GpuTuning.presetVal == GVDISP_CLOCK_PRESET_ID.RAGE)
                 {
                     btn_PresetTuning_Rage.IsEnabled = false;
-                    Preset_Tuning_Mode_Value = GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_RAGE_MODE;
+                    Preset_Tuning_Mode_Value = GVDISP_CLOCK_PRESET_ID.RAGE;
                 }
-                else if (setting.GpuTuning.presetVal == GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_POWER_SAVER)
+                else if (setting.GpuTuning.presetVal == GVDISP_CLOCK_PRESET_ID.POWERSAVER)
                 {
                     btn_PresetTuning_PowerSaver.IsEnabled = false;
-                    Preset_Tuning_Mode_Value = GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_POWER_SAVER;
+                    Preset_Tuning_Mode_Value = GVDISP_CLOCK_PRESET_ID.POWERSAVER;
                 }
                 else
                 {
                     btn_PresetTuning_Balanced.IsEnabled = false;
-                    Preset_Tuning_Mode_Value = GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_BALANCED;
+                    Preset_Tuning_Mode_Value = GVDISP_CLOCK_PRESET_ID.BALANCED;
                 }
 
                 // Preset mode uses the same layout as automatic mode, with the preset panel shown
@@ -955,7 +955,7 @@ namespace ucVga.Views
                 // reported, the first item, Automatic, is preselected even if hidden. A matching
                 // saved level replaces it below.
                 List<int> latencySupports = new List<int>();
-                Vga_Controler.Current.GetTuningSupport(GVDISP_CLOCK_TUNING_ID.GVDISP_CLOCK_TUNING_VRAMLATENCY, latencySupports);
+                Vga_Controler.Current.GetTuningSupport(GVDISP_CLOCK_TUNING_ID.VRAM_LEVEL, latencySupports);
 
                 foreach (int VRAMLATENCY in latencySupports)
                 {
@@ -1376,7 +1376,7 @@ namespace ucVga.Views
             btn_AutomaticTuning_UndervoltGPU.IsEnabled = true;
             btn_AutomaticTuning_OverclockGPU.IsEnabled = true;
             btn_AutomaticTuning_OverclockVRAM.IsEnabled = true;
-            Automatic_Tuning_Mode_Value = GVDISP_CLOCK_AUTO_ID.GVDISP_CLOCK_AUTO_DEFAULT;
+            Automatic_Tuning_Mode_Value = GVDISP_CLOCK_AUTO_ID.DEFAULT;
         }
         /// <summary>
         /// Records Overclock VRAM as the automatic choice, with its disabled button marking it.
@@ -1387,7 +1387,7 @@ namespace ucVga.Views
             btn_AutomaticTuning_UndervoltGPU.IsEnabled = true;
             btn_AutomaticTuning_OverclockGPU.IsEnabled = true;
             btn_AutomaticTuning_OverclockVRAM.IsEnabled = false;
-            Automatic_Tuning_Mode_Value = GVDISP_CLOCK_AUTO_ID.GVDISP_CLOCK_AUTO_OVERCLOCK_VRAM;
+            Automatic_Tuning_Mode_Value = GVDISP_CLOCK_AUTO_ID.OVERVRAM;
         }
         #endregion
 
@@ -1434,7 +1434,7 @@ namespace ucVga.Views
             btn_AutomaticTuning_UndervoltGPU.IsEnabled = false;
             btn_AutomaticTuning_OverclockGPU.IsEnabled = true;
             btn_AutomaticTuning_OverclockVRAM.IsEnabled = true;
-            Automatic_Tuning_Mode_Value = GVDISP_CLOCK_AUTO_ID.GVDISP_CLOCK_AUTO_UNDERVOLT_GPU;
+            Automatic_Tuning_Mode_Value = GVDISP_CLOCK_AUTO_ID.UNDERVOLT;
         }
         /// <summary>
         /// Records Overclock GPU as the automatic choice and disables its button to mark it.
@@ -1445,7 +1445,7 @@ namespace ucVga.Views
             btn_AutomaticTuning_UndervoltGPU.IsEnabled = true;
             btn_AutomaticTuning_OverclockGPU.IsEnabled = false;
             btn_AutomaticTuning_OverclockVRAM.IsEnabled = true;
-            Automatic_Tuning_Mode_Value = GVDISP_CLOCK_AUTO_ID.GVDISP_CLOCK_AUTO_OVERCLOCK_GPU;
+            Automatic_Tuning_Mode_Value = GVDISP_CLOCK_AUTO_ID.OVERGCLK;
         }
         #endregion
 
@@ -1461,7 +1461,7 @@ namespace ucVga.Views
             btn_PresetTuning_Turbo.IsEnabled = true;
             btn_PresetTuning_Rage.IsEnabled = true;
             btn_PresetTuning_PowerSaver.IsEnabled = true;
-            Preset_Tuning_Mode_Value = GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_BALANCED;
+            Preset_Tuning_Mode_Value = GVDISP_CLOCK_PRESET_ID.BALANCED;
         }
         /// <summary>
         /// Records Quiet as the preset choice, with the same button marking.
@@ -1473,7 +1473,7 @@ namespace ucVga.Views
             btn_PresetTuning_Turbo.IsEnabled = true;
             btn_PresetTuning_Rage.IsEnabled = true;
             btn_PresetTuning_PowerSaver.IsEnabled = true;
-            Preset_Tuning_Mode_Value = GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_QUIET;
+            Preset_Tuning_Mode_Value = GVDISP_CLOCK_PRESET_ID.QUIET;
         }
         /// <summary>
         /// Records Rage as the preset choice, with the same button marking.
@@ -1485,7 +1485,7 @@ namespace ucVga.Views
             btn_PresetTuning_Turbo.IsEnabled = true;
             btn_PresetTuning_Rage.IsEnabled = false;
             btn_PresetTuning_PowerSaver.IsEnabled = true;
-            Preset_Tuning_Mode_Value = GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_RAGE_MODE;
+            Preset_Tuning_Mode_Value = GVDISP_CLOCK_PRESET_ID.RAGE;
         }
         /// <summary>
         /// Records Turbo as the preset choice, with the same button marking.
@@ -1497,7 +1497,7 @@ namespace ucVga.Views
             btn_PresetTuning_Turbo.IsEnabled = false;
             btn_PresetTuning_Rage.IsEnabled = true;
             btn_PresetTuning_PowerSaver.IsEnabled = true;
-            Preset_Tuning_Mode_Value = GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_TURBO;
+            Preset_Tuning_Mode_Value = GVDISP_CLOCK_PRESET_ID.TURBO;
         }
         /// <summary>
         /// Records Power Saver as the preset choice, with the same button marking.
@@ -1509,7 +1509,7 @@ namespace ucVga.Views
             btn_PresetTuning_Turbo.IsEnabled = true;
             btn_PresetTuning_Rage.IsEnabled = true;
             btn_PresetTuning_PowerSaver.IsEnabled = false;
-            Preset_Tuning_Mode_Value = GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_POWER_SAVER;
+            Preset_Tuning_Mode_Value = GVDISP_CLOCK_PRESET_ID.POWERSAVER;
         }
         #endregion
         #region OffsetView

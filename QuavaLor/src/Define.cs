@@ -54,9 +54,7 @@ namespace QuavaLor
         DEFAULT,     //正常頻率模式
         OVERGCLK,    //超頻模式
         UNDERVOLT,   //低電壓模式
-        OVERVRAM,    //超默頻模式
-        // the names the pages use
-        GVDISP_CLOCK_AUTO_DEFAULT = DEFAULT, GVDISP_CLOCK_AUTO_OVERCLOCK_GPU = OVERGCLK, GVDISP_CLOCK_AUTO_UNDERVOLT_GPU = UNDERVOLT, GVDISP_CLOCK_AUTO_OVERCLOCK_VRAM = OVERVRAM
+        OVERVRAM     //超默頻模式
     }
 
     public enum GVDISP_CLOCK_DOMAIN_ID
@@ -75,9 +73,7 @@ namespace QuavaLor
         QUIET,      //靜謐
         BALANCED,   //均衡
         TURBO,      //超頻
-        RAGE,       //狂暴
-        // the names the pages use
-        GVDISP_CLOCK_PRESET_POWER_SAVER = POWERSAVER, GVDISP_CLOCK_PRESET_QUIET = QUIET, GVDISP_CLOCK_PRESET_BALANCED = BALANCED, GVDISP_CLOCK_PRESET_TURBO = TURBO, GVDISP_CLOCK_PRESET_RAGE_MODE = RAGE
+        RAGE        //狂暴
     }
 
     public enum GVDISP_CLOCK_TUNING_ID
@@ -85,9 +81,7 @@ namespace QuavaLor
         AUTO,       //自動調頻
         PRESET,     //預設模式
         VRAM_LEVEL, //部分手動調頻
-        MANUAL,     //完全手動調頻
-        // the names the pages use
-        GVDISP_CLOCK_TUNING_AUTO = AUTO, GVDISP_CLOCK_TUNING_PRESET = PRESET, GVDISP_CLOCK_TUNING_VRAMLATENCY = VRAM_LEVEL, GVDISP_CLOCK_TUNING_MANUAL = MANUAL
+        MANUAL      //完全手動調頻
     }
 
     public struct GVDISP_CLOCK_VFINFO

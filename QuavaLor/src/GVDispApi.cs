@@ -111,7 +111,7 @@ namespace QuavaLor
         AUTOMATIC,
         MEMORYTIMINGLEVEL1,
         MEMORYTIMINGLEVEL2,
-        // the names the pages use, the values 0..5 of the timing list
+        // the memory timing straps that the AMD OC page lists, the same values 0..5
         VRAMLATENCY_STRAP_AUTO = 0, VRAMLATENCY_STRAP_HYNIX, VRAMLATENCY_STRAP_SAMSUNG, VRAMLATENCY_STRAP_ELPIDA, VRAMLATENCY_STRAP_MICRON, VRAMLATENCY_STRAP_AMD
     };
 

@@ -911,7 +911,6 @@ namespace QuavaLor
             GpuMinClock,
             GpuMaxClock,
             Qty,
-            TEMP_CURVE = TempCurve, // the name the pages use
 
         }
        
@@ -992,9 +991,7 @@ namespace QuavaLor
             Power,
             Temperature,
             GpuUsage,
-            Qty,
-            // the names the pages use
-            GPU_CLK = GpuClock, MEM_CLK = MemClock, VOL = GpuVoltage, POWER = Power, TEMP = Temperature, GPU = GpuUsage
+            Qty
         }
 
         public class FanPoint

@@ -81,8 +81,8 @@ namespace QuavaLor.Tests
                 tfs = new[] { new TempClockPoint { Clock = 2400, Temp = 66 }, new TempClockPoint { Clock = 2300, Temp = 76 }, new TempClockPoint { Clock = 1900, Temp = 84 } },
                 GpuTuning = new GvDisplay.GpuTuning
                 {
-                    tuningType = GVDISP_CLOCK_TUNING_ID.GVDISP_CLOCK_TUNING_MANUAL, nGpuClkMin = 500, nGpuClkMax = 2600,
-                    autoVal = GVDISP_CLOCK_AUTO_ID.GVDISP_CLOCK_AUTO_UNDERVOLT_GPU, presetVal = GVDISP_CLOCK_PRESET_ID.GVDISP_CLOCK_PRESET_TURBO,
+                    tuningType = GVDISP_CLOCK_TUNING_ID.MANUAL, nGpuClkMin = 500, nGpuClkMax = 2600,
+                    autoVal = GVDISP_CLOCK_AUTO_ID.UNDERVOLT, presetVal = GVDISP_CLOCK_PRESET_ID.TURBO,
                     vramLevel = GVDISP_CLOCK_VRAM_LEVEL_ID.VRAMLATENCY_STRAP_SAMSUNG
                 }
             };
