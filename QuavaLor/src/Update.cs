@@ -77,9 +77,6 @@ namespace QuavaLor
                         // Read from response and write to file again
                         count = responseStream.Read(buff, 0, buff.Length);
                     }
-
-                    responseStream.Close();
-                    fileStream.Close();
                 }
 
                 return true;
